@@ -1,0 +1,18 @@
+/// <summary>
+/// Name and description of an ability as read from the spreadsheet data.
+/// </summary>
+public class Ability
+{
+	private string _name;
+	private string _description;
+
+	public string name{
+		get{ return _name; }
+		set{ _name = value; }
+	}
+
+	public string description{
+		get{ return _description; }
+		set{ _description = value; }
+	}
+}
