@@ -2346,9 +2346,9 @@ public class Tactics : MonoBehaviour
         }
         else
         {
-            List<CombatCard> counterspyCards = The.One.battleMgr.cardHandYellow.CardsWithAbility("COUNTERSPY");
+            List<CombatCardYellow> counterspyCards = The.One.battleMgr.cardHandYellow.CardsWithAbility("COUNTERSPY");
 
-            foreach (CombatCard combatCard in counterspyCards)
+            foreach (CombatCardYellow combatCard in counterspyCards)
             {
                 for (int i = 1; i <= 3; i++)
                 {

@@ -1,0 +1,5 @@
+public enum BuffDebuffType
+{
+   AP,
+   HP
+}

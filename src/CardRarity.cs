@@ -1,0 +1,8 @@
+public enum CardRarity
+{
+   None,
+   Common,
+   Rare,
+   SuperRare,
+   Numeral
+}

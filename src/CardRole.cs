@@ -1,0 +1,8 @@
+public enum CardRole
+{
+   None,
+   Offensive,
+   Push,
+   Tactic,
+   Structure
+}

@@ -1,0 +1,10 @@
+public enum TacticTargetType
+{
+   None,
+   All,
+   Enemies,
+   Flying,
+   Friendlies,
+   Mutates,
+   NonFlying
+}
