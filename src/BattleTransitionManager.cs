@@ -197,6 +197,7 @@ public class BattleTransitionManager : MonoBehaviour
 			The.One.battleMgr.CommanderYellow.RestoreState(reader);
 			The.One.battleMgr.turnMgr.RestoreState(reader);
 			The.One.battleMgr.scoreMgr.RestoreState(reader);
+			The.One.battleMgr.bonusMgr.RestoreState(reader);
 			The.One.medalMgr.RestoreState(reader);
 			The.One.battleMgr.cardPileMgr.RestoreState(reader);
 			The.One.battleMgr.cardHand.RestoreState(reader);

@@ -417,7 +417,7 @@ public class Battlefield : MonoBehaviour {
 		Zone zone = battleLanes.zoneDict[laneID][zoneID];
 		troopSprite.team = team;
 
-		StartCoroutine(troopSprite.Deploy(card, zone));
+		StartCoroutine(troopSprite.Deploy(card, zone, true));
 		return troopSprite;
 	}
 

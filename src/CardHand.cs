@@ -136,6 +136,7 @@ public class CardHand : MonoBehaviour
                     GameObject combatCardGO = The.One.combatCardPool.Pop();
                     CombatCard combatCard = combatCardGO.GetComponent<CombatCard>();
                     combatCard.Configure(cardNameMap[i], false, 0.0f, 0.0f);
+                    combatCardGO.name = cardNameMap[i];
                     combatCard.tapEnabled = false;
                     combatCard.doubleTapEnabled = false;
 

@@ -1,5 +1,5 @@
 /// <summary>
-/// One row of the levels table, filled from columns 0 to 14 in declaration order.
+/// One row of the levels table, filled from columns 0 to 15 in declaration order.
 /// </summary>
 public class CsvLevel : Csv
 {

@@ -477,7 +477,7 @@ public class CsvMgr : MonoBehaviour {
 	
 	/// <summary>
 	/// rare selects R, RR and DLC cards; otherwise only C cards. The owner list differs from the
-	/// commander table, with "SHADOW" and no "STARDOG" or "SGT SLAM".
+	/// commander table, with "SHADOW" and no "SGT SLAM".
 	/// </summary>
 	public List<string> GetAllEligibleCardNames (bool rare = true) {
 		// needed to figure out which v1.1 vs 1.0 cards are unlocked now
@@ -486,6 +486,7 @@ public class CsvMgr : MonoBehaviour {
 		List<string> cardList = new List<string>();
 		List<string> ownerList = new List<string>();
 		ownerList.Add("FANCYBOT");
+		ownerList.Add("STARDOG");
 		ownerList.Add("CPL KRAK");
 		ownerList.Add("CYTOSINOR");
 		ownerList.Add("SGT BLOK");

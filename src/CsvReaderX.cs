@@ -234,6 +234,7 @@ public class CsvReaderX
 						level.mult_COSBLAST = splitAtCommas[12];
 						level.mult_URACILLON = splitAtCommas[13];
 						level.mult_HATE_BIT = splitAtCommas[14];
+						level.mult_SHADOW_NERD = splitAtCommas[15];
 						
 		                csvArray.Add(level);
 					}

@@ -382,7 +382,7 @@ public class Debrief : MonoBehaviour
                 //See if we need to upgrade the collector medal
                 if (!The.One.medalMgr.medalsWon[The.One.gameMgr.opposingCommander].Contains("COLLECTOR") || !The.One.medalMgr.medalsWon[The.One.gameMgr.opposingCommander].Contains("EPIC COLLECTOR"))
                 {
-                    List<string> commanderCards = The.One.csvMgr.GetCardNamesByOwner(The.One.gameMgr.opposingCommanderSpriteName);
+                    List<string> commanderCards = The.One.csvMgr.GetCardNamesByOwner(The.One.gameMgr.opposingCommanderCardOwnerName);
                     Dictionary<string, int> myLibrary = The.One.deckMgr.LoadLibraryDict();
                     if (!The.One.medalMgr.medalsWon[The.One.gameMgr.opposingCommander].Contains("COLLECTOR"))
                     {

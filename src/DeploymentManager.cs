@@ -98,6 +98,8 @@ public class DeploymentManager : MonoBehaviour
 			The.One.battleMgr.scoreMgr.CardSuccessfullyUsedEventHandler(_nextCardToDeploy);
 			if (The.One.gameMgr.isTutorial) {
 				The.One.battleMgr.tutorialMgr.CardSuccessfullyUsedEventHandler(_nextCardToDeploy);
+			} else if (!Debug.isDebugBuild) {
+				The.One.persistenceMgr.SaveGameInProgress();
 			}
 			
 			// Setting this to null isn't really necessary, but it helps us debug

@@ -427,6 +427,8 @@ public class OptionsMenu : MonoBehaviour
 
 	public void BattlefieldTestButtonTapped()
 	{
+		Hide();
+		The.One.battlefieldTests.StartCoroutine(The.One.battlefieldTests.OpenDevBattlefield());
 	}
 
 	/// <summary>

@@ -26,9 +26,9 @@ public static class Prefabs
       Resources.Register("Prefabs/Panels/Battle", BattlePanel);
       Resources.Register("Prefabs/Panels/OptionsMenu", OptionsMenuPanel);
       Resources.Register("Prefabs/Panels/DeckEditor", DeckEditorPanel);
-      Resources.Register("Prefabs/Panels/Story", () => Filled(Make<Story>("Story")));
-      Resources.Register("Prefabs/Panels/Store", () => Filled(Make<StoreUnity>("Store")));
-      Resources.Register("Prefabs/Panels/Credits", () => Filled(Make<Credits>("Credits")));
+      Resources.Register("Prefabs/Panels/Story", StoryPanel);
+      Resources.Register("Prefabs/Panels/Store", StorePanel);
+      Resources.Register("Prefabs/Panels/Credits", CreditsPanel);
       Resources.Register("Prefabs/Panels/Debrief", DebriefPanel);
       Resources.Register("Prefabs/CombatCardExpanded", () => Filled(Make<CombatCardExpanded>("CombatCardExpanded")));
       Resources.Register("Prefabs/Overlay", OverlayPrefab);
@@ -67,7 +67,11 @@ public static class Prefabs
       });
       Resources.Register("Prefabs/CardCatalogListItem", () => Filled(Make<CardCatalogListItem>("CardCatalogListItem")));
       Resources.Register("Prefabs/CardHologram", () => Sprite("CardHologram", false).gameObject);
-      Resources.Register("Prefabs/CardListItem", () => Filled(Make<CombatCardListItem>("CardListItem")));
+      Resources.Register("Prefabs/CardListItem", () => {
+         CombatCardListItem item = Make<CombatCardListItem>("CardListItem");
+         item.gameObject.AddComponent<UIListItemContainer>();
+         return Filled(item);
+      });
       Resources.Register("Prefabs/CardListItemMini", () => Filled(Make<NumeralCardListItem>("CardListItemMini")));
       Resources.Register("Prefabs/LevelSelectBorder", () => Sprite("LevelSelectBorder", false).gameObject);
       Resources.Register("Prefabs/Medal", () => Sprite("Medal", false).gameObject);
@@ -263,9 +267,82 @@ public static class Prefabs
       return Filled(o);
    }
 
+   static GameObject StoryPanel() {
+      Story story = Make<Story>("Story");
+      story.overlayButton = Button("StoryOverlay", story.gameObject, story, "StoryTapped");
+      return Filled(story);
+   }
+
+   static GameObject StorePanel() {
+      StoreUnity store = Make<StoreUnity>("Store");
+      GameObject go = store.gameObject;
+      // A row per product, named after its SKU, with its buy button.
+      store.buyButtons = new UIButton[StoreUnity.skus.Length];
+      for( int i = 0; i < StoreUnity.skus.Length; i++ ) {
+         store.buyButtons[i] = Make<UIButton>("BuyButton", Make(StoreUnity.skus[i], go));
+      }
+      Button("BackButton", go, store, "BackTapped");
+      return Filled(store);
+   }
+
+   static GameObject CreditsPanel() {
+      Credits credits = Make<Credits>("Credits");
+      credits.overlayButton = Button("CreditsOverlay", credits.gameObject, credits, "CreditsTapped");
+      return Filled(credits);
+   }
+
+   /// <summary>
+   /// The deck editor: the parts InitLayout places relative to each other sit under their anchors
+   /// (the library band, the deck band with a background per deck, the glass pane with the sort
+   /// button, the stats and the main buttons); the numeral lists copy the NumeralCard button.
+   /// </summary>
    static GameObject DeckEditorPanel() {
       DeckEditor editor = Make<DeckEditor>("DeckEditor");
-      editor.gameObject.AddComponent<DeckEditorLayout>();
+      GameObject go = editor.gameObject;
+      DeckEditorLayout l = editor.layout = go.AddComponent<DeckEditorLayout>();
+      l.LibraryAnchorGO = Make("LibraryAnchorGO", go);
+      l.LibraryHeader = Make<BTButton>("LibraryHeader", l.LibraryAnchorGO);
+      l.LibraryHeader.Text = "LIBRARY";
+      l.LibraryHeader.height = 16;
+      l.LibraryBackground = Make<BTButton>("LibraryBackground", l.LibraryAnchorGO);
+      l.LibraryBackground.transform.localPosition = new Vector3(0, -16, 0);
+      l.DeckAnchorGO = Make("DeckAnchorGO", go);
+      l.DeckHeader = Make<BTButton>("DeckHeader", l.DeckAnchorGO);
+      l.DeckHeader.height = 16;
+      BTButton[] backgrounds = new BTButton[3];
+      for( int i = 0; i < 3; i++ ) {
+         backgrounds[i] = Button<BTButton>("Deck" + (i + 1) + "Background", l.DeckAnchorGO, editor, "DeckBackgroundTapped");
+         backgrounds[i].transform.localPosition = new Vector3(0, -16, 0);
+      }
+      l.Deck1Background = backgrounds[0];
+      l.Deck2Background = backgrounds[1];
+      l.Deck3Background = backgrounds[2];
+
+      GameObject glass = l.GlassAnchorGO = Make("GlassAnchorGO", go);
+      l.SortButton = Button<BTButton>("SortButton", glass, editor, "SortTapped");
+      l.SortButton.transform.localPosition = new Vector3(40, 0, 0);
+      l.SortButtonLabel = Label("SortButtonLabel", l.SortButton.gameObject, "SORT");
+      SpriteText[] orders = { l.DutySortLabel = Label("DutySortLabel", l.SortButton.gameObject, "DUTY"),
+                              l.TypeSortLabel = Label("TypeSortLabel", l.SortButton.gameObject, "TYPE"),
+                              l.AbcSortLabel = Label("AbcSortLabel", l.SortButton.gameObject, "ABC"),
+                              l.CostSortLabel = Label("CostSortLabel", l.SortButton.gameObject, "COST") };
+      for( int i = 0; i < 4; i++ ) {
+         orders[i].transform.localPosition = new Vector3(30, 15 - 10 * i, 0);
+      }
+      l.StatsPanel = Make<PackedSprite>("StatsPanel", glass);
+      l.StatsPanel.width = 90;
+      editor.statsLabel = Make<SpriteText>("statsLabel", l.StatsPanel.gameObject);
+      l.MainButtonsAnchor = Make("MainButtonsAnchor", glass);
+      l.SaveButton = TextButton("SaveButton", l.MainButtonsAnchor, editor, "SaveTapped", "SAVE", -70);
+      l.LoadButton = TextButton("LoadButton", l.MainButtonsAnchor, editor, "LoadTapped", "LOAD", 0);
+      l.ExitButton = TextButton("ExitButton", l.MainButtonsAnchor, editor, "ExitTapped", "EXIT", 70);
+      l.NumberEditorButton = TextButton("NumberEditorButton", l.MainButtonsAnchor, editor, "NumberEditorTapped", "NUMBERS", 0);
+      l.BackToDeckEditorButton = TextButton("BackToDeckEditorButton", l.MainButtonsAnchor, editor, "BackToDeckEditorTapped", "CARDS", 0);
+      l.BackToDeckEditorButton.transform.localPosition = new Vector3(0, 15, 0);
+      l.HelpLabel = Label("HelpLabel", glass, "TAP A CARD TO ADD OR REMOVE IT, HOLD IT TO SEE IT");
+      l.NumberEditorHelpLabel = Label("NumberEditorHelpLabel", glass, "TAP A NUMERAL TO ADD OR REMOVE IT; 1 TO 10 ARE ALWAYS DEALT");
+      l.HelpLabel.transform.localPosition = l.NumberEditorHelpLabel.transform.localPosition = new Vector3(237, -55, 0);
+      l.numeralCardTemplateGO = Make<UIButton>("NumeralCard", go).gameObject;
       return Filled(editor);
    }
 
@@ -361,7 +438,7 @@ public static class Prefabs
       nums.projectors = new List<BTButton>(Many<BTButton>(nums.gameObject, "projector", 9));
       nums.numerals = new List<Numeral>();
       for( int i = 0; i < 9; i++ ) {
-         Numeral n = Make<Numeral>("Numeral" + i, nums.gameObject);
+         Numeral n = Make<Numeral>("Numeral" + i, nums.projectors[i].gameObject);
          n.buttonNormal = Button("NormalButton", n.gameObject, n, "NormalTapped");
          n.buttonNormalSelected = Button("NormalSelectedButton", n.gameObject, n, "NormalActiveTapped");
          n.buttonCalculord = Button("CalculordButton", n.gameObject, n, "CalculordTapped");
@@ -515,6 +592,13 @@ public static class Prefabs
       SpriteText label = Make<SpriteText>(name, parent);
       label.Text = text;
       return label;
+   }
+
+   static BTButton TextButton(string name, GameObject parent, MonoBehaviour target, string method, string text, float x) {
+      BTButton button = Button<BTButton>(name, parent, target, method);
+      button.Text = text;
+      button.transform.localPosition = new Vector3(x, 0, 0);
+      return button;
    }
 
    static SpriteText LayeredLabel(string name, GameObject parent) {

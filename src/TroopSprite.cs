@@ -1025,7 +1025,7 @@ public class TroopSprite : MonoBehaviour {
 						The.One.battleMgr.turnMgr.yellowDamageDialogThisTurn = true;
 						
 						if(!The.One.persistenceMgr.isTurboMode) {
-							StartCoroutine(The.One.speechMgr.SpeakLoop("AI DAMAGED"));
+							StartCoroutine(The.One.speechMgr.SpeakLoop("AI DAMAGED", false));
 						}
 					}
 					
@@ -1036,7 +1036,7 @@ public class TroopSprite : MonoBehaviour {
 						The.One.battleMgr.turnMgr.blueDamageDialogThisTurn = true;
 						
 						if(!The.One.persistenceMgr.isTurboMode) {
-							StartCoroutine(The.One.speechMgr.SpeakLoop("PLAYER DAMAGED"));
+							StartCoroutine(The.One.speechMgr.SpeakLoop("PLAYER DAMAGED", false));
 							
 						}
 					}

@@ -73,13 +73,14 @@ public class GameConsole
          Settle();
          return "pressed " + key;
       case "tap":
+      case "doubletap":
       case "hold":
       case "drag":
       case "slide":
       case "type":
          return Control(command, words, line);
       default:
-         return "commands: tap PATH | hold PATH SECONDS | drag PATH DX DY | slide PATH VALUE | type PATH TEXT | key escape | wait SECONDS | look [PATH] | quit";
+         return "commands: tap PATH | doubletap PATH | hold PATH SECONDS | drag PATH DX DY | slide PATH VALUE | type PATH TEXT | key escape | wait SECONDS | look [PATH] | quit";
       }
    }
 
@@ -87,7 +88,7 @@ public class GameConsole
       if( words.Length < 2 ) {
          return command + " what?";
       }
-      string path = words[1];
+      string path = command.EndsWith("tap") ? Rest(line, 1) : words[1];
       string error;
       GameObject go = Find(path, out error);
       if( go == null && command == "tap" && GUI.drawnButtons.Contains(Rest(line, 1)) ) {
@@ -101,6 +102,7 @@ public class GameConsole
       bool delivered;
       switch( command ) {
       case "tap": delivered = ControlInput.Tap(go); break;
+      case "doubletap": delivered = ControlInput.Tap(go) && ControlInput.Tap(go); break;
       case "hold": delivered = ControlInput.Hold(go, Number(words, 2)); break;
       case "drag": delivered = ControlInput.Drag(go, Number(words, 2), Number(words, 3)); break;
       case "slide": delivered = ControlInput.Slide(go, Number(words, 2)); break;
@@ -177,11 +179,11 @@ public class GameConsole
    }
 
    /// <summary>
-   /// A control that does something when tapped: it names a method to call or has input delegates
+   /// A control that does something when tapped: it names a method to call, has input delegates, or is a toggle or text field
    /// (borders, backgrounds and other sprites drawn as buttons are left out).
    /// </summary>
    static bool Responds(UIControl control) {
-      if( !string.IsNullOrEmpty(control.methodToInvoke) ) {
+      if( !string.IsNullOrEmpty(control.methodToInvoke) || control is UIStateToggleBtn || control is UITextField ) {
          return true;
       }
       foreach( FieldInfo f in typeof(UIControl).GetFields(BindingFlags.Instance | BindingFlags.NonPublic) ) {

@@ -1,6 +1,7 @@
 // Stand-in input path for the GUI toolkit (not toolkit API): the console program and the tests drive controls only through
 // these calls. Each finds the control on the GameObject, sends it pointer events and steps engine frames (unscaled, so it
 // works while Time.timeScale is 0). A control takes input only while controlIsEnabled and active in the hierarchy.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,7 +26,7 @@ public static class ControlInput {
       do {
          Engine.Step();
          Send(c, POINTER_INFO.INPUT_EVENT.NO_CHANGE, at, Vector3.zero);
-      } while (Time.realtimeSinceStartup < end);
+      } while (Time.realtimeSinceStartup < end - 1e-4f);
       Send(c, POINTER_INFO.INPUT_EVENT.RELEASE, at, Vector3.zero);
       Engine.Step();
       return true;
@@ -97,7 +98,9 @@ public static class ControlInput {
       ptr.devicePos = from + moved;
       ptr.ray = new Ray(ptr.devicePos, Vector3.forward);
       ptr.activeTime = Time.realtimeSinceStartup;
-      c.OnInput(ref ptr);
+      // As in the engine's script calls, an exception is logged into Engine.Errors and play goes on.
+      try { c.OnInput(ref ptr); }
+      catch (Exception e) { Engine.Errors.Add(e); Engine.Log.WriteLine(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); }
       return true;
    }
 }

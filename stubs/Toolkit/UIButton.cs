@@ -2,7 +2,7 @@
 using UnityEngine;
 
 public class UIButton : UIControl {
-   public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
+   public enum CONTROL_STATE { NORMAL }
 
    public CONTROL_STATE controlState;
 

@@ -23,7 +23,7 @@ public class UIControl : SpriteRoot {
       if (scriptWithMethodToInvoke == null || string.IsNullOrEmpty(methodToInvoke)) return;
       MethodInfo m = scriptWithMethodToInvoke.GetType().GetMethod(methodToInvoke, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
       if (m == null) { Debug.Log("UIControl " + name + ": no method " + methodToInvoke + " on " + scriptWithMethodToInvoke.GetType().Name); return; }
-      object result = m.Invoke(scriptWithMethodToInvoke, null);
+      object result = m.Invoke(scriptWithMethodToInvoke, BindingFlags.DoNotWrapExceptions, null, null, null);
       if (result is IEnumerator) scriptWithMethodToInvoke.StartCoroutine((IEnumerator)result);
    }
 }

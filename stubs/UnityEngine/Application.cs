@@ -11,7 +11,8 @@ namespace UnityEngine
 
       public static int targetFrameRate { get; set; } = -1;
 
-      public static string bundleIdentifier { get { return "com.Company.ProductName"; } }
+      /// <summary>This program's identifier, after the studio.example address the game writes to.</summary>
+      public static string bundleIdentifier { get { return "example.studio.cardbattle"; } }
 
       /// <summary>Settable by the host (stand-in only); the folder is made when asked for.</summary>
       public static string persistentDataPath {
