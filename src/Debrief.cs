@@ -678,7 +678,7 @@ public class Debrief : MonoBehaviour
 
         float randomNum = UnityEngine.Random.Range(0f, 1f);
 
-        if (rarity == CardRarity.None)
+        if (rarity == CardRarity.None && cardName == string.Empty)
         {
             if (randomNum <= cardRarityRange[CardRarity.Common])
             {

@@ -235,7 +235,7 @@ public static class Prefabs
       GameObject otherDev = o.ButtonWrapperOtherDev = Make("OutOfBattle", dev);
       Button("FillLibraryButton", otherDev, o, "FillLibraryButtonTapped");
       Button("NukeLibraryButton", otherDev, o, "NukeLibraryButtonTapped");
-      Button("BattlefieldTestButton", otherDev, o, "BattlefieldTestButtonTapped");
+      Button("BattlefieldTestButton", battleDev, o, "BattlefieldTestButtonTapped");
 
       GameObject cloud = o.CloudOptionsGO = Make("CloudOptions", all);
       o.cloudOptionsOverlayButton = Button("CloudOverlay", cloud, o, "CloudSyncCancelPressed");
@@ -492,7 +492,11 @@ public static class Prefabs
       tactics.phasersBlue2 = Many<BTButton>(tactics.gameObject, "phaserBlue2_", 4);
       tactics.phasersYellow1 = Many<BTButton>(tactics.gameObject, "phaserYellow1_", 4);
       tactics.phasersYellow2 = Many<BTButton>(tactics.gameObject, "phaserYellow2_", 4);
-      Make<BattleDebug>("BattleDebug", go);
+      // The debug menu's overlay carries the dev button that replays the dashboard's appear animation.
+      BattleDebug debug = Make<BattleDebug>("BattleDebug", go);
+      debug.overlayButton = Make<UIButton>("overlayButton", debug.gameObject);
+      AnimateAgain again = Make<AnimateAgain>("AnimateAgain", debug.overlayButton.gameObject);
+      Button("AnimateAgainButton", again.gameObject, again, "Tapped");
       return Filled(b);
    }
 

@@ -78,11 +78,13 @@ public class TutorialMgr : MonoBehaviour
       _step = Step.None;
 
       // Off the rails: both hands are dealt and the enemy takes its turn, as in any battle.
+      // The line is read before the enemy's turn starts (that turn waits while the bubble talks).
       The.One.gameMgr.tutorialIsOffTheRails = true;
-      The.One.speechMgr.StartCoroutine(The.One.speechMgr.SayThisAndWait(Team.YellowTeam, "Now win: bring the enemy HP to 0."));
       StartCoroutine(b.cardHand.Deal());
       StartCoroutine(b.cardHandYellow.Deal());
-      yield return null;
+      yield return StartCoroutine(The.One.speechMgr.SayThisAndWait(Team.YellowTeam, "Now win: bring the enemy HP to 0."));
+      yield return new WaitForSeconds(1.5f);
+      The.One.speechMgr.HideAllSpeech();
       b.turnMgr.StartCoroutine(b.turnMgr.BeginDeploymentPhase(Team.YellowTeam));
    }
 
@@ -143,10 +145,10 @@ public class TutorialMgr : MonoBehaviour
    }
 
    public void NumeralTappedEventHandler(Numeral numeral) {
-      CalculatorLogic calc = The.One.battleMgr.calcLogic;
-      if (_step == Step.FirstNumeral && numeral == calc.cardHandNumerals.numerals[(int)CalculatorLogic.CardSlot.TopLeft]) {
+      List<Numeral> numerals = The.One.battleMgr.calcLogic.cardHandNumerals.numerals;
+      if (numeral == numerals[(int)CalculatorLogic.CardSlot.TopLeft]) {
          Advance(Step.FirstNumeral);
-      } else if (_step == Step.SecondNumeral && numeral == calc.cardHandNumerals.numerals[(int)CalculatorLogic.CardSlot.TopCenter]) {
+      } else if (numeral == numerals[(int)CalculatorLogic.CardSlot.TopCenter]) {
          Advance(Step.SecondNumeral);
       }
    }

@@ -242,6 +242,9 @@ namespace UnityEngine
             object y = c.routine.Current;
             c.waitFrame = frame + 1;
             c.waitTime = 0;
+            // As in Unity, coroutines resume in the order they yielded.
+            coroutines.Remove(c);
+            coroutines.Add(c);
             if( y is IEnumerator ) y = StartCoroutine(c.owner, (IEnumerator)y, null);
             if( y is Coroutine ) {
                Coroutine child = (Coroutine)y;

@@ -43,7 +43,9 @@ public class BattleEndTests
          if( n == null ) continue;
          game.Do("tap " + GameConsole.PathOf(n.buttonNormal.gameObject));
          game.Do("tap " + GameConsole.PathOf(card.button.gameObject));
-         if( game.Do("tap " + lane).StartsWith("tap") ) deployed++;
+         string r = game.Do("tap " + lane);
+         Log("deploy " + card.card.cardName + ": " + r.Split('\n')[0]);
+         if( r.StartsWith("tap") ) deployed++;
       }
       return deployed;
    }
@@ -54,7 +56,7 @@ public class BattleEndTests
    /// </summary>
    public static Action<string> Log = s => {};
    static int PlayOut(Game game, bool deploy, int maxCommands = 80) {
-      int fights = 0;
+      int fights = 0; bool logged = false;
       for( int i = 0; i < maxCommands && !game.screen.Contains("Debrief(Clone)"); i++ ) {
          if( game.screen.Contains("tap   TapToContinue") ) {
             game.Do("tap TapToContinueButton");
@@ -65,7 +67,8 @@ public class BattleEndTests
          } else {
             game.Do("wait 5");
          }
-         Log(DateTime.Now.ToString("ss.fff") + " " + B.turnMgr.currentTeam + " " + B.turnMgr.phase + " hp " + B.CommanderBlue.currentHp + "/" + B.CommanderYellow.currentHp + " errs " + Engine.Errors.Count + " " + game.screen.Split('\n')[0]);
+         if( Engine.Errors.Count > 0 && !logged ) { logged = true; Log(System.IO.File.ReadAllText(Application.persistentDataPath + "/gamelog.txt")); }
+         Log(DateTime.Now.ToString("ss.fff") + " " + B.turnMgr.currentTeam + " " + B.turnMgr.phase + " hp " + B.CommanderBlue.currentHp + "/" + B.CommanderYellow.currentHp + " errs " + Engine.Errors.Count + " " + game.screen.Split('\n')[0] + " troops " + string.Join(",", The.One.gameMgr.allTroopSprites.ConvertAll(t => t.name)));
       }
       return fights;
    }
@@ -74,9 +77,10 @@ public class BattleEndTests
    public void Explore() {
       DateTime t0 = DateTime.Now; Log = _out.WriteLine;
       Game game = Battle();
-      B.CommanderYellow.currentHp = 1;
+      B.CommanderYellow.currentHp = 1; B.CommanderBlue.currentHp = 30;
       int fights = PlayOut(game, true);
       _out.WriteLine((DateTime.Now - t0) + " fights " + fights + "\n" + game.screen);
       foreach( Exception e in Engine.Errors ) _out.WriteLine(e.ToString());
+      _out.WriteLine(System.IO.File.ReadAllText(Application.persistentDataPath + "/gamelog.txt"));
    }
 }

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -31,8 +32,12 @@ public class BattleStartTests
       return game;
    }
 
-   static string Tap(Game game, Component c, string command = "tap") {
-      return game.Do(command + " " + GameConsole.PathOf(c.gameObject));
+   /// <summary>
+   /// Taps (or double taps) the control as the console does, then runs the game for a second.
+   /// </summary>
+   static void Tap(Component c, bool twice = false) {
+      Assert.True(ControlInput.Tap(c.gameObject) && (!twice || ControlInput.Tap(c.gameObject)));
+      Engine.Run(1);
    }
 
    /// <summary>
@@ -63,6 +68,39 @@ public class BattleStartTests
       }
       Engine.Step();
       return calc.cardHandNumerals.numerals.Take(values.Length).ToList();
+   }
+
+   /// <summary>
+   /// The battlefield deploys the card for the team whose turn it is, to the end.
+   /// </summary>
+   static void Deploy(string name, LaneID lane) {
+      bool done = false;
+      B.battlefield.StartCoroutine(Then(B.battlefield.DeployTroop(The.One.csvMgr.GetCard(name), lane), () => done = true));
+      Assert.True(Engine.RunUntil(() => done, 20));
+   }
+
+   static IEnumerator Then(IEnumerator loop, System.Action after) {
+      yield return B.battlefield.StartCoroutine(loop);
+      after();
+   }
+
+   static List<TroopSprite> Troops(LaneID lane, Team team) {
+      return B.battlefield.battleLanes.zoneDict[lane].Values.Select(z => z.Occupant).Where(t => t != null && t.team == team).Distinct().ToList();
+   }
+
+   /// <summary>
+   /// The enemy's hand becomes these cards: its draw pile is loaded with them and it deals.
+   /// </summary>
+   static List<Card> YellowHand(params string[] names) {
+      B.cardHandYellow.Reset();
+      PlayerPrefs.SetString("test_yellow", string.Join(",", names));
+      B.cardPileMgr.LoadPlayerPrefDeck("test_yellow", Team.YellowTeam);
+      B.cardHandYellow.Deal();
+      return YellowHand();
+   }
+
+   static List<Card> YellowHand() {
+      return B.cardHandYellow.cardHandBuckets.Values.SelectMany(bucket => bucket).Select(c => c.card).ToList();
    }
 
    static TroopSprite Occupant(LaneID lane, ZoneID zone) {
@@ -134,6 +172,7 @@ public class BattleStartTests
    [Fact]
    public void VersusDoorsCloseOverTheSetupAndTheEnemyPlaysFirst() {
       Game game = Menu();
+      PlayerPrefs.SetString("player1_deck1", "COMMANDO,COMMANDO");
       game.Do("tap FancybotButton");
       ControlInput.Tap(game.console.Find("Deck1Button"));
       Engine.Run(1);
@@ -149,9 +188,13 @@ public class BattleStartTests
       Assert.Equal(10, B.CommanderBlue.maxHp);
       Assert.Equal(The.One.csvMgr.GetCommanderInfo(EnemyCommander.Fancybot).hp, B.CommanderYellow.maxHp);
       Assert.Contains("CommanderBlue/hpText: 10", game.screen);
-      int inHand = B.cardHand.transform.Cast<Transform>().Count(slot => slot.childCount > 0);
-      Assert.Equal(4, inHand);
-      Assert.Equal(20, inHand + B.cardPileMgr.drawPileBlueGO.transform.childCount);
+      List<Transform> deck = B.cardHand.transform.Cast<Transform>().Where(slot => slot.childCount > 0).Select(slot => slot.GetChild(0)).ToList();
+      Assert.Equal(4, deck.Count);
+      deck.AddRange(B.cardPileMgr.drawPileBlueGO.transform.Cast<Transform>());
+      List<string> names = deck.Select(card => card.GetComponent<CombatCard>().card.cardName).ToList();
+      Assert.Equal(2, names.Count(name => name == "COMMANDO"));
+      Assert.Equal(10, names.Count);
+      Assert.Equal(9, names.Distinct().Count());
       Assert.True(B.cardHandYellow.cardHandBuckets.Values.Sum(bucket => bucket.Count) > 0);
 
       Assert.Equal(Team.YellowTeam, B.turnMgr.currentTeam);
@@ -169,29 +212,30 @@ public class BattleStartTests
    [Fact]
    public void CalculatorDealsTheLevelsNumeralsCombinesAndClears() {
       Game game = Battle();
+      DashboardRight dash = B.calcLogic.dashboardRight;
       List<Numeral> slots = B.calcLogic.cardHandNumerals.numerals;
       Assert.Equal(4, slots.Count(n => n.gameObject.activeSelf));
       Assert.All(slots.Take(4), n => Assert.InRange(n.numeral, 1, 10));
       Assert.Contains("Numeral0/label: " + slots[0].numeral, game.screen);
 
       List<Numeral> nums = Numerals(3, 4, 150, 2);
-      Tap(game, nums[0].buttonNormal);
-      game.Do("tap AddButton/Button");
-      Tap(game, nums[1].buttonNormal);
+      Tap(nums[0].buttonNormal);
+      Tap(dash.addButton.uiButton);
+      Tap(nums[1].buttonNormal);
       Assert.Equal(7, nums[1].numeral);
       Assert.False(nums[0].gameObject.activeSelf);
-      Assert.Contains("Numeral1/label: 7", game.screen);
-      game.Do("tap ClearButton/Button");
+      Assert.Contains("Numeral1/label: 7", game.Do("look"));
+      Tap(dash.clearButton.uiButton);
       Assert.Equal(new int[] { 3, 4 }, new int[] { nums[0].numeral, nums[1].numeral });
       Assert.True(nums[0].gameObject.activeSelf);
 
-      Tap(game, nums[2].buttonNormal);
-      game.Do("tap MultiplyButton/Button");
-      Tap(game, nums[3].buttonNormal);
+      Tap(nums[2].buttonNormal);
+      Tap(dash.multiplyButton.uiButton);
+      Tap(nums[3].buttonNormal);
       Assert.Equal(300, nums[3].numeral);
       Assert.True(B.calcLogic.isOverloaded);
       Assert.True(nums[3].overloadSprite.gameObject.activeSelf);
-      Assert.Contains("off   Battle(Clone)/DashboardRight/AddButton/Button", game.screen);
+      Assert.Contains("off   Battle(Clone)/DashboardRight/AddButton/Button", game.Do("look"));
       Assert.Empty(Engine.Errors);
    }
 
@@ -200,37 +244,253 @@ public class BattleStartTests
       Game game = Battle();
       List<CombatCard> hand = Hand("SMC GRUNT", "GUNG HO!", "COMMANDO");
       List<Numeral> nums = Numerals(1, 2);
-      DeploymentManager deploy = B.deploymentMgr;
 
-      Tap(game, hand[2].button, "doubletap");
-      Assert.True(The.One.expandedCard.isVisible);
-      Assert.Contains("CombatCardExpanded(Clone)/positioner/CardShell(Clone)/cardNameLabel: COMMANDO", game.screen);
-      Tap(game, The.One.expandedCard.overlayButton);
+      Tap(hand[2].button, true);
+      Assert.Contains("CombatCardExpanded(Clone)/positioner/CardShell(Clone)/cardNameLabel: COMMANDO", game.Do("look"));
+      Tap(The.One.expandedCard.overlayButton);
       Assert.False(The.One.expandedCard.isVisible);
 
-      Tap(game, nums[0].buttonNormal);
-      Tap(game, hand[0].button);
-      Assert.Contains("SelectLane: SELECT A LANE", game.screen);
+      Tap(nums[0].buttonNormal);
+      Tap(hand[0].button);
+      Assert.Contains("SelectLane: SELECT A LANE", game.Do("look"));
       game.Do("tap CancelDeploymentButton");
       Assert.DoesNotContain("LaneButtonB", game.screen);
       Assert.Equal(B.cardHand.transform, hand[0].transform.parent.parent);
 
-      Tap(game, nums[0].buttonNormal);
-      Tap(game, hand[0].button);
+      Tap(nums[0].buttonNormal);
+      Tap(hand[0].button);
       game.Do("tap LaneButtonB");
       TroopSprite grunt = Occupant(LaneID.B, ZoneID.BlueTube);
       Assert.Equal("SMC GRUNT", grunt.card.cardName);
       Assert.False(nums[0].gameObject.activeSelf);
       Assert.Equal(B.cardPileMgr.discardPileBlueGO.transform, hand[0].transform.parent);
 
-      Tap(game, nums[1].buttonNormal);
-      Tap(game, hand[1].button);
+      Tap(nums[1].buttonNormal);
+      Tap(hand[1].button);
       Assert.Equal(1, grunt.troop.attackPoints);
       game.Do("tap LaneButtonB");
       Assert.Equal(2, grunt.troop.attackPoints);
 
-      Tap(game, grunt.button, "doubletap");
-      Assert.Contains("cardNameLabel: SMC GRUNT", game.screen);
+      Tap(grunt.button, true);
+      Assert.Contains("CombatCardExpanded(Clone)/positioner/CardShell(Clone)/cardNameLabel: SMC GRUNT", game.Do("look"));
+      Assert.Empty(Engine.Errors);
+   }
+
+   // ---------------------------------------------------------------------------------------------
+   // The rules they rest on
+   // ---------------------------------------------------------------------------------------------
+
+   [Fact]
+   public void CommandersUnlockByPlayerLevelAndTheLastCommanderBeaten() {
+      Game game = Menu();
+      The.One.persistenceMgr.xp = 3000;
+      The.One.xpMgr.RefreshLevelInfo();
+      PlayerPrefs.SetInt("max_commander", 3);
+      game.Do("tap FancybotButton");
+      game.Do("tap RetreatButton");
+
+      Assert.Contains("LVL: 4", game.screen);
+      Assert.Contains("tap   MainMenu(Clone)/starMap/starMapPanel/Stardog/StardogButton", game.screen);
+      Assert.Contains("tap   MainMenu(Clone)/starMap/starMapPanel/CplKrak/CplKrakButton", game.screen);
+      Assert.Contains("CytosinorLocked/unlockBox: DEFEAT CPL KRAK | TO UNLOCK!", game.screen);
+      Assert.True(The.One.mainMenu.undiscoveredCommanderGOs[(int)EnemyCommander.SgtBlok].activeSelf);
+      Assert.DoesNotContain("SgtBlokButton", game.screen);
+      game.Do("tap StardogButton");
+      Assert.Equal(EnemyCommander.Stardog, The.One.gameMgr.opposingCommander);
+      Assert.Empty(Engine.Errors);
+   }
+
+   [Fact]
+   public void CalculatorCombinesInTapOrderAndOverloadsPast199EitherWay() {
+      Battle();
+      DashboardRight dash = B.calcLogic.dashboardRight;
+      List<CombatCard> hand = Hand("SMC GRUNT");
+      List<Numeral> nums = Numerals(3, 7, 60, 5);
+
+      Tap(dash.subtractButton.uiButton);
+      Assert.Null(B.calcLogic.selectedOperatorButton);
+      Tap(nums[3].buttonNormal);
+      Tap(nums[3].buttonNormalSelected);
+      Assert.Null(B.calcLogic.selectedNumeral);
+      Tap(nums[3].buttonNormal);
+      Tap(nums[0].buttonNormal);
+      Assert.Equal(new int[] { 3, 5 }, new int[] { nums[0].numeral, nums[3].numeral });
+      Assert.Same(nums[0], B.calcLogic.selectedNumeral);
+
+      Tap(dash.subtractButton.uiButton);
+      Tap(nums[1].buttonNormal);
+      Assert.Equal(-4, nums[1].numeral);
+      Assert.Same(nums[1], B.calcLogic.selectedNumeral);
+      Tap(dash.multiplyButton.uiButton);
+      Tap(nums[2].buttonNormal);
+      Assert.Equal(-240, nums[2].numeral);
+      Assert.True(B.calcLogic.isOverloaded);
+      Assert.False(nums[2].tapEnabled);
+      Assert.False(nums[2].label.gameObject.activeSelf);
+      Assert.False(dash.subtractButton.uiButton.controlIsEnabled);
+      Assert.False(hand[0].tapEnabled);
+      Assert.Empty(Engine.Errors);
+   }
+
+   [Fact]
+   public void ACardIsPaidOnlyWithANumeralOfItsCost() {
+      Battle();
+      List<CombatCard> hand = Hand("COMMANDO");
+      List<Numeral> nums = Numerals(2, 3);
+      GameObject laneB = B.deploymentMgr.laneButtonB.gameObject;
+
+      Tap(hand[0].button);
+      Assert.False(laneB.activeSelf);
+      Tap(nums[0].buttonNormal);
+      Tap(hand[0].button);
+      Assert.False(laneB.activeSelf);
+      Tap(nums[0].buttonNormalSelected);
+      Tap(nums[1].buttonNormal);
+      Tap(hand[0].button);
+      Assert.True(laneB.activeSelf);
+      Assert.Same(hand[0].gameObject, B.cardPileMgr.selectedCardGO);
+      Assert.False(nums[0].tapEnabled);
+      Assert.Empty(Engine.Errors);
+   }
+
+   [Fact]
+   public void TroopsGetOnlyTheLanesTheEnemyHasNotSealedButTacticsGetAll() {
+      Battle();
+      List<CombatCard> hand = Hand("SMC GRUNT", "GUNG HO!");
+      List<Numeral> nums = Numerals(1, 2);
+      B.battlefield.activeEffects[LaneID.A][Team.YellowTeam].Add("TRANSPORT SEAL");
+      DeploymentManager deploy = B.deploymentMgr;
+
+      Tap(nums[0].buttonNormal);
+      Tap(hand[0].button);
+      Assert.Equal(new bool[] { false, true, true }, new bool[] { deploy.laneButtonA.gameObject.activeSelf, deploy.laneButtonB.gameObject.activeSelf, deploy.laneButtonC.gameObject.activeSelf });
+      Tap(deploy.cancelButton);
+      Tap(nums[1].buttonNormal);
+      Tap(hand[1].button);
+      Assert.Equal(new bool[] { true, true, true }, new bool[] { deploy.laneButtonA.gameObject.activeSelf, deploy.laneButtonB.gameObject.activeSelf, deploy.laneButtonC.gameObject.activeSelf });
+      Assert.Empty(Engine.Errors);
+   }
+
+   [Fact]
+   public void DeployingMakesRoomInTheTubeAndAFullLaneCrushesTheFarUnit() {
+      Battle();
+      Deploy("MUTATE SWARM", LaneID.A);
+      Assert.Equal("MUTATE SWARM", Occupant(LaneID.A, ZoneID.BlueTube).card.cardName);
+      Assert.Equal("MUTATE SWARM", Occupant(LaneID.A, ZoneID.Blue8).card.cardName);
+      Assert.Equal(2, Troops(LaneID.A, Team.BlueTeam).Count);
+
+      Deploy("SMC TITAN", LaneID.B);
+      TroopSprite titan = Occupant(LaneID.B, ZoneID.BlueTube);
+      Assert.Same(titan, Occupant(LaneID.B, ZoneID.Blue8));
+      Deploy("SMC GRUNT", LaneID.B);
+      Assert.Equal("SMC GRUNT", Occupant(LaneID.B, ZoneID.BlueTube).card.cardName);
+      Assert.Same(titan, Occupant(LaneID.B, ZoneID.Blue7));
+
+      for( int zone = 1; zone <= 19; zone++ ) {
+         B.battlefield.PlaceTroop(zone <= 10 ? Team.BlueTeam : Team.YellowTeam, The.One.csvMgr.GetCard("SMC GRUNT"), LaneID.C, (ZoneID)zone);
+      }
+      Engine.Run(2);
+      TroopSprite far = Occupant(LaneID.C, ZoneID.YellowTube);
+      Deploy("COMMANDO", LaneID.C);
+      Assert.Equal("COMMANDO", Occupant(LaneID.C, ZoneID.BlueTube).card.cardName);
+      Assert.Equal(11, Troops(LaneID.C, Team.BlueTeam).Count);
+      Assert.Equal(8, Troops(LaneID.C, Team.YellowTeam).Count);
+      Assert.DoesNotContain(far, Troops(LaneID.C, Team.YellowTeam));
+      Assert.Equal(1, The.One.medalMgr.squashedUnitsYellowTotal);
+      Assert.Empty(Engine.Errors);
+   }
+
+   [Fact]
+   public void InstantTacticsActAtOnceOnACommanderTheWholeBoardOrTheEnemyHand() {
+      Battle();
+      List<CombatCard> hand = Hand("ORGANIC ALLOYS", "OSCAR MIKE!", "BRAIN BLAST!");
+      List<Numeral> nums = Numerals(4, 5, 4);
+      B.battlefield.PlaceTroop(Team.BlueTeam, The.One.csvMgr.GetCard("SMC GRUNT"), LaneID.A, ZoneID.Blue5);
+      B.battlefield.PlaceTroop(Team.BlueTeam, The.One.csvMgr.GetCard("COMMANDO"), LaneID.C, ZoneID.Blue5);
+      YellowHand("ELECWAVE", "SMC GRUNT", "ORGANIC ALLOYS");
+      int hp = B.CommanderBlue.currentHp;
+
+      Tap(nums[0].buttonNormal);
+      Tap(hand[0].button);
+      Assert.False(B.deploymentMgr.laneButtonA.gameObject.activeSelf);
+      Assert.True(Engine.RunUntil(() => B.CommanderBlue.currentHp == hp + 5, 10));
+
+      Tap(nums[1].buttonNormal);
+      Tap(hand[1].button);
+      Assert.True(Occupant(LaneID.A, ZoneID.Blue5).card.HasAbility("DOUBLE TIME"));
+      Assert.True(Occupant(LaneID.C, ZoneID.Blue5).card.HasAbility("DOUBLE TIME"));
+
+      Tap(nums[2].buttonNormal);
+      Tap(hand[2].button);
+      Assert.Equal(new string[] { "SMC GRUNT" }, YellowHand().Select(c => c.cardName));
+      Assert.Empty(Engine.Errors);
+   }
+
+   [Fact]
+   public void LaneTacticsActOnTheLaneTapped() {
+      Battle();
+      List<CombatCard> hand = Hand("FIRE AT WILL!", "TRANSPORT SEAL");
+      List<Numeral> nums = Numerals(5, 9);
+      B.battlefield.PlaceTroop(Team.YellowTeam, The.One.csvMgr.GetCard("COMBAT DATABOT"), LaneID.A, ZoneID.Yellow5);
+      B.battlefield.PlaceTroop(Team.YellowTeam, The.One.csvMgr.GetCard("SMC GRUNT"), LaneID.A, ZoneID.Yellow6);
+      B.battlefield.PlaceTroop(Team.YellowTeam, The.One.csvMgr.GetCard("SMC GRUNT"), LaneID.B, ZoneID.Yellow6);
+      Engine.Run(1);
+
+      Tap(nums[0].buttonNormal);
+      Tap(hand[0].button);
+      Assert.Equal(2, Troops(LaneID.A, Team.YellowTeam).Count);
+      Tap(B.deploymentMgr.laneButtonA.buttonScript);
+      Engine.Run(3);
+      Assert.Empty(Troops(LaneID.A, Team.YellowTeam));
+      Assert.Single(Troops(LaneID.B, Team.YellowTeam));
+
+      Tap(nums[1].buttonNormal);
+      Tap(hand[1].button);
+      Tap(B.deploymentMgr.laneButtonC.buttonScript);
+      Assert.True(B.battlefield.IsLaneSealed(Team.YellowTeam, LaneID.C));
+      Assert.False(B.battlefield.IsLaneSealed(Team.BlueTeam, LaneID.C));
+      Assert.True(B.battlefield.tubeSealYellowLaneC.activeSelf);
+      Assert.Empty(Engine.Errors);
+   }
+
+   [Fact]
+   public void TheEnemyPlaysItsAffordableCardsInHandPriorityOrder() {
+      Game game = Battle();
+      YellowHand("SMC GRUNT", "SMC BUNKER", "ORGANIC ALLOYS");
+      Assert.Equal(2, The.One.csvMgr.GetCommanderInfo(EnemyCommander.Fancybot).meta[1]);
+
+      game.Do("tap FightButton/Button");
+      Assert.Contains("CombatCardExpanded(Clone)/positioner/CardShell(Clone)/cardNameLabel: ORGANIC ALLOYS", game.screen);
+      game.Do("tap TapToContinueButton");
+      Assert.Contains("CombatCardExpanded(Clone)/positioner/CardShell(Clone)/cardNameLabel: SMC GRUNT", game.screen);
+      game.Do("tap TapToContinueButton");
+      Assert.Equal(Team.BlueTeam, B.turnMgr.currentTeam);
+      List<TroopSprite> yellow = Troops(LaneID.A, Team.YellowTeam).Concat(Troops(LaneID.B, Team.YellowTeam)).Concat(Troops(LaneID.C, Team.YellowTeam)).ToList();
+      Assert.Single(yellow, t => t.card.cardName == "SMC GRUNT");
+      Assert.DoesNotContain(yellow, t => t.card.cardName == "SMC BUNKER");
+      Assert.Empty(Engine.Errors);
+   }
+
+   [Fact]
+   public void EnemyLanesAreChosenByTheCardsLanePriorities() {
+      Battle();
+      B.battlefield.PlaceTroop(Team.BlueTeam, The.One.csvMgr.GetCard("SMC GRUNT"), LaneID.B, ZoneID.Blue5);
+      B.battlefield.PlaceTroop(Team.YellowTeam, The.One.csvMgr.GetCard("SMC GRUNT"), LaneID.C, ZoneID.Yellow5);
+      Engine.Run(1);
+      B.turnMgr.currentTeam = Team.YellowTeam;
+      Card fireAtWill = The.One.csvMgr.GetCard("FIRE AT WILL!");
+
+      Assert.Equal(new LaneID[] { LaneID.B }, UtilAI.GetBestLanesForCard(fireAtWill));
+      Assert.Equal(new LaneID[] { LaneID.C }, UtilAI.GetBestLanesForCard(The.One.csvMgr.GetCard("GUNG HO!")));
+      Assert.Empty(UtilAI.GetBestLanesForCard(fireAtWill, new List<LaneID> { LaneID.B }));
+      Assert.Equal(new LaneID[] { LaneID.A, LaneID.B, LaneID.C }, UtilAI.GetBestLanesForCard(The.One.csvMgr.GetCard("SMC GRUNT")));
+      Assert.True(UtilAI.CheckForAtLeastOneValidLane(The.One.csvMgr.GetCard("ELECWAVE")));
+      Assert.False(UtilAI.CheckForAtLeastOneValidLane(The.One.csvMgr.GetCard("SPORE BURST")));
+      Dictionary<string, int> stats = UtilAI.GetLaneStats(LaneID.B, Team.YellowTeam);
+      Assert.Equal(new int[] { 1, 0 }, new int[] { stats["enemies"], stats["friendlies"] });
+
+      B.battlefield.activeEffects[LaneID.A][Team.YellowTeam].Add("TRANSPORT SEAL");
+      Assert.Equal(new LaneID[] { LaneID.B, LaneID.C }, UtilAI.GetBestLanesForCard(The.One.csvMgr.GetCard("TRANSPORT SEAL")));
       Assert.Empty(Engine.Errors);
    }
 }

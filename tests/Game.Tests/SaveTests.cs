@@ -1,0 +1,131 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SaveTests
+{
+   /// <summary>
+   /// The battle against Fancybot with deck 1, the tutorial skipped, up to the enemy's first card
+   /// shown (it has chosen it and saved).
+   /// </summary>
+   static Game StartBattle() {
+      Game game = new Game();
+      PlayerPrefs.SetInt("tutorial_complete", 1);
+      Random.InitState(1);
+      game.Do("tap TapToStartButton");
+      game.Do("tap FancybotButton");
+      game.Do("tap Deck1Button");
+      return game;
+   }
+
+   /// <summary>
+   /// Quits (drops the scene) and starts the program again on the same data folder.
+   /// </summary>
+   static GameConsole Restart() {
+      GameConsole console = new GameConsole(Application.persistentDataPath);
+      console.Start();
+      return console;
+   }
+
+   static string[] Sorted(string file) {
+      return File.ReadAllLines(Path.Combine(Application.persistentDataPath, file)).OrderBy(l => l).ToArray();
+   }
+
+   static string[] Lines(string screen, string part) {
+      return screen.Split('\n').Where(l => l.StartsWith("  ") && l.Contains(part)).ToArray();
+   }
+
+   /// <summary>
+   /// The console paths of a numeral and of a troop card in the hand whose cost it pays as it is.
+   /// </summary>
+   static string[] PayableTroop() {
+      System.Collections.Generic.List<Numeral> numerals = The.One.battleMgr.calcLogic.cardHandNumerals.numerals;
+      foreach( Transform slot in The.One.battleMgr.cardHand.transform ) {
+         foreach( Transform go in slot ) {
+            Card card = go.GetComponent<CombatCard>().card;
+            int i = numerals.FindIndex(n => n.gameObject.activeSelf && n.numeral == card.cost);
+            if( i >= 0 && card.role != CardRole.Tactic ) {
+               return new[] { "tap Numeral" + i + "/NormalButton", "tap " + go.name + "/Button" };
+            }
+         }
+      }
+      return null;
+   }
+
+   [Fact]
+   public void ABattleQuitMidwayComesBackAsItWasAndGoesOn() {
+      Game game = StartBattle();
+      string[] enemyCard = Lines(game.screen, "CombatCardExpanded(Clone)/positioner/CardShell(Clone)/cardNameLabel");
+      Assert.Single(enemyCard);
+      Assert.Empty(Engine.Errors);
+
+      // Quit while the enemy shows its card: it comes back with the same card and goes on.
+      GameConsole console = Restart();
+      string screen = console.Run("wait 5");
+      Assert.Equal(enemyCard, Lines(screen, "CombatCardExpanded(Clone)/positioner/CardShell(Clone)/cardNameLabel"));
+      for( int i = 0; i < 8 && screen.Contains("TAP TO CONTINUE"); i++ ) {
+         screen = console.Run("tap TapToContinueButton");
+      }
+      Assert.Equal(Team.BlueTeam, The.One.battleMgr.turnMgr.currentTeam);
+
+      // The player pays a troop with a numeral and deploys it in lane B, then quits.
+      string[] pay = PayableTroop();
+      console.Run(pay[0]);
+      console.Run(pay[1]);
+      screen = console.Run("tap LaneButtonB");
+      Assert.Contains("_LaneB_ZoneBlueTube", screen);
+      string[] saved = Sorted("asg.txt");
+      Assert.Empty(Engine.Errors);
+
+      console = Restart();
+      string resumed = console.Run("wait 3");
+      The.One.persistenceMgr.SaveGameInProgress("resumed.txt");
+      Assert.Equal(saved, Sorted("resumed.txt"));
+      Assert.Equal(Lines(screen, "  Battle(Clone)/"), Lines(resumed, "  Battle(Clone)/"));
+
+      console.Run("tap FightButton/Button");
+      Assert.Equal(Team.YellowTeam, The.One.battleMgr.turnMgr.currentTeam);
+      Assert.Equal(1, The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.BlueTeam]);
+      Assert.Empty(Engine.Errors);
+   }
+
+   [Fact]
+   public void AVictoryQuitDuringTheDebriefShowsTheSameLootWithoutAddingItAgain() {
+      Game game = new Game(development: true);
+      PlayerPrefs.SetInt("tutorial_complete", 1);
+      Random.InitState(1);
+      game.Do("tap TapToStartButton");
+      game.Do("tap OptionsButton");
+      game.Do("tap DevOptionsButton");
+      // Quit once the first two loot slots have dropped, before the debrief ends.
+      ControlInput.Tap(game.console.Find("VictoryNowButton"));
+      Engine.Run(4.5f);
+      string[] loot = Lines(game.console.Screen(), "Debrief(Clone)/Victory/Loot/");
+      string library = PlayerPrefs.GetString("player1_library") + "|" + PlayerPrefs.GetString("player1_library_numerals");
+      Assert.Equal(2, loot.Count(l => l.Contains("cardNameLabel") || l.Contains("NumeralCard")));
+      Assert.Empty(Engine.Errors);
+
+      GameConsole console = Restart();
+      string screen = console.Run("wait 10");
+      Assert.Equal(loot, Lines(screen, "Debrief(Clone)/Victory/Loot/"));
+      Assert.Equal(library, PlayerPrefs.GetString("player1_library") + "|" + PlayerPrefs.GetString("player1_library_numerals"));
+      Assert.Contains("TOTAL XP EARNED", screen);
+
+      Assert.Contains("LVL:", console.Run("tap MainMenuButton"));
+      Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "dbv.txt")));
+      Assert.Empty(Engine.Errors);
+      Assert.Contains("TAP TO START", Restart().Screen());
+   }
+
+   [Fact]
+   public void AnAutosaveLackingATagIsRefusedAndTheGameStartsAtTheTitle() {
+      StartBattle();
+      Assert.True(The.One.persistenceMgr.ValidAutoSaveExists);
+      string file = Path.Combine(Application.persistentDataPath, "asg.txt");
+      File.WriteAllLines(file, File.ReadAllLines(file).Where(l => !l.StartsWith("bm-dclb\t")));
+
+      Assert.False(The.One.persistenceMgr.ValidAutoSaveExists);
+      Assert.Contains("TAP TO START", Restart().Screen());
+   }
+}
