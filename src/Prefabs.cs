@@ -362,7 +362,8 @@ public static class Prefabs
       GameObject v = d.victoryGO = Make("Victory", go);
       d.lootGO = Make("Loot", v);
       d.MainMenuButton = Make<UIButton>("MainMenuButton", v);
-      Button("DeckEditorButton", v, d, "DeckEditorTapped");
+      // Shown with the Main Menu button once the results are in.
+      Button("DeckEditorButton", d.MainMenuButton.gameObject, d, "DeckEditorTapped");
       d.clubButton = Make("ClubTeaser", v);
       d.FunClubJoinButton = Make<UIButton>("FunClubJoinButton", d.clubButton);
       d.medalSprites = new List<PackedSprite>(Many<PackedSprite>(v, "medal", 5));

@@ -20,15 +20,16 @@ public class BattleStartTests
    }
 
    /// <summary>
-   /// Into a battle against Fancybot with deck 1, through the enemy's first turn to the player's.
+   /// Into a battle against Fancybot with deck 1, to the player's first turn on an empty board: the
+   /// dev option of pacifist commanders has the enemy pass its first turn.
    /// </summary>
    static Game Battle() {
       Game game = Menu();
+      The.One.persistenceMgr.pacifistCommanders = true;
+      The.One.persistenceMgr.SavePrefs();
       game.Do("tap FancybotButton");
       game.Do("tap Deck1Button");
-      for( int i = 0; i < 10 && game.screen.Contains("tap   TapToContinue"); i++ ) {
-         game.Do("tap TapToContinueButton");
-      }
+      Assert.Equal(Team.BlueTeam, B.turnMgr.currentTeam);
       return game;
    }
 
@@ -89,12 +90,19 @@ public class BattleStartTests
    }
 
    /// <summary>
-   /// The enemy's hand becomes these cards: its draw pile is loaded with them and it deals.
+   /// The enemy's draw pile becomes these cards.
+   /// </summary>
+   static void YellowDeck(params string[] names) {
+      PlayerPrefs.SetString("test_yellow", string.Join(",", names));
+      B.cardPileMgr.LoadPlayerPrefDeck("test_yellow", Team.YellowTeam);
+   }
+
+   /// <summary>
+   /// The enemy's hand becomes these cards, dealt from a draw pile of them.
    /// </summary>
    static List<Card> YellowHand(params string[] names) {
       B.cardHandYellow.Reset();
-      PlayerPrefs.SetString("test_yellow", string.Join(",", names));
-      B.cardPileMgr.LoadPlayerPrefDeck("test_yellow", Team.YellowTeam);
+      YellowDeck(names);
       B.cardHandYellow.Deal();
       return YellowHand();
    }
@@ -157,6 +165,7 @@ public class BattleStartTests
       game.Do("key escape");
       Assert.Contains("FancybotButton", game.screen);
       Assert.DoesNotContain("Deck1Button", game.screen);
+      Assert.DoesNotContain("EXIT THE GAME?", game.screen);
 
       PlayerPrefs.SetInt("player1_deck2_edited", 1);
       game.Do("tap FancybotButton");
@@ -180,6 +189,8 @@ public class BattleStartTests
       Assert.Equal(0, vs.blue.transform.position.x);
       Assert.Equal(0, vs.yellow.transform.position.x);
       Assert.True(vs.yellowNameSprites[(int)EnemyCommander.Fancybot].gameObject.activeSelf);
+      // Of this hand, only COSMO CAT fits Fancybot's one deploy point of the first turn.
+      YellowDeck("SPACE DUMP", "FANCY DRONE", "COSMO CAT", "DEATH HAWK", "AIRLOCK MISHAP");
 
       game.console.Settle();
       game.screen = game.console.Screen();
@@ -195,15 +206,14 @@ public class BattleStartTests
       Assert.Equal(2, names.Count(name => name == "COMMANDO"));
       Assert.Equal(10, names.Count);
       Assert.Equal(9, names.Distinct().Count());
-      Assert.True(B.cardHandYellow.cardHandBuckets.Values.Sum(bucket => bucket.Count) > 0);
 
       Assert.Equal(Team.YellowTeam, B.turnMgr.currentTeam);
-      Assert.Contains("ownerLabel: SOURCE: | FANCYBOT", game.screen);
+      Assert.Equal(4, YellowHand().Count);
+      Assert.Contains("CombatCardExpanded(Clone)/positioner/CardShell(Clone)/cardNameLabel: COSMO CAT", game.screen);
       Assert.Contains("tap   TapToContinue(Clone)/TapToContinueButton: TAP TO CONTINUE", game.screen);
-      for( int i = 0; i < 10 && game.screen.Contains("tap   TapToContinue"); i++ ) {
-         game.Do("tap TapToContinueButton");
-      }
+      game.Do("tap TapToContinueButton");
       Assert.Equal(Team.BlueTeam, B.turnMgr.currentTeam);
+      Assert.Contains("troopBucketGO/COSMO_CAT_", game.screen);
       Assert.Equal(1, B.turnMgr.currentTurnCounts[(int)Team.YellowTeam]);
       Assert.Contains("tap   Battle(Clone)/DashboardRight/FightButton/Button", game.screen);
       Assert.Empty(Engine.Errors);
@@ -457,6 +467,7 @@ public class BattleStartTests
    public void TheEnemyPlaysItsAffordableCardsInHandPriorityOrder() {
       Game game = Battle();
       YellowHand("SMC GRUNT", "SMC BUNKER", "ORGANIC ALLOYS");
+      The.One.persistenceMgr.pacifistCommanders = false;
       Assert.Equal(2, The.One.csvMgr.GetCommanderInfo(EnemyCommander.Fancybot).meta[1]);
 
       game.Do("tap FightButton/Button");

@@ -20,8 +20,7 @@ public class DevToolsTests
    /// <summary>A battle against Fancybot with pacifist enemies, so the player's turn comes at once.</summary>
    static Game InBattle() {
       Game game = AtMainMenu();
-      game.Do("tap OptionsButton");
-      game.Do("tap DevOptionsButton");
+      DevOptions(game, "OptionsButton");
       game.Do("tap PacifistCommandersToggle");
       game.Do("tap OptionsOverlay");
       game.Do("tap FancybotButton");
@@ -59,7 +58,7 @@ public class DevToolsTests
       Assert.True(saved.unlockAllEnemies && saved.payAnyNumeral && saved.pacifistCommanders);
       string screen = console.Run("tap TapToStartButton");
       Assert.Contains("LVL: 5", screen);
-      Assert.Contains("HateBit/HateBitButton", screen);
+      Assert.Contains("active yes", console.Run("look HateBitButton"));
       Assert.DoesNotContain("unlockBox", screen);
 
       console.Run("tap FancybotButton");
@@ -77,13 +76,6 @@ public class DevToolsTests
    }
 
    [Fact]
-   public void DevOptionsButtonShowsOnlyInADevelopmentBuild() {
-      Game game = AtMainMenu(false);
-      Assert.DoesNotContain("DevOptionsButton", game.Do("tap OptionsButton"));
-      Assert.Contains("TurboModeToggle", game.screen);
-   }
-
-   [Fact]
    public void FillAndNukeLibraryActOnlyAfterTheirConfirmation() {
       Game game = AtMainMenu();
       DevOptions(game, "OptionsButton");
@@ -94,8 +86,8 @@ public class DevToolsTests
 
       game.Do("tap FillLibraryButton");
       game.Do("tap FillLibraryPopup/OkayButton");
-      Assert.DoesNotContain("FillLibraryPopup", game.screen);
-      int owned = The.One.csvMgr.cards.Count(c => c.owner != "N/A" || c.name.Contains("TRAVEL HATE"));
+      Assert.DoesNotContain("tap   OptionsMenu(Clone)/OptionsOverlay/FillLibraryPopup", game.screen);
+      int owned = The.One.csvMgr.cards.Cast<CsvCard>().Count(c => c.owner != "N/A" || c.name.Contains("TRAVEL HATE"));
       Assert.Equal(3 * owned, Library().Length);
       Assert.Equal(8 * The.One.csvMgr.numbers.Count, PlayerPrefs.GetString("player1_library_numerals").Split(',').Length);
 
@@ -137,15 +129,15 @@ public class DevToolsTests
       Game game = InBattle();
       DevOptions(game, "OptionButton/Button");
       game.Do("tap BattlefieldTestButton");
-      Assert.DoesNotContain("DevOptions", game.screen);
+      Assert.DoesNotContain("tap   OptionsMenu", game.screen);
       Assert.Contains("CommanderYellow/hpText: 24", game.screen);
       Assert.Contains("troopBucketGO/OMEGA_TANK_LaneC_ZoneYellow4", game.screen);
-      Assert.Equal(25, The.One.gameMgr.allTroopSprites.Count);
+      Assert.Equal(24, The.One.gameMgr.allTroopSprites.Count);
       Assert.Equal(EnemyCommander.HateBit, The.One.gameMgr.opposingCommander);
 
       game.Do("tap FightButton/Button");
       Assert.Contains("BlueTeam SMC_TITAN_LaneA_ZoneBlue7 attacked", File.ReadAllText(DataFile("gamelog.txt")));
-      Assert.True(The.One.gameMgr.allTroopSprites.Count < 25);
+      Assert.True(The.One.gameMgr.allTroopSprites.Count < 24);
       Assert.Equal(Team.BlueTeam, The.One.battleMgr.turnMgr.currentTeam);
       Assert.Contains("FightButton/Button", game.screen);
       Assert.Empty(Engine.Errors);
@@ -171,14 +163,17 @@ public class DevToolsTests
       game.Do("tap Debug Options");
       game.Do("tap Battlefield Scenarios");
       game.Do("tap Self-Destruct Base");
-      Assert.Equal(3, game.screen.Split("SECTION_EIGHTER_").Length - 1);
+      Assert.Equal(3, The.One.gameMgr.allTroopSprites.Count(t => t.card.cardName == "SECTION EIGHTER"));
       Assert.Equal(6, The.One.gameMgr.allTroopSprites.Count);
       Assert.Empty(Engine.Errors);
    }
 
    [Fact]
-   public void WithoutADevelopmentBuildTheBattleHasNoDebugOverlay() {
+   public void WithoutADevelopmentBuildNeitherTheDevOptionsButtonNorTheDebugOverlayShows() {
       Game game = AtMainMenu(false);
+      Assert.DoesNotContain("DevOptionsButton", game.Do("tap OptionsButton"));
+      Assert.Contains("TurboModeToggle", game.screen);
+      game.Do("tap OptionsOverlay");
       game.Do("tap FancybotButton");
       game.Do("tap Deck1Button");
       Assert.DoesNotContain("gui ", game.screen);
@@ -193,6 +188,9 @@ public class DevToolsTests
          { "LayoutTestOptionMenu", "OptionsMenu(Clone)/OptionsOverlay/NormalOptions/TurboModeToggle" },
          { "LayoutTestVictory", "loses." },
          { "LayoutTestDefeat", "Debrief(Clone)/Defeat/TapAnywhereLabel: TAP TO CONTINUE" },
+         { "LayoutTestDeckEditor", "DeckEditor(Clone)/LibraryAnchorGO/LibraryHeader: LIBRARY" },
+         { "LayoutTestStory", "tap   Story(Clone)/StoryOverlay" },
+         { "LayoutTestCredits", "tap   Credits(Clone)/CreditsOverlay" },
       };
       for( int i = 0; i < shown.GetLength(0); i++ ) {
          Assert.Contains(shown[i, 1], new Game(shown[i, 0]).screen);

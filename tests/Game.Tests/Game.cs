@@ -22,6 +22,7 @@ public class Game
       _lastData = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
       Directory.CreateDirectory(_lastData);
       Engine.Log = TextWriter.Null;
+      UnityEngine.Random.InitState(1);
       console = new GameConsole(_lastData, development, script);
       screen = console.Start();
    }
