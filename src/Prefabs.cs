@@ -151,6 +151,8 @@ public static class Prefabs
          string name = ((EnemyCommander)i).ToString();
          map.destinations[i - 2] = map.commanderGOs[i];
          menu.discoveredCommanderGOs[i] = Button(name + "Button", map.commanderGOs[i], menu, name + "Tapped").gameObject;
+         // A collider, so that a tap on the panel that StarMap.OnInput forwards by raycast finds the button.
+         menu.discoveredCommanderGOs[i].AddComponent<BoxCollider>().size = new Vector3(60, 60, 1);
          menu.undiscoveredCommanderGOs[i] = Make(name + "Locked", map.commanderGOs[i]);
       }
       GameObject shadowNerd = map.commanderGOs[(int)EnemyCommander.ShadowNerd];

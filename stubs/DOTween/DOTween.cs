@@ -8,7 +8,7 @@ namespace DG.Tweening {
       private static List<Tween> active = new List<Tween>();
       private static bool hooked;
 
-      public static void Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null) { }
+      public static void Init(bool recycleAllByDefault, bool useSafeMode, LogBehaviour logBehaviour) { }
 
       public static Sequence Sequence() { return new Sequence(); }
 

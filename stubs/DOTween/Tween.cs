@@ -5,8 +5,8 @@ using UnityEngine;
 
 namespace DG.Tweening {
    public enum Ease { Linear, OutQuad }
-   public enum LoopType { Restart, Yoyo }
-   public enum LogBehaviour { Default, Verbose, ErrorsOnly }
+   public enum LoopType { Yoyo = 1 }
+   public enum LogBehaviour { ErrorsOnly }
 
    public abstract class Tween {
       internal float duration;

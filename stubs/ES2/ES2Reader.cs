@@ -33,11 +33,6 @@ public class ES2Reader : IDisposable {
    }
 
    private object ReadValue(Type type) {
-      if (type.IsArray) {
-         Array array = Array.CreateInstance(type.GetElementType(), reader.ReadInt32());
-         for (int i = 0; i < array.Length; i++) array.SetValue(ReadValue(type.GetElementType()), i);
-         return array;
-      }
       if (typeof(IList).IsAssignableFrom(type)) {
          IList list = (IList)Activator.CreateInstance(type);
          int n = reader.ReadInt32();

@@ -1,4 +1,4 @@
-// Stand-in input path for the GUI toolkit (not toolkit API): the console program and the tests drive controls only through
+// Stand-in for the GUI toolkit's input path (not toolkit API): the console program and the tests drive controls only through
 // these calls. Each finds the control on the GameObject, sends it pointer events and steps engine frames (unscaled, so it
 // works while Time.timeScale is 0). A control takes input only while controlIsEnabled and active in the hierarchy.
 using System;

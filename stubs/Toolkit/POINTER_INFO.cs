@@ -8,7 +8,7 @@ public struct POINTER_INFO {
    public UIControl targetObj;
    public Vector3 devicePos;     // where the pointer is now (world units)
    public Vector3 origPos;       // where it went down
-   public Ray ray;               // from the pointer's position into the screen
+   public Ray ray;               // hits nothing (no colliders)
    public float activeTime;      // unscaled time the pointer was last active
 }
 

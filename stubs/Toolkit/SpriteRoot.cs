@@ -1,18 +1,15 @@
-// Stand-in for the GUI/sprite toolkit's sprite base: size, offset, colour and hiding are kept and read back.
+// Stand-in for the GUI/sprite toolkit's sprite base: size and offset are kept and read back.
 using UnityEngine;
 
 public class SpriteRoot : MonoBehaviour {
    public float width;
    public float height;
    public Vector3 offset;
-   public Color color = Color.white;
-   private bool hidden;
 
    public void SetSize(float w, float h) { width = w; height = h; }
    public void SetOffset(Vector3 o) { offset = o; }
-   public void SetColor(Color c) { color = c; }
-   public void Hide(bool tf) { hidden = tf; }
-   public bool IsHidden() { return hidden; }
+   public void SetColor(Color c) { }
+   public void Hide(bool tf) { }
 
    // Nothing is drawn: the size and offset set before this call are what the sprite shows.
    public void UpdateCamera() { }

@@ -1,5 +1,4 @@
-// Stand-in for the GUI toolkit's UIScrollList and UIListItemContainer: the viewable area and a container's child controls are kept.
-using System.Collections.Generic;
+// Stand-in for the GUI toolkit's UIScrollList and UIListItemContainer: the viewable area is kept.
 using UnityEngine;
 
 public class UIScrollList : MonoBehaviour {
@@ -7,8 +6,6 @@ public class UIScrollList : MonoBehaviour {
 }
 
 public class UIListItemContainer : MonoBehaviour {
-   public List<GameObject> children = new List<GameObject>();
-
-   public void AddChild(GameObject go) { children.Add(go); }
-   public void RemoveChild(GameObject go) { children.Remove(go); }
+   public void AddChild(GameObject go) { }
+   public void RemoveChild(GameObject go) { }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the GUI toolkit's UITextField: Text and text are the same value.
+// Stand-in for the GUI toolkit's UITextField: text reads Text.
 public class UITextField : UIControl {
-   public string text { get { return Text; } set { Text = value; } }
+   public string text { get { return Text; } }
 }

@@ -60,7 +60,7 @@ namespace UnityEngine
       public static int height { get { return 640; } }
    }
 
-   public enum KeyCode { None = 0, Escape = 27 }
+   public enum KeyCode { Escape = 27 }
 
    public static class Input
    {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's AudioSource and AudioClip: no sound; volume, clip and playing state for the clip's length (real time) are kept.
+// Stand-in for Unity's AudioSource and AudioClip: no sound; volume and playing state for the blank clip's length (real time) are kept.
 using System;
 
 namespace UnityEngine
@@ -39,19 +39,11 @@ namespace UnityEngine
    {
       public float volume = 1;
       public bool mute;
-      /// <summary>Plays on until stopped (Unity's inspector setting; the scene sets it for music).</summary>
-      public bool loop;
-      AudioClip _clip;
       [NonSerialized] bool _playing, _paused;
       [NonSerialized] double _startedAt, _pausedAfter;
 
-      /// <summary>A missing sound is a blank placeholder.</summary>
-      public AudioClip clip {
-         get { return _clip ?? AudioClip.blank; }
-         set { _clip = value; }
-      }
-
-      public bool isPlaying { get { return _playing && (loop || Engine.realtime - _startedAt < clip.length); } }
+      /// <summary>Every sound is the blank placeholder.</summary>
+      public bool isPlaying { get { return _playing && Engine.realtime - _startedAt < AudioClip.blank.length; } }
 
       /// <summary>From the start, or on from where Pause left it.</summary>
       public void Play() {

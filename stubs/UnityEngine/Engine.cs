@@ -149,7 +149,7 @@ namespace UnityEngine
                b.started = any = true;
                MethodInfo m = Method(b.GetType(), "Start");
                if( m == null ) continue;
-               object result = Invoke(b, m, null);
+               object result = Invoke(b, m);
                if( result is IEnumerator ) StartCoroutine(b, (IEnumerator)result, null);
             }
          }
@@ -159,13 +159,13 @@ namespace UnityEngine
 
       static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
-      /// <summary>The instance method of that name taking no parameters (or one, given null), searching base classes too.</summary>
+      /// <summary>The instance method of that name taking no parameters, searching base classes too.</summary>
       static MethodInfo Method(Type type, string name) {
          MethodInfo found;
          if( methods.TryGetValue((type, name), out found) ) return found;
          for( Type t = type; t != null && found == null && t != typeof(MonoBehaviour); t = t.BaseType ) {
             foreach( MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) ) {
-               if( m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length <= 1 && (found == null || m.GetParameters().Length == 0) ) found = m;
+               if( m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length == 0 ) found = m;
             }
          }
          methods[(type, name)] = found;
@@ -176,18 +176,18 @@ namespace UnityEngine
       internal static bool Call(MonoBehaviour b, string name) {
          MethodInfo m = Method(b.GetType(), name);
          if( m == null ) return false;
-         Invoke(b, m, null);
+         Invoke(b, m);
          return true;
       }
 
       internal static IEnumerator CallForRoutine(MonoBehaviour b, string name) {
          MethodInfo m = Method(b.GetType(), name);
-         return m == null ? null : Invoke(b, m, null) as IEnumerator;
+         return m == null ? null : Invoke(b, m) as IEnumerator;
       }
 
-      static object Invoke(MonoBehaviour b, MethodInfo m, object arg) {
+      static object Invoke(MonoBehaviour b, MethodInfo m) {
          try {
-            return m.Invoke(b, m.GetParameters().Length == 0 ? null : new object[] { arg });
+            return m.Invoke(b, null);
          } catch( TargetInvocationException e ) {
             Report(e.InnerException);
             return null;
@@ -245,7 +245,6 @@ namespace UnityEngine
             // As in Unity, coroutines resume in the order they yielded.
             coroutines.Remove(c);
             coroutines.Add(c);
-            if( y is IEnumerator ) y = StartCoroutine(c.owner, (IEnumerator)y, null);
             if( y is Coroutine ) {
                Coroutine child = (Coroutine)y;
                if( child.done ) continue;
@@ -273,19 +272,10 @@ namespace UnityEngine
          if( pendingDestroy.Count == 0 ) return;
          List<Object> all = new List<Object>(pendingDestroy);
          pendingDestroy.Clear();
-         foreach( Object o in all ) {
-            if( o.destroyed ) continue;
-            if( o is GameObject ) {
-               GameObject go = (GameObject)o;
-               if( go.transform.parentRaw != null ) go.transform.parentRaw.children.Remove(go.transform);
-               MarkDestroyed(go);
-            } else if( o is Component && !(o is Transform) ) {
-               Component c = (Component)o;
-               c.gameObject.components.Remove(c);
-               c.destroyed = true;
-            } else if( !(o is Component) ) {
-               o.destroyed = true;
-            }
+         foreach( GameObject go in all ) {
+            if( go.destroyed ) continue;
+            if( go.transform.parentRaw != null ) go.transform.parentRaw.children.Remove(go.transform);
+            MarkDestroyed(go);
          }
          objects.RemoveAll(go => go.destroyed);
          cameras.RemoveAll(c => c.destroyed);

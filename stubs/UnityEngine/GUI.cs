@@ -37,16 +37,16 @@ namespace UnityEngine
 
    public static class GUILayout
    {
-      public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Button(text); }
+      public static bool Button(string text) { return GUI.Button(text); }
       public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
       public static void BeginArea(Rect screenRect) { }
       public static void EndArea() { }
-      public static void BeginHorizontal(params GUILayoutOption[] options) { }
+      public static void BeginHorizontal() { }
       public static void EndHorizontal() { }
-      public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) { return scrollPosition; }
+      public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical) { return scrollPosition; }
       public static void EndScrollView() { }
-      public static void Box(string text, params GUILayoutOption[] options) { }
+      public static void Box(string text) { }
       public static void Label(string text, params GUILayoutOption[] options) { }
-      public static string TextField(string text, params GUILayoutOption[] options) { return text; }
+      public static string TextField(string text) { return text; }
    }
 }

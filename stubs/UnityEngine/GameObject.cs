@@ -14,8 +14,6 @@ namespace UnityEngine
       internal readonly bool isAsset;
       readonly Transform _transform;
 
-      public GameObject() : this("New Game Object") { }
-
       public GameObject(string name) {
          this.name = name;
          isAsset = Engine.BuildingAsset;

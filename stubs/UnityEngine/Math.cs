@@ -12,8 +12,6 @@ namespace UnityEngine
 
       public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
       public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-
-      public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y); }
    }
 
    public struct Vector3
@@ -26,9 +24,9 @@ namespace UnityEngine
       public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
       public static Vector3 one { get { return new Vector3(1, 1, 1); } }
       public static Vector3 up { get { return new Vector3(0, 1, 0); } }
+      public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
       public static Vector3 right { get { return new Vector3(1, 0, 0); } }
       public static Vector3 back { get { return new Vector3(0, 0, -1); } }
-      public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
 
       internal static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 
@@ -103,15 +101,12 @@ namespace UnityEngine
             }
             return new Vector3(Degrees(ax), Degrees(ay), Degrees(az));
          }
-         set { this = Euler(value); }
       }
 
       static float Degrees(double radians) {
          double d = Math.Round(radians * 180 / Math.PI, 4) % 360;
          return (float)(d < 0 ? d + 360 : d == 0 ? 0 : d);
       }
-
-      public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
    }
 
    public struct Color
@@ -128,9 +123,7 @@ namespace UnityEngine
 
    public struct Rect
    {
-      public float x, y, width, height;
-
-      public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+      public Rect(float x, float y, float width, float height) { }
    }
 
    public static class Mathf

@@ -1,5 +1,4 @@
 // Stand-in for Unity's Component, Behaviour and MonoBehaviour (coroutines), and the yield instructions.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -13,19 +12,16 @@ namespace UnityEngine
       public Transform transform { get { return gameObject0.transform; } }
       public override string name { get { return gameObject0.name; } set { gameObject0.name = value; } }
 
-      public Component GetComponent(Type type) { return gameObject0.GetComponent(type); }
       public T GetComponent<T>() { return gameObject0.GetComponent<T>(); }
-      public T[] GetComponents<T>() { return gameObject0.GetComponents<T>(); }
       public T GetComponentInChildren<T>() { return gameObject0.GetComponentInChildren<T>(); }
       public void BroadcastMessage(string methodName) { gameObject0.BroadcastMessage(methodName); }
-      public void BroadcastMessage(string methodName, SendMessageOptions options) { gameObject0.BroadcastMessage(methodName, options); }
    }
 
    public class Behaviour : Component
    {
       internal bool enabledRaw = true;
 
-      public bool enabled { get { return enabledRaw; } set { enabledRaw = value; } }
+      public bool enabled { get { return enabledRaw; } }
    }
 
    public class MonoBehaviour : Behaviour
@@ -48,16 +44,6 @@ namespace UnityEngine
          foreach( Coroutine c in Engine.coroutines.ToArray() ) {
             if( c.owner == this && c.methodName == methodName ) c.done = true;
          }
-      }
-
-      public void StopCoroutine(IEnumerator routine) {
-         foreach( Coroutine c in Engine.coroutines.ToArray() ) {
-            if( c.owner == this && c.routine == routine ) c.done = true;
-         }
-      }
-
-      public void StopCoroutine(Coroutine routine) {
-         if( routine != null && routine.owner == this ) routine.done = true;
       }
 
       public void StopAllCoroutines() {

@@ -34,20 +34,12 @@ namespace UnityEngine
 
       public static Object Instantiate(Object original) {
          if( original == null ) throw new ArgumentException("The Object you want to instantiate is null.");
-         if( original is GameObject ) return CloneTree((GameObject)original, null);
-         if( original is Component ) {
-            Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-            CloneTree(((Component)original).gameObject, map);
-            return map[original];
-         }
-         Object copy = (Object)original.MemberwiseClone();
-         copy.name = original.name + "(Clone)";
-         return copy;
+         return CloneTree((GameObject)original);
       }
 
       public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
          Object copy = Instantiate(original);
-         Transform t = copy is GameObject ? ((GameObject)copy).transform : ((Component)copy).transform;
+         Transform t = ((GameObject)copy).transform;
          t.position = position;
          t.rotation = rotation;
          return copy;
@@ -60,8 +52,8 @@ namespace UnityEngine
 
       // ---- the copy: every object of the tree first, then the fields, then Awake ----
 
-      static GameObject CloneTree(GameObject original, Dictionary<Object, Object> map) {
-         if( map == null ) map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+      static GameObject CloneTree(GameObject original) {
+         Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
          GameObject root = CloneObjects(original, null, map);
          root.name = original.name + "(Clone)";
          root.transform.localPosition = original.transform.position;
@@ -99,8 +91,8 @@ namespace UnityEngine
       static readonly Dictionary<Type, List<FieldInfo>> copiedFields = new Dictionary<Type, List<FieldInfo>>();
 
       /// <summary>
-      /// The fields a copy takes, as Unity serializes them: of the game's classes the public and
-      /// [SerializeField] ones; of the stand-ins' own classes every field (their state stands for the
+      /// The fields a copy takes, as Unity serializes them: of the game's classes the public
+      /// ones; of the stand-ins' own classes every field (their state stands for the
       /// serialized one); never delegates or [NonSerialized] fields.
       /// </summary>
       static List<FieldInfo> CopiedFields(Type type) {
@@ -111,7 +103,7 @@ namespace UnityEngine
             bool ours = t.Assembly == typeof(Object).Assembly;
             foreach( FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) ) {
                if( f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType) ) continue;
-               if( ours || ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsInitOnly) ) fields.Add(f);
+               if( ours || (f.IsPublic && !f.IsInitOnly) ) fields.Add(f);
             }
          }
          copiedFields[type] = fields;
@@ -119,51 +111,37 @@ namespace UnityEngine
       }
 
       static void CopyFields(object from, object to, Dictionary<Object, Object> map) {
-         foreach( FieldInfo f in CopiedFields(from.GetType()) ) f.SetValue(to, CopyValue(f.GetValue(from), map, 0));
+         foreach( FieldInfo f in CopiedFields(from.GetType()) ) f.SetValue(to, CopyValue(f.GetValue(from), map));
       }
 
       /// <summary>
-      /// References to objects of the copied tree point at their copies; arrays, lists, dictionaries
-      /// and [Serializable] classes are copied; other objects are shared.
+      /// References to objects of the copied tree point at their copies; arrays, lists and
+      /// dictionaries are copied; other objects are shared.
       /// </summary>
-      static object CopyValue(object value, Dictionary<Object, Object> map, int depth) {
+      static object CopyValue(object value, Dictionary<Object, Object> map) {
          if( value == null || value is string || value.GetType().IsValueType ) return value;
          if( value is Object ) {
             Object mapped;
             return map.TryGetValue((Object)value, out mapped) ? mapped : value;
          }
          Type type = value.GetType();
-         if( depth > 8 ) return value;
          if( value is Array ) {
             Array from = (Array)value;
             Array to = Array.CreateInstance(type.GetElementType(), from.Length);
-            for( int i = 0; i < from.Length; i++ ) to.SetValue(CopyValue(from.GetValue(i), map, depth + 1), i);
+            for( int i = 0; i < from.Length; i++ ) to.SetValue(CopyValue(from.GetValue(i), map), i);
             return to;
          }
          if( type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ) {
             IList to = (IList)Activator.CreateInstance(type);
-            foreach( object item in (IList)value ) to.Add(CopyValue(item, map, depth + 1));
+            foreach( object item in (IList)value ) to.Add(CopyValue(item, map));
             return to;
          }
          if( type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>) ) {
             IDictionary to = (IDictionary)Activator.CreateInstance(type);
-            foreach( DictionaryEntry e in (IDictionary)value ) to[CopyValue(e.Key, map, depth + 1)] = CopyValue(e.Value, map, depth + 1);
-            return to;
-         }
-         if( type.IsDefined(typeof(SerializableAttribute), false) && !type.FullName.StartsWith("System.") ) {
-            object to = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
-            for( Type t = type; t != null && t != typeof(object); t = t.BaseType ) {
-               foreach( FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) ) {
-                  f.SetValue(to, CopyValue(f.GetValue(value), map, depth + 1));
-               }
-            }
+            foreach( DictionaryEntry e in (IDictionary)value ) to[CopyValue(e.Key, map)] = CopyValue(e.Value, map);
             return to;
          }
          return value;
       }
    }
-
-   /// <summary>Marks a non-public field that Instantiate copies.</summary>
-   [AttributeUsage(AttributeTargets.Field)]
-   public sealed class SerializeField : Attribute { }
 }

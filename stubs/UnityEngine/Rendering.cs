@@ -32,10 +32,6 @@ namespace UnityEngine
             _ownMaterial = true;
             return _material;
          }
-         set {
-            _material = value;
-            _ownMaterial = true;
-         }
       }
    }
 

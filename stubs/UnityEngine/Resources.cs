@@ -14,8 +14,6 @@ namespace UnityEngine
       public string text { get { return _text; } }
    }
 
-   public class AsyncOperation : YieldInstruction { }
-
    public static class Resources
    {
       static readonly Dictionary<string, Func<GameObject>> builders = new Dictionary<string, Func<GameObject>>();
@@ -30,7 +28,7 @@ namespace UnityEngine
          prefabs.Remove(path);
       }
 
-      /// <summary>The registered prefab, else the text of path.csv/.txt/.bytes under the folder, else null.</summary>
+      /// <summary>The registered prefab, else the text of path.csv under the folder, else null.</summary>
       public static Object Load(string path) {
          GameObject prefab;
          if( prefabs.TryGetValue(path, out prefab) ) return prefab;
@@ -47,17 +45,13 @@ namespace UnityEngine
             prefabs[path] = prefab;
             return prefab;
          }
-         foreach( string extension in new string[] { ".csv", ".txt", ".bytes" } ) {
-            string file = Path.Combine(folder, path + extension);
-            if( File.Exists(file) ) {
-               TextAsset asset = new TextAsset(File.ReadAllText(file));
-               asset.name = path.Substring(path.LastIndexOf('/') + 1);
-               return asset;
-            }
-         }
-         return null;
+         string file = Path.Combine(folder, path + ".csv");
+         if( !File.Exists(file) ) return null;
+         TextAsset asset = new TextAsset(File.ReadAllText(file));
+         asset.name = path.Substring(path.LastIndexOf('/') + 1);
+         return asset;
       }
 
-      public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+      public static void UnloadUnusedAssets() { }
    }
 }

@@ -39,7 +39,7 @@ namespace UnityEngine
       }
 
       public Vector3 localPosition { get { return localPositionRaw; } set { localPositionRaw = value; } }
-      public Quaternion localRotation { get { return localRotationRaw; } set { localRotationRaw = value; } }
+      public Quaternion localRotation { set { localRotationRaw = value; } }
       public Vector3 localScale { get { return localScaleRaw; } set { localScaleRaw = value; } }
 
       public Vector3 position {

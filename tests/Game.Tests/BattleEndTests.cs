@@ -22,33 +22,9 @@ public class BattleEndTests
 
    static string Path(Component c) { return GameConsole.PathOf(c.gameObject); }
 
-   static string GameLog() { return File.ReadAllText(Application.persistentDataPath + "/gamelog.txt"); }
+   static string GameLog() { return File.ReadAllText(Game.DataFile("gamelog.txt")); }
 
    static List<string> Saved(string key) { return new List<string>(PlayerPrefs.GetString(key).Split(',')); }
-
-   /// <summary>
-   /// A new player (tutorial done) on the main menu, with that much XP saved.
-   /// </summary>
-   static Game MainMenu(int xp = 0) {
-      Game game = new Game();
-      PlayerPrefs.SetInt("tutorial_complete", 1);
-      The.One.persistenceMgr.xp = xp;
-      The.One.persistenceMgr.SavePrefs();
-      The.One.xpMgr.RefreshLevelInfo();
-      game.Do("tap TapToStartButton");
-      return game;
-   }
-
-   /// <summary>
-   /// Picks the commander and deck 1; the random numbers are seeded so the battle repeats.
-   /// </summary>
-   static Game Battle(string commander = "Fancybot", int seed = 1, int xp = 0) {
-      Game game = MainMenu(xp);
-      UnityEngine.Random.InitState(seed);
-      game.Do("tap " + commander + "Button");
-      game.Do("tap Deck1Button");
-      return game;
-   }
 
    static bool PlayersTurn(Game game) { return game.screen.Contains("tap   Battle(Clone)/DashboardRight/FightButton/Button"); }
 
@@ -92,7 +68,10 @@ public class BattleEndTests
    [Fact]
    public void AWonBattleEndsInTheVictorySequenceAndTheDebriefPaysOutAndSaves() {
       // Level 3, so Stardog can be fought; beating him unlocks CPL KRAK.
-      Game game = Battle("Stardog", 3, 2900);
+      Game game = Game.AtMainMenu(2900);
+      // Seeded for a battle in which a COMMANDO reaches the enemy tube.
+      UnityEngine.Random.InitState(3);
+      game.Battle("Stardog");
       B.CommanderBlue.currentHp = 30;
       int score = 0;
       int fights = PlayOut(game, true, () => {
@@ -142,7 +121,7 @@ public class BattleEndTests
 
    [Fact]
    public void TheEnemyPlaysTurnAfterTurnUntilThePlayerFallsAndTheDefeatDebriefLeadsBack() {
-      Game game = Battle();
+      Game game = Game.AtMainMenu().Battle();
       B.CommanderBlue.currentHp = 3;
       PlayOut(game, false);
 
@@ -167,7 +146,7 @@ public class BattleEndTests
 
    [Fact]
    public void ClearingTheCalculatorTwiceAndEmptyingTheHandScoreTheBonusesAndEndTheTurn() {
-      Game game = Battle();
+      Game game = Game.AtMainMenu().Battle();
       while( !PlayersTurn(game) ) game.Do("tap TapToContinueButton");
       // The hand down to two troop cards; each is paid with the only numeral on the calculator.
       List<CombatCard> hand = All<CombatCard>(B.cardHand.transform);
@@ -211,7 +190,7 @@ public class BattleEndTests
    /// (the development option), with only troop cards in the player's hand.
    /// </summary>
    static Game Board() {
-      Game game = Battle();
+      Game game = Game.AtMainMenu().Battle();
       while( !PlayersTurn(game) ) game.Do("tap TapToContinueButton");
       The.One.persistenceMgr.pacifistCommanders = true;
       The.One.gameMgr.allTroopSprites.ToArray().ToList().ForEach(t => t.Recycle());
@@ -444,7 +423,7 @@ public class BattleEndTests
 
    [Fact]
    public void XpIsTheSubtotalTimesRatingAndMultiplierAddedBelowTheLevelAfterNext() {
-      Game game = MainMenu();
+      Game game = Game.AtMainMenu();
 
       // 300 points and a turn-5 win (800) at rating 5 (x1.5): more than the cap of 1499 below level 3.
       int earned = Debrief(game, EnemyCommander.Fancybot, 300, 5, 5);
@@ -467,7 +446,8 @@ public class BattleEndTests
 
    [Fact]
    public void LevelTwentyAddsTravelHatebitAndPastItEachWinDropsAnExtraCard() {
-      Game game = MainMenu(The.One.csvMgr.GetLevel(19).xp);
+      Game game = Game.AtMainMenu(85500);
+      Assert.Equal(19, The.One.xpMgr.levelInfo.level);
       // Every campaign commander's cards can come as that extra card.
       Assert.Contains("OMEGA TANK", The.One.csvMgr.GetAllEligibleCardNames(true));
       Debrief(game, EnemyCommander.Fancybot, 10000, 2, 0);
@@ -487,7 +467,7 @@ public class BattleEndTests
 
    [Fact]
    public void LootGoesIntoTheSavedLibraryUnlessThreeAreOwnedAndTheClubSlotNeedsItsSku() {
-      Game game = MainMenu();
+      Game game = Game.AtMainMenu();
       Debrief debrief = The.One.debrief;
       The.One.gameMgr.opposingCommander = EnemyCommander.Fancybot;
       int cards = Saved("player1_library").Count, numerals = Saved("player1_library_numerals").Count;
@@ -517,7 +497,7 @@ public class BattleEndTests
 
    [Fact]
    public void MedalsAreAwardedForTheBattlesFlagsAndCountsAndSavedOncePerCommander() {
-      Game game = Battle();
+      Game game = Game.AtMainMenu().Battle();
       while( !PlayersTurn(game) ) game.Do("tap TapToContinueButton");
       MedalMgr medals = The.One.medalMgr;
       // An offensive card played loses TACTICIAN and HOPLITE; a hit on the player's base loses BORDER GUARD.

@@ -12,23 +12,15 @@ public class BattleStartTests
 {
    static BattleMgr B { get { return The.One.battleMgr; } }
 
-   static Game Menu() {
-      Game game = new Game();
-      PlayerPrefs.SetInt("tutorial_complete", 1);
-      game.Do("tap TapToStartButton");
-      return game;
-   }
-
    /// <summary>
    /// Into a battle against Fancybot with deck 1, to the player's first turn on an empty board: the
    /// dev option of pacifist commanders has the enemy pass its first turn.
    /// </summary>
    static Game Battle() {
-      Game game = Menu();
+      Game game = Game.AtMainMenu();
       The.One.persistenceMgr.pacifistCommanders = true;
       The.One.persistenceMgr.SavePrefs();
-      game.Do("tap FancybotButton");
-      game.Do("tap Deck1Button");
+      game.Battle();
       Assert.Equal(Team.BlueTeam, B.turnMgr.currentTeam);
       return game;
    }
@@ -121,7 +113,7 @@ public class BattleStartTests
 
    [Fact]
    public void StarMapShowsTheUnlockedCommandersDragsAndOpensTheConfirmation() {
-      Game game = Menu();
+      Game game = Game.AtMainMenu();
       MainMenu menu = The.One.mainMenu;
       Assert.True(menu.discoveredCommanderGOs[(int)EnemyCommander.Fancybot].activeSelf);
       Assert.True(menu.undiscoveredCommanderGOs[(int)EnemyCommander.Stardog].activeSelf);
@@ -141,7 +133,7 @@ public class BattleStartTests
 
    [Fact]
    public void BattleConfirmationShowsCardsAndMedalsRetreatsAndStartsWithDeck1() {
-      Game game = Menu();
+      Game game = Game.AtMainMenu();
       game.Do("tap FancybotButton");
       Assert.Contains("off   BattleConfirm(Clone)/Deck2Button", game.screen);
       Assert.Contains("off   BattleConfirm(Clone)/Deck3Button", game.screen);
@@ -180,7 +172,7 @@ public class BattleStartTests
 
    [Fact]
    public void VersusDoorsCloseOverTheSetupAndTheEnemyPlaysFirst() {
-      Game game = Menu();
+      Game game = Game.AtMainMenu();
       PlayerPrefs.SetString("player1_deck1", "COMMANDO,COMMANDO");
       game.Do("tap FancybotButton");
       ControlInput.Tap(game.console.Find("Deck1Button"));
@@ -292,7 +284,7 @@ public class BattleStartTests
 
    [Fact]
    public void CommandersUnlockByPlayerLevelAndTheLastCommanderBeaten() {
-      Game game = Menu();
+      Game game = Game.AtMainMenu();
       The.One.persistenceMgr.xp = 3000;
       The.One.xpMgr.RefreshLevelInfo();
       PlayerPrefs.SetInt("max_commander", 3);

@@ -10,12 +10,10 @@ public class DeckEditorTests
    /// entries) replace the first run's.
    /// </summary>
    static Game InEditor(bool development = false, params string[] prefs) {
-      Game game = new Game(null, development);
-      PlayerPrefs.SetInt("tutorial_complete", 1);
+      Game game = Game.AtMainMenu(development: development);
       for( int i = 0; i < prefs.Length; i += 2 ) {
          PlayerPrefs.SetString(prefs[i], prefs[i + 1]);
       }
-      game.Do("tap TapToStartButton");
       game.Do("tap DeckEditorButton");
       return game;
    }

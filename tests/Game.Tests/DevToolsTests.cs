@@ -9,32 +9,18 @@ using Xunit;
 /// </summary>
 public class DevToolsTests
 {
-   static Game AtMainMenu(bool development = true) {
-      Game game = new Game(null, development);
-      PlayerPrefs.SetInt("tutorial_complete", 1);
-      Random.InitState(15);
-      game.Do("tap TapToStartButton");
-      return game;
-   }
-
    /// <summary>A battle against Fancybot with pacifist enemies, so the player's turn comes at once.</summary>
    static Game InBattle() {
-      Game game = AtMainMenu();
+      Game game = Game.AtMainMenu(development: true);
       DevOptions(game, "OptionsButton");
       game.Do("tap PacifistCommandersToggle");
       game.Do("tap OptionsOverlay");
-      game.Do("tap FancybotButton");
-      game.Do("tap Deck1Button");
-      return game;
+      return game.Battle();
    }
 
    static void DevOptions(Game game, string opener) {
       game.Do("tap " + opener);
       game.Do("tap DevOptionsButton");
-   }
-
-   static string DataFile(string name) {
-      return Path.Combine(Application.persistentDataPath, name);
    }
 
    static string[] Library() {
@@ -43,17 +29,15 @@ public class DevToolsTests
 
    [Fact]
    public void DevOptionsAreSavedAndUnlockEnemiesSetTheXpPayWithAnyNumeralAndKeepTheEnemyPeaceful() {
-      Game game = AtMainMenu();
+      Game game = Game.AtMainMenu(development: true);
       DevOptions(game, "OptionsButton");
       foreach( string toggle in new[] { "UnlockAllEnemiesToggle", "PayAnyNumeralToggle", "PacifistCommandersToggle" } ) {
          game.Do("tap " + toggle);
       }
       game.Do("type XPTextField 5000");
       game.Do("tap OptionsOverlay");
-      Assert.Empty(Engine.Errors);
 
-      GameConsole console = new GameConsole(Application.persistentDataPath, true);
-      console.Start();
+      GameConsole console = Game.Restart(true);
       PersistenceMgr saved = The.One.persistenceMgr;
       Assert.True(saved.unlockAllEnemies && saved.payAnyNumeral && saved.pacifistCommanders);
       string screen = console.Run("tap TapToStartButton");
@@ -65,7 +49,7 @@ public class DevToolsTests
       screen = console.Run("tap Deck1Button");
       Assert.DoesNotContain("TAP TO CONTINUE", screen);
       Assert.Equal(Team.BlueTeam, The.One.battleMgr.turnMgr.currentTeam);
-      Assert.DoesNotContain("> YellowTeam ", File.ReadAllText(DataFile("gamelog.txt")));
+      Assert.DoesNotContain("> YellowTeam ", File.ReadAllText(Game.DataFile("gamelog.txt")));
 
       CombatCard card = console.Find("Card Slot TopLeft").GetComponentInChildren<CombatCard>();
       Numeral other = The.One.battleMgr.calcLogic.cardHandNumerals.numerals.First(n => n.gameObject.activeInHierarchy && n.numeral != card.card.cost);
@@ -77,7 +61,7 @@ public class DevToolsTests
 
    [Fact]
    public void FillAndNukeLibraryActOnlyAfterTheirConfirmation() {
-      Game game = AtMainMenu();
+      Game game = Game.AtMainMenu(development: true);
       DevOptions(game, "OptionsButton");
       string[] starter = Library();
       game.Do("tap FillLibraryButton");
@@ -101,12 +85,12 @@ public class DevToolsTests
    [Fact]
    public void InBattleSaveStateWritesASnapshotAndTheAutosaveDrawAgainRedealsAndVictoryNowOpensTheDebrief() {
       Game game = InBattle();
-      File.Delete(DataFile("asg.txt"));
+      File.Delete(Game.DataFile("asg.txt"));
       DevOptions(game, "OptionButton/Button");
       game.Do("tap SaveStateButton");
       string snapshot = Directory.GetFiles(Application.persistentDataPath, "sg*-*.txt").Single();
       Assert.Matches(@"sg[A-Z][a-z]{2}\d\d-\d{1,2}\.\d\d\.\d\d\.txt$", snapshot);
-      Assert.True(File.Exists(DataFile("asg.txt")));
+      Assert.True(File.Exists(Game.DataFile("asg.txt")));
       Assert.Contains("SAVED TO FILE: " + Path.GetFileName(snapshot), game.screen);
       game.Do("tap SaveStatePopup/OkayButton");
       Assert.DoesNotContain("SAVED TO FILE", game.screen);
@@ -136,7 +120,7 @@ public class DevToolsTests
       Assert.Equal(EnemyCommander.HateBit, The.One.gameMgr.opposingCommander);
 
       game.Do("tap FightButton/Button");
-      Assert.Contains("BlueTeam SMC_TITAN_LaneA_ZoneBlue7 attacked", File.ReadAllText(DataFile("gamelog.txt")));
+      Assert.Contains("BlueTeam SMC_TITAN_LaneA_ZoneBlue7 attacked", File.ReadAllText(Game.DataFile("gamelog.txt")));
       Assert.True(The.One.gameMgr.allTroopSprites.Count < 24);
       Assert.Equal(Team.BlueTeam, The.One.battleMgr.turnMgr.currentTeam);
       Assert.Contains("FightButton/Button", game.screen);
@@ -170,12 +154,11 @@ public class DevToolsTests
 
    [Fact]
    public void WithoutADevelopmentBuildNeitherTheDevOptionsButtonNorTheDebugOverlayShows() {
-      Game game = AtMainMenu(false);
+      Game game = Game.AtMainMenu();
       Assert.DoesNotContain("DevOptionsButton", game.Do("tap OptionsButton"));
       Assert.Contains("TurboModeToggle", game.screen);
       game.Do("tap OptionsOverlay");
-      game.Do("tap FancybotButton");
-      game.Do("tap Deck1Button");
+      game.Battle();
       Assert.DoesNotContain("gui ", game.screen);
       Assert.DoesNotContain("LaneA/Zone5", game.screen);
    }
@@ -202,17 +185,6 @@ public class DevToolsTests
       Assert.Contains("active yes", game.Do("look YellowDoor/UracillonName"));
       game.Do("wait 3");
       Assert.Contains("nothing at BlueDoor", game.Do("look BlueDoor"));
-
-      game = new Game("Basics");
-      string[] before = { game.Do("look cubeA").Split('\n')[1], game.Do("look cubeB").Split('\n')[1] };
-      game.Do("wait 0.25");
-      Assert.NotEqual(before[0], game.Do("look cubeA").Split('\n')[1]);
-      Assert.NotEqual(before[1], game.Do("look cubeB").Split('\n')[1]);
-
-      game = new Game("Sequences");
-      Assert.Contains("rotation (0.0, 135.0, 0.0)", game.Do("look target"));
-      game.Do("wait 8");
-      Assert.Contains("position (0.0, 0.0, 0.0)", game.Do("look target"));
       Assert.Empty(Engine.Errors);
    }
 

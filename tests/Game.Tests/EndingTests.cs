@@ -21,9 +21,8 @@ public class EndingTests
    /// Starts a battle from the main menu and wins it on the first turn: the enemy's HP is lowered
    /// to 0, the player fights and taps through the victory.
    /// </summary>
-   internal static void Win(Game game, string commanderButton) {
-      game.Do("tap " + commanderButton);
-      game.Do("tap Deck1Button");
+   internal static void Win(Game game, string commander) {
+      game.Battle(commander);
       for( int i = 0; i < 5 && !game.screen.Contains("tap   Battle(Clone)/DashboardRight/FightButton/Button"); i++ ) {
          game.Do("tap TapToContinueButton");
       }
@@ -35,7 +34,7 @@ public class EndingTests
    [Fact]
    public void FirstHateBitWinPlaysTheEndingThenTheDebriefAndOnlyOnce() {
       Game game = Veteran();
-      Win(game, "HateBitButton");
+      Win(game, "HateBit");
       Assert.Contains("tap   Credits(Clone)/CreditsOverlay", game.screen);
       Assert.DoesNotContain("Debrief(Clone)", game.screen);
 
@@ -47,7 +46,7 @@ public class EndingTests
       Assert.True(The.One.persistenceMgr.credits);
 
       game.Do("tap MainMenuButton");
-      Win(game, "HateBitButton");
+      Win(game, "HateBit");
       Assert.DoesNotContain("Credits(Clone)/CreditsOverlay", game.screen);
       Assert.Contains("Hate Bit loses.", game.screen);
       Assert.Empty(Engine.Errors);
@@ -55,9 +54,7 @@ public class EndingTests
 
    [Fact]
    public void OptionsCreditsRollOnlyTheCreditsThenReturnToTheMainMenu() {
-      Game game = new Game();
-      PlayerPrefs.SetInt("tutorial_complete", 1);
-      game.Do("tap TapToStartButton");
+      Game game = Game.AtMainMenu();
       game.Do("tap OptionsButton");
       game.Do("tap CreditsButton");
       Assert.Contains("tap   Credits(Clone)/CreditsOverlay", game.screen);

@@ -31,4 +31,43 @@ public class Game
       screen = console.Run(command);
       return screen;
    }
+
+   /// <summary>
+   /// A new player past the tutorial, with that much XP saved, taps the title to the main menu.
+   /// </summary>
+   public static Game AtMainMenu(int xp = 0, bool development = false) {
+      Game game = new Game(null, development);
+      PlayerPrefs.SetInt("tutorial_complete", 1);
+      if( xp > 0 ) {
+         The.One.persistenceMgr.xp = xp;
+         The.One.persistenceMgr.SavePrefs();
+         The.One.xpMgr.RefreshLevelInfo();
+      }
+      game.Do("tap TapToStartButton");
+      return game;
+   }
+
+   /// <summary>
+   /// From the main menu into the battle against that commander with deck 1.
+   /// </summary>
+   public Game Battle(string commander = "Fancybot") {
+      Do("tap " + commander + "Button");
+      Do("tap Deck1Button");
+      return this;
+   }
+
+   /// <summary>
+   /// The program started again on the same data folder. A new scene clears Engine.Errors, so
+   /// those of the run before must be none.
+   /// </summary>
+   public static GameConsole Restart(bool development = false) {
+      Xunit.Assert.Empty(Engine.Errors);
+      GameConsole console = new GameConsole(Application.persistentDataPath, development);
+      console.Start();
+      return console;
+   }
+
+   public static string DataFile(string name) {
+      return Path.Combine(Application.persistentDataPath, name);
+   }
 }

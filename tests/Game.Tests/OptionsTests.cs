@@ -4,35 +4,9 @@ using Xunit;
 
 public class OptionsTests
 {
-   static Game AtMainMenu() {
-      Game game = new Game();
-      PlayerPrefs.SetInt("tutorial_complete", 1);
-      game.Do("tap TapToStartButton");
-      return game;
-   }
-
-   static Game InBattle() {
-      Game game = AtMainMenu();
-      game.Do("tap FancybotButton");
-      game.Do("tap Deck1Button");
-      return game;
-   }
-
-   static string DataFile(string name) {
-      return Path.Combine(Application.persistentDataPath, name);
-   }
-
-   /// <summary>A new start of the scene on the same data folder, as the program started again (the first run clean).</summary>
-   static GameConsole Restarted() {
-      Assert.Empty(Engine.Errors);
-      GameConsole console = new GameConsole(Application.persistentDataPath);
-      console.Start();
-      return console;
-   }
-
    [Fact]
    public void VolumesSetInTheOptionsAreAppliedSavedAndHoldAfterANewStart() {
-      Game game = AtMainMenu();
+      Game game = Game.AtMainMenu();
       game.Do("tap OptionsButton");
       game.Do("slide MusicVolumeSlider 0.25");
       game.Do("slide SoundFXVolumeSlider 0.5");
@@ -40,7 +14,7 @@ public class OptionsTests
       game.Do("tap OptionsOverlay");
       Assert.DoesNotContain("MusicVolumeSlider", game.screen);
 
-      GameConsole console = Restarted();
+      GameConsole console = Game.Restart();
       Assert.Equal(0.25f, The.One.soundMgr.themeMainSource.volume);
       Assert.Equal(0.5f, The.One.soundMgr.buttonSource.volume);
       console.Run("tap TapToStartButton");
@@ -52,33 +26,33 @@ public class OptionsTests
 
    [Fact]
    public void TurboIsSavedAndTheEnemyThenPlaysItsCardsWithoutShowingThem() {
-      Game game = AtMainMenu();
+      Game game = Game.AtMainMenu();
       game.Do("tap OptionsButton");
       game.Do("tap TurboModeToggle");
       game.Do("key escape");
 
-      GameConsole console = Restarted();
+      GameConsole console = Game.Restart();
       Assert.True(The.One.persistenceMgr.isTurboMode);
       console.Run("tap TapToStartButton");
       console.Run("tap FancybotButton");
       Assert.DoesNotContain("TAP TO CONTINUE", console.Run("tap Deck1Button"));
-      Assert.Contains("YellowTeam ", File.ReadAllText(DataFile("gamelog.txt")));
+      Assert.Contains("YellowTeam ", File.ReadAllText(Game.DataFile("gamelog.txt")));
       Assert.Empty(Engine.Errors);
    }
 
    [Fact]
    public void RestartAfterItsConfirmationDeletesTheAutosaveAndBeginsTheSameBattle() {
-      Game game = InBattle();
+      Game game = Game.AtMainMenu().Battle();
       game.Do("tap OptionButton/Button");
       game.Do("tap RestartButton");
-      Assert.True(File.Exists(DataFile("asg.txt")));
+      Assert.True(File.Exists(Game.DataFile("asg.txt")));
 
       ControlInput.Tap(game.console.Find("RestartPopup/OkayButton"));
-      Assert.False(File.Exists(DataFile("asg.txt")));
+      Assert.False(File.Exists(Game.DataFile("asg.txt")));
       game.console.Settle();
 
       Assert.Equal(EnemyCommander.Fancybot, The.One.gameMgr.opposingCommander);
-      Assert.Equal(2, File.ReadAllText(DataFile("gamelog.txt")).Split("started a match with FANCYBOT").Length - 1);
+      Assert.Equal(2, File.ReadAllText(Game.DataFile("gamelog.txt")).Split("started a match with FANCYBOT").Length - 1);
       Assert.Contains("CommanderYellow/hpText: 10", game.screen);
       Assert.Equal(1f, Time.timeScale);
       Assert.Empty(Engine.Errors);
@@ -86,21 +60,21 @@ public class OptionsTests
 
    [Fact]
    public void QuitAfterItsConfirmationDeletesTheAutosaveAndReturnsToTheMainMenu() {
-      Game game = InBattle();
+      Game game = Game.AtMainMenu().Battle();
       game.Do("key escape");
       game.Do("tap QuitButton");
       game.Do("tap QuitPopup/OkayButton");
 
       Assert.Contains("FancybotButton", game.screen);
       Assert.DoesNotContain("Battle(Clone)", game.screen);
-      Assert.False(File.Exists(DataFile("asg.txt")));
+      Assert.False(File.Exists(Game.DataFile("asg.txt")));
       Assert.Equal(1f, Time.timeScale);
       Assert.Empty(Engine.Errors);
    }
 
    [Fact]
    public void RateAndFeedbackOpenTheirAddressesAndCloudSyncShowsTheWaitAndItsMessages() {
-      Game game = AtMainMenu();
+      Game game = Game.AtMainMenu();
       StringWriter log = new StringWriter();
       Engine.Log = log;
       game.Do("tap OptionsButton");
@@ -134,7 +108,7 @@ public class OptionsTests
 
    [Fact]
    public void EscapeInABattlePausesItAndAgainSavesTheChangesAndResumesIt() {
-      Game game = InBattle();
+      Game game = Game.AtMainMenu().Battle();
       game.Do("key escape");
       Assert.Equal(0f, Time.timeScale);
       game.Do("slide SoundFXVolumeSlider 0.3");
@@ -149,10 +123,10 @@ public class OptionsTests
 
    [Fact]
    public void ABattleWritesItsLinesToTheGameLogInTheDataFolder() {
-      Game game = InBattle();
+      Game game = Game.AtMainMenu().Battle();
       game.Do("tap TapToContinueButton");
 
-      string[] lines = File.ReadAllLines(DataFile("gamelog.txt"));
+      string[] lines = File.ReadAllLines(Game.DataFile("gamelog.txt"));
       Assert.EndsWith("> PLAYER 1 started a match with FANCYBOT", lines[0]);
       Assert.Contains(lines, line => line.Contains("> YellowTeam "));
       Assert.Empty(Engine.Errors);
@@ -180,12 +154,12 @@ public class OptionsTests
       for( int i = 1; i <= 60; i++ ) {
          The.One.gameLogMgr.WriteLine("line " + i);
       }
-      Restarted();
+      Game.Restart();
       for( int i = 61; i <= 105; i++ ) {
          The.One.gameLogMgr.WriteLine("line " + i);
       }
 
-      string[] lines = File.ReadAllLines(DataFile("gamelog.txt"));
+      string[] lines = File.ReadAllLines(Game.DataFile("gamelog.txt"));
       Assert.Equal(GameLogMgr.maxLogFileLines, lines.Length);
       Assert.EndsWith("> line 6", lines[0]);
       Assert.EndsWith("> line 105", lines[99]);

@@ -5,31 +5,8 @@ using Xunit;
 
 public class SaveTests
 {
-   /// <summary>
-   /// The battle against Fancybot with deck 1, the tutorial skipped, up to the enemy's first card
-   /// shown (it has chosen it and saved).
-   /// </summary>
-   static Game StartBattle() {
-      Game game = new Game();
-      PlayerPrefs.SetInt("tutorial_complete", 1);
-      Random.InitState(1);
-      game.Do("tap TapToStartButton");
-      game.Do("tap FancybotButton");
-      game.Do("tap Deck1Button");
-      return game;
-   }
-
-   /// <summary>
-   /// Quits (drops the scene) and starts the program again on the same data folder.
-   /// </summary>
-   static GameConsole Restart() {
-      GameConsole console = new GameConsole(Application.persistentDataPath);
-      console.Start();
-      return console;
-   }
-
    static string[] Sorted(string file) {
-      return File.ReadAllLines(Path.Combine(Application.persistentDataPath, file)).OrderBy(l => l).ToArray();
+      return File.ReadAllLines(Game.DataFile(file)).OrderBy(l => l).ToArray();
    }
 
    static string[] Lines(string screen, string part) {
@@ -55,13 +32,16 @@ public class SaveTests
 
    [Fact]
    public void ABattleQuitMidwayComesBackAsItWasAndGoesOn() {
-      Game game = StartBattle();
+      // Seeded so that the first hand holds a troop a numeral pays.
+      Game game = Game.AtMainMenu();
+      Random.InitState(1);
+      // Up to the enemy's first card shown: it has chosen it and saved.
+      game.Battle();
       string[] enemyCard = Lines(game.screen, "CombatCardExpanded(Clone)/positioner/CardShell(Clone)/cardNameLabel");
       Assert.Single(enemyCard);
-      Assert.Empty(Engine.Errors);
 
       // Quit while the enemy shows its card: it comes back with the same card and goes on.
-      GameConsole console = Restart();
+      GameConsole console = Game.Restart();
       string screen = console.Run("wait 5");
       Assert.Equal(enemyCard, Lines(screen, "CombatCardExpanded(Clone)/positioner/CardShell(Clone)/cardNameLabel"));
       for( int i = 0; i < 8 && screen.Contains("TAP TO CONTINUE"); i++ ) {
@@ -76,9 +56,8 @@ public class SaveTests
       screen = console.Run("tap LaneButtonB");
       Assert.Contains("_LaneB_ZoneBlueTube", screen);
       string[] saved = Sorted("asg.txt");
-      Assert.Empty(Engine.Errors);
 
-      console = Restart();
+      console = Game.Restart();
       string resumed = console.Run("wait 3");
       The.One.persistenceMgr.SaveGameInProgress("resumed.txt");
       Assert.Equal(saved, Sorted("resumed.txt"));
@@ -92,10 +71,7 @@ public class SaveTests
 
    [Fact]
    public void AVictoryQuitDuringTheDebriefShowsTheSameLootWithoutAddingItAgain() {
-      Game game = new Game(development: true);
-      PlayerPrefs.SetInt("tutorial_complete", 1);
-      Random.InitState(1);
-      game.Do("tap TapToStartButton");
+      Game game = Game.AtMainMenu(development: true);
       game.Do("tap OptionsButton");
       game.Do("tap DevOptionsButton");
       // Quit once the first two loot slots have dropped, before the debrief ends.
@@ -104,28 +80,26 @@ public class SaveTests
       string[] loot = Lines(game.console.Screen(), "Debrief(Clone)/Victory/Loot/");
       string library = PlayerPrefs.GetString("player1_library") + "|" + PlayerPrefs.GetString("player1_library_numerals");
       Assert.Equal(2, loot.Count(l => l.Contains("cardNameLabel") || l.Contains("NumeralCard")));
-      Assert.Empty(Engine.Errors);
 
-      GameConsole console = Restart();
+      GameConsole console = Game.Restart();
       string screen = console.Run("wait 10");
       Assert.Equal(loot, Lines(screen, "Debrief(Clone)/Victory/Loot/"));
       Assert.Equal(library, PlayerPrefs.GetString("player1_library") + "|" + PlayerPrefs.GetString("player1_library_numerals"));
       Assert.Contains("TOTAL XP EARNED", screen);
 
       Assert.Contains("LVL:", console.Run("tap MainMenuButton"));
-      Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "dbv.txt")));
-      Assert.Empty(Engine.Errors);
-      Assert.Contains("TAP TO START", Restart().Screen());
+      Assert.False(File.Exists(Game.DataFile("dbv.txt")));
+      Assert.Contains("TAP TO START", Game.Restart().Screen());
    }
 
    [Fact]
    public void AnAutosaveLackingATagIsRefusedAndTheGameStartsAtTheTitle() {
-      StartBattle();
+      Game.AtMainMenu().Battle();
       Assert.True(The.One.persistenceMgr.ValidAutoSaveExists);
-      string file = Path.Combine(Application.persistentDataPath, "asg.txt");
+      string file = Game.DataFile("asg.txt");
       File.WriteAllLines(file, File.ReadAllLines(file).Where(l => !l.StartsWith("bm-dclb\t")));
 
       Assert.False(The.One.persistenceMgr.ValidAutoSaveExists);
-      Assert.Contains("TAP TO START", Restart().Screen());
+      Assert.Contains("TAP TO START", Game.Restart().Screen());
    }
 }

@@ -18,9 +18,7 @@ public class StartTests
 
    [Fact]
    public void EscapeOnTheMainMenuAsksBeforeExiting() {
-      Game game = new Game();
-      PlayerPrefs.SetInt("tutorial_complete", 1);
-      game.Do("tap TapToStartButton");
+      Game game = Game.AtMainMenu();
 
       game.Do("key escape");
       Assert.Contains("ExitConfirm/ExitOverlay/OkayButton", game.screen);

@@ -7,7 +7,7 @@ public class StoreTests
    [Fact]
    public void BuyingFromTheDebriefsFunClubIsRefusedAndUnlocksNothing() {
       Game game = EndingTests.Veteran();
-      EndingTests.Win(game, "FancybotButton");
+      EndingTests.Win(game, "Fancybot");
       game.Do("wait 20");
       game.Do("tap FunClubJoinButton");
       Assert.Contains("tap   Store(Clone)/shadownerd/BuyButton", game.screen);
@@ -27,9 +27,7 @@ public class StoreTests
 
    [Fact]
    public void APaidShadowNerdPackIsSavedAndTheMainMenuOffersItsBattle() {
-      Game game = new Game();
-      PlayerPrefs.SetInt("tutorial_complete", 1);
-      game.Do("tap TapToStartButton");
+      Game game = Game.AtMainMenu();
       game.Do("tap StoreButton");
       Billing.PayForTest("shadownerd");
 

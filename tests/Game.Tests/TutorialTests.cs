@@ -74,9 +74,7 @@ public class TutorialTests
 
    [Fact]
    public void OptionsTutorialButtonStartsItAgainAndQuittingResetsIt() {
-      Game game = new Game();
-      PlayerPrefs.SetInt("tutorial_complete", 1);
-      game.Do("tap TapToStartButton");
+      Game game = Game.AtMainMenu();
       game.Do("tap OptionsButton");
       game.Do("tap TutorialButton");
       Assert.Contains(Bubble + "Tap the 1.", game.screen);
