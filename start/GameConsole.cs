@@ -168,6 +168,14 @@ public class GameConsole
          } else if( texts.Length > 0 ) {
             lines.Add("text  " + PathOf(go) + ": " + texts);
          }
+         if( go.name == "costAnchorGO" && t.childCount > 0 ) {
+            // A card's cost is drawn with one digit sprite a character (CombatCard.Redraw).
+            string cost = "";
+            foreach( Transform digit in t ) {
+               cost += digit.gameObject.name.Replace("(Clone)", "").Replace("neg", "-");
+            }
+            lines.Add("text  " + PathOf(go) + ": cost " + cost);
+         }
       }
       foreach( Transform child in t ) {
          Describe(child, lines);

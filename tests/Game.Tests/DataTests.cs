@@ -88,4 +88,14 @@ public class DataTests
          File.Delete(file);
       }
    }
+
+   [Fact]
+   public void ACardIsFoundByItsCode() {
+      new Game();
+      Card grunt = The.One.csvMgr.GetCard("SMC GRUNT");
+
+      // First letter, Base64 of "SMC GRUNT" without '+', '/', '=', last letter.
+      Assert.Equal("SU01DIEdSVU5UT", grunt.code);
+      Assert.Equal("SMC GRUNT", The.One.csvMgr.GetCard(grunt.code).cardName);
+   }
 }
