@@ -70,7 +70,7 @@ public class BattleEndTests
       // Level 3, so Stardog can be fought; beating him unlocks CPL KRAK.
       Game game = Game.AtMainMenu(2900);
       // Seeded for a battle in which a COMMANDO reaches the enemy tube.
-      UnityEngine.Random.InitState(3);
+      UnityEngine.Random.InitState(66);
       game.Battle("Stardog");
       B.CommanderBlue.currentHp = 30;
       int score = 0;
@@ -177,7 +177,7 @@ public class BattleEndTests
       Assert.True(Engine.RunUntil(() => B.bonusMgr.starNerdBonusButton.gameObject.activeInHierarchy, 5));
       Assert.Equal(score + 10 * troops[0].card.metaCost + 100 + 20 * troops[1].card.metaCost + 250 + 200 + 300, B.scoreMgr.currentScore);
       Assert.True(Engine.RunUntil(() => B.turnMgr.currentTeam == Team.YellowTeam, 30));
-      // Both Calculords used the whole calculator: 4 + 5 numerals this turn.
+      // Both Calculord bonuses used the whole calculator: 4 + 5 numerals this turn.
       Assert.Equal(9, B.calculordRatingMgr.calculordRating);
       Assert.Equal(1, B.calculordRatingMgr.roundCount);
       Assert.Empty(Engine.Errors);
@@ -468,6 +468,8 @@ public class BattleEndTests
    [Fact]
    public void LootGoesIntoTheSavedLibraryUnlessThreeAreOwnedAndTheClubSlotNeedsItsSku() {
       Game game = Game.AtMainMenu();
+      // The starter deck holds two SMC GRUNT; a third is owned as after the tutorial's loot.
+      The.One.deckMgr.AddCardToLibrary("SMC GRUNT");
       Debrief debrief = The.One.debrief;
       The.One.gameMgr.opposingCommander = EnemyCommander.Fancybot;
       int cards = Saved("player1_library").Count, numerals = Saved("player1_library_numerals").Count;

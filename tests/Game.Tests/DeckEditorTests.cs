@@ -27,11 +27,11 @@ public class DeckEditorTests
       Game game = InEditor(true);
       game.Do("tap Deck1Background");
       Assert.Contains("DeckNameLabel: DECK 2", game.screen);
-      foreach( string card in new string[] { "SUPPORT_GUNNER", "SUPPORT_GUNNER", "SUPPORT_GUNNER", "SMC_RUNNER", "SMC_RUNNER", "SMC_BUNKER", "SMC_BUNKER",
+      foreach( string card in new string[] { "SUPPORT_GUNNER", "SUPPORT_GUNNER", "SUPPORT_GUNNER", "SMC_RUNNER", "SMC_RUNNER", "SMC_RUNNER", "SMC_BUNKER", "SMC_BUNKER", "SMC_BUNKER",
                                               "GUNG_HO!", "GUNG_HO!", "MEDIC_DISPATCH!", "MEDIC_DISPATCH!", "FIRE_AT_WILL!", "FIRE_AT_WILL!", "PUSH_THROUGH!" } ) {
          game.Do("tap DeckScrollList/" + card + "/CardShell(Clone)/Button");
       }
-      Assert.Contains("statsLabel: CARDS: 6 | OFFENSIVE: 6", game.screen);
+      Assert.Contains("statsLabel: CARDS: 4 | OFFENSIVE: 4", game.screen);
       game.Do("tap SaveButton");
       game.Do("tap ExitButton");
       Assert.DoesNotContain("DeckEditor(Clone)", game.screen);

@@ -34,7 +34,7 @@ public class SaveTests
    public void ABattleQuitMidwayComesBackAsItWasAndGoesOn() {
       // Seeded so that the first hand holds a troop a numeral pays.
       Game game = Game.AtMainMenu();
-      Random.InitState(1);
+      Random.InitState(2);
       // Up to the enemy's first card shown: it has chosen it and saved.
       game.Battle();
       string[] enemyCard = Lines(game.screen, "CombatCardExpanded(Clone)/positioner/CardShell(Clone)/cardNameLabel");

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -36,6 +37,12 @@ public class TutorialTests
       game.Do("tap FightButton/Button");
 
       Assert.Contains("TUTORIAL COMPLETE", game.screen);
+      // The loot is the two cards themselves, not surplus XP, and they join the saved library.
+      foreach( string name in new[] { "COMMANDO", "SMC GRUNT" } ) {
+         Assert.Matches("Victory/Loot/[^/\n]+/cardNameLabel: " + name + "\n", game.screen);
+         Assert.Equal(3, PlayerPrefs.GetString("player1_library").Split(',').Count(n => n == name));
+      }
+      Assert.DoesNotContain("SURPLUS", game.screen);
       Assert.Equal(1, PlayerPrefs.GetInt("tutorial_complete", 0));
       game.Do("tap MainMenuButton");
       Assert.Contains("FancybotButton", game.screen);
