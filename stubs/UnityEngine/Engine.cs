@@ -75,18 +75,18 @@ namespace UnityEngine
          Input.BeginFrame();
          RunStarts();
          foreach( MonoBehaviour b in behaviours.ToArray() ) {
-            if( b.started && Live(b) && b.enabled ) Call(b, "Update");
+            if( b.started && Live(b) ) Call(b, "Update");
          }
          if( FrameUpdate != null ) Catch(FrameUpdate);
          foreach( Coroutine c in coroutines.ToArray() ) {
             if( !c.done && c.waitFor == null && c.endOfFrame < 0 && frame >= c.waitFrame && time >= c.waitTime - 1e-6 ) Advance(c);
          }
          foreach( MonoBehaviour b in behaviours.ToArray() ) {
-            if( b.started && Live(b) && b.enabled ) Call(b, "LateUpdate");
+            if( b.started && Live(b) ) Call(b, "LateUpdate");
          }
          GUI.BeginFrame();
          foreach( MonoBehaviour b in behaviours.ToArray() ) {
-            if( b.started && Live(b) && b.enabled ) Call(b, "OnGUI");
+            if( b.started && Live(b) ) Call(b, "OnGUI");
          }
          GUI.EndFrame();
          atEndOfFrame = true;
@@ -145,7 +145,7 @@ namespace UnityEngine
          while( any ) {
             any = false;
             foreach( MonoBehaviour b in behaviours.ToArray() ) {
-               if( b.started || !Live(b) || !b.enabled ) continue;
+               if( b.started || !Live(b) ) continue;
                b.started = any = true;
                MethodInfo m = Method(b.GetType(), "Start");
                if( m == null ) continue;

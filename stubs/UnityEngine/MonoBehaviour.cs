@@ -19,9 +19,6 @@ namespace UnityEngine
 
    public class Behaviour : Component
    {
-      internal bool enabledRaw = true;
-
-      public bool enabled { get { return enabledRaw; } }
    }
 
    public class MonoBehaviour : Behaviour

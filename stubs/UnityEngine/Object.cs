@@ -81,7 +81,6 @@ namespace UnityEngine
          foreach( Component c in original.components ) {
             if( c is Transform ) continue;
             Component made = go.AddComponentRaw(c.GetType());
-            if( c is Behaviour ) ((Behaviour)made).enabledRaw = ((Behaviour)c).enabledRaw;
             map[c] = made;
          }
          foreach( Transform child in from.children ) CloneObjects(child.gameObject, to, map);

@@ -21,18 +21,15 @@ namespace UnityEngine
 
    public class Collider : Component
    {
-      public bool enabled = true;
-
       internal virtual bool Holds(float x, float y) { return false; }
    }
 
    public class BoxCollider : Collider
    {
-      public Vector3 center;
       public Vector3 size = Vector3.one;
 
       internal override bool Holds(float x, float y) {
-         Vector3 c = transform.TransformPoint(center);
+         Vector3 c = transform.position;
          Vector3 s = Vector3.Scale(size, transform.lossyScale);
          return System.Math.Abs(x - c.x) <= System.Math.Abs(s.x) / 2 && System.Math.Abs(y - c.y) <= System.Math.Abs(s.y) / 2;
       }
@@ -40,13 +37,13 @@ namespace UnityEngine
 
    public static class Physics
    {
-      /// <summary>Every enabled collider of an active object whose box holds the ray's origin (x, y).</summary>
+      /// <summary>Every collider of an active object whose box holds the ray's origin (x, y).</summary>
       public static RaycastHit[] RaycastAll(Ray ray) {
          List<RaycastHit> hits = new List<RaycastHit>();
          foreach( GameObject go in Engine.objects ) {
             if( go.destroyed || !go.activeInHierarchy ) continue;
             foreach( Component c in go.components ) {
-               if( c is Collider && ((Collider)c).enabled && ((Collider)c).Holds(ray.origin.x, ray.origin.y) ) hits.Add(new RaycastHit((Collider)c));
+               if( c is Collider && ((Collider)c).Holds(ray.origin.x, ray.origin.y) ) hits.Add(new RaycastHit((Collider)c));
             }
          }
          return hits.ToArray();

@@ -7,11 +7,11 @@ namespace UnityEngine
    {
       public float orthographicSize = 5;
 
-      /// <summary>The first enabled camera of an active object: the one the scene made.</summary>
+      /// <summary>The first camera of an active object: the one the scene made.</summary>
       public static Camera main {
          get {
             foreach( Camera c in Engine.cameras ) {
-               if( !c.destroyed && c.enabled && c.gameObject.activeInHierarchy ) return c;
+               if( !c.destroyed && c.gameObject.activeInHierarchy ) return c;
             }
             return null;
          }
