@@ -999,8 +999,6 @@ public class Battlefield : MonoBehaviour {
 			for(LaneID laneID = LaneID.A; laneID <= LaneID.C; laneID++) {
 				int pushDiff = pushCounts[laneID][The.One.battleMgr.turnMgr.currentTeam] - pushCounts[laneID][Util.GetOtherTeam(The.One.battleMgr.turnMgr.currentTeam)];
 				if(pushDiff > 0) {
-					// Unlike in DeployTroop, any structure sets the crush zone here, whichever
-					// team owns it.
 					Zone crushyZone = battleLanes.zoneDict[laneID][ZoneID.YellowTube];
 					if(The.One.battleMgr.turnMgr.currentTeam == Team.YellowTeam) {
 						crushyZone = battleLanes.zoneDict[laneID][ZoneID.BlueTube];
@@ -1010,7 +1008,7 @@ public class Battlefield : MonoBehaviour {
 						for(int j = 1; j <= 19; j++) {
 							Zone zone = battleLanes.zoneDict[laneID][(ZoneID)j];
 							if(zone != null) {
-								if(zone.ContainsStructure) {
+								if(zone.ContainsStructure && zone.ContainsEnemy(Team.BlueTeam)) {
 									crushyZone = zone.LeftNeighbor;
 								}
 							}
@@ -1019,7 +1017,7 @@ public class Battlefield : MonoBehaviour {
 						for(int j = 19; j >= 1; j--) {
 							Zone zone = battleLanes.zoneDict[laneID][(ZoneID)j];
 							if(zone != null) {
-								if(zone.ContainsStructure) {
+								if(zone.ContainsStructure && zone.ContainsEnemy(Team.YellowTeam)) {
 									crushyZone = zone.RightNeighbor;
 								}
 							}

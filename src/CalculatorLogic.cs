@@ -360,6 +360,15 @@ public class CalculatorLogic : MonoBehaviour
             foreach (Numeral numeral in cardHandNumerals.numerals)
                 numeral.Clear();
 
+            // Clearing gives back the operators that an overload took.
+            if (isOverloaded)
+            {
+                isOverloaded = false;
+                dashboardRight.addButton.uiButton.controlIsEnabled = true;
+                dashboardRight.subtractButton.uiButton.controlIsEnabled = true;
+                dashboardRight.multiplyButton.uiButton.controlIsEnabled = true;
+            }
+
             The.One.battleMgr.cardHand.EnableAllCards(); 
         }
     }

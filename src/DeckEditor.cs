@@ -64,6 +64,17 @@ public class DeckEditor : MonoBehaviour
       ColourSortLabels();
       SetNumberEditor(false);
       ShowDeck(1);
+      // Until the overview has been seen, it shows over the editor.
+      l.overviewOverlay.gameObject.SetActive(The.One.persistenceMgr.deckEditorOverviewStep > 0);
+   }
+
+   /// <summary>
+   /// A tap closes the overview for good: later visits go straight to the editor.
+   /// </summary>
+   public void OverviewTapped() {
+      layout.overviewOverlay.gameObject.SetActive(false);
+      The.One.persistenceMgr.deckEditorOverviewStep = 0;
+      The.One.persistenceMgr.SavePrefs();
    }
 
    /// <summary>

@@ -427,6 +427,16 @@ public class OptionsMenu : MonoBehaviour
 
 	public void BattlefieldTestButtonTapped()
 	{
+		StartCoroutine(BattlefieldTestLoop());
+	}
+
+	/// <summary>
+	/// Clears the battle in progress as RestartLoop does, since the test board expects an empty one.
+	/// </summary>
+	public IEnumerator BattlefieldTestLoop()
+	{
+		Time.timeScale = 1f;
+		yield return StartCoroutine(The.One.gameMgr.EndCombatLoop());
 		Hide();
 		The.One.battlefieldTests.StartCoroutine(The.One.battlefieldTests.OpenDevBattlefield());
 	}
@@ -593,6 +603,8 @@ public class OptionsMenu : MonoBehaviour
 
 	public void ViewLogButtonTapped()
 	{
+		string logPath = Application.persistentDataPath + "/gamelog.txt";
+		ShowModalWait(System.IO.File.Exists(logPath) ? System.IO.File.ReadAllText(logPath) : string.Empty, false, true, "HideModalWait");
 	}
 
 	/// <summary>

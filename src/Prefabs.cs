@@ -82,6 +82,12 @@ public static class Prefabs
       });
       Resources.Register("Prefabs/TutorialArrowAngled", () => Sprite("TutorialArrowAngled", true).gameObject);
       Resources.Register("Prefabs/TutorialArrowStraight", () => Sprite("TutorialArrowStraight", true).gameObject);
+
+      // A blank portrait for each card of the cards table, under the name the cards load it by.
+      foreach( CsvCard card in CsvReaderX.GetCsvCardsArray() ) {
+         string portrait = card.role == "T" ? "Tactics/" + card.name.Replace("!", string.Empty).Replace("'", string.Empty) : card.name;
+         Resources.Register("Prefabs/CardPortraits/" + portrait, () => Sprite("Portrait", false).gameObject);
+      }
    }
 
    /// <summary>
@@ -345,6 +351,7 @@ public static class Prefabs
       l.NumberEditorHelpLabel = Label("NumberEditorHelpLabel", glass, "TAP A NUMERAL TO ADD OR REMOVE IT; 1 TO 10 ARE ALWAYS DEALT");
       l.HelpLabel.transform.localPosition = l.NumberEditorHelpLabel.transform.localPosition = new Vector3(237, -55, 0);
       l.numeralCardTemplateGO = Make<UIButton>("NumeralCard", go).gameObject;
+      l.overviewOverlay = Button("overviewOverlay", go, editor, "OverviewTapped");
       return Filled(editor);
    }
 

@@ -1843,11 +1843,11 @@ public class TroopSprite : MonoBehaviour {
 	
 	//push: push one time
 	public void Retreat(bool push = false) {
-		// Leaves the state as Moving when there is no zone behind. Callers should not rely on it
-		// going back to Default.
-		_state = State.Moving;
+		// A troop with no zone behind, or only a base, stays where it is.
+		_state = State.Default;
 		
-		if(aftZone != null) {
+		if(aftZone != null && !aftZone.IsBase) {
+			_state = State.Moving;
 			if(!aftZone.IsOccupied) {
 				StartCoroutine(AnimateRetreating());
 			}

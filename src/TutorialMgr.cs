@@ -63,7 +63,12 @@ public class TutorialMgr : MonoBehaviour
       yield return StartCoroutine(Await(Step.Card, "Tap the COMMANDO. It costs 3.", The.One.tutorialArrowAngledPool, _card.transform));
       _card.tapEnabled = false;
 
+      // Only the lane the arrow points at responds.
+      b.deploymentMgr.laneButtonA.tapEnabled = false;
+      b.deploymentMgr.laneButtonC.tapEnabled = false;
       yield return StartCoroutine(Await(Step.Lane, "Tap a lane to deploy it.", The.One.tutorialArrowStraightPool, b.deploymentMgr.laneButtonB.transform));
+      b.deploymentMgr.laneButtonA.tapEnabled = true;
+      b.deploymentMgr.laneButtonC.tapEnabled = true;
       yield return StartCoroutine(Await(Step.Deployed, null, null, null));
 
       b.dashboard.fightButton.controlIsEnabled = true;

@@ -96,8 +96,18 @@ public class GameConsole
          Settle();
          return "pressed " + Rest(line, 1);
       }
+      if( go == null && command == "type" && GUI.drawnFields.ContainsKey(path) ) {
+         GUI.Type(path, Rest(line, 2));
+         Settle();
+         return "typed into " + path;
+      }
       if( go == null ) {
          return error;
+      }
+      // Only what the screen lists takes input.
+      string tapped = PathOf(go);
+      if( !go.activeInHierarchy || !InView(go) || !ControlInput.IsControl(go) || !Responds(go.GetComponent<UIControl>()) ) {
+         return tapped + " is not on screen";
       }
       bool delivered;
       switch( command ) {
@@ -109,10 +119,10 @@ public class GameConsole
       default: delivered = ControlInput.Type(go, Rest(line, 2)); break;
       }
       if( !delivered ) {
-         return PathOf(go) + " took no input (not a control, disabled or inactive)";
+         return tapped + " took no input (disabled)";
       }
       Settle();
-      return command + " " + PathOf(go);
+      return command + " " + tapped;
    }
 
    /// <summary>
@@ -142,6 +152,9 @@ public class GameConsole
       }
       foreach( string label in GUI.drawnButtons ) {
          lines.Add("gui   " + label);
+      }
+      foreach( KeyValuePair<string, string> field in GUI.drawnFields ) {
+         lines.Add("gui   " + field.Key + " (type): " + field.Value);
       }
       StringBuilder sb = new StringBuilder();
       for( int i = 0; i < lines.Count; i++ ) {
@@ -175,6 +188,16 @@ public class GameConsole
                cost += digit.gameObject.name.Replace("(Clone)", "").Replace("neg", "-");
             }
             lines.Add("text  " + PathOf(go) + ": cost " + cost);
+         }
+         CardCatalogListItem item = go.GetComponent<CardCatalogListItem>();
+         if( item != null ) {
+            // A catalog item shows its card's portrait and a tick a copy (CardCatalogListItem.Configure).
+            string card = "";
+            foreach( Transform child in t ) {
+               card = child.gameObject.name.EndsWith("(Clone)") ? child.gameObject.name.Replace("(Clone)", "") : card;
+            }
+            int ticks = (item.checkmark1GO.activeSelf ? 1 : 0) + (item.checkmark2GO.activeSelf ? 1 : 0) + (item.checkmark3GO.activeSelf ? 1 : 0);
+            lines.Add("text  " + PathOf(go) + ": card " + card + ", ticks " + ticks);
          }
       }
       foreach( Transform child in t ) {

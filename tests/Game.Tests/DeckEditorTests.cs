@@ -27,17 +27,18 @@ public class DeckEditorTests
       Game game = InEditor(true);
       game.Do("tap Deck1Background");
       Assert.Contains("DeckNameLabel: DECK 2", game.screen);
-      foreach( string card in new string[] { "SUPPORT_GUNNER", "SUPPORT_GUNNER", "SUPPORT_GUNNER", "SMC_RUNNER", "SMC_RUNNER", "SMC_RUNNER", "SMC_BUNKER", "SMC_BUNKER", "SMC_BUNKER",
+      foreach( string card in new string[] { "SUPPORT_GUNNER", "SUPPORT_GUNNER", "SUPPORT_GUNNER", "SMC_RUNNER", "SMC_RUNNER", "SMC_RUNNER", "slide", "SMC_BUNKER", "SMC_BUNKER", "SMC_BUNKER",
                                               "GUNG_HO!", "GUNG_HO!", "MEDIC_DISPATCH!", "MEDIC_DISPATCH!", "FIRE_AT_WILL!", "FIRE_AT_WILL!", "PUSH_THROUGH!" } ) {
-         game.Do("tap DeckScrollList/" + card + "/CardShell(Clone)/Button");
+         // The rest of the deck is scrolled into view.
+         game.Do(card == "slide" ? "slide DeckSlider 1" : "tap DeckScrollList/" + card + "/CardShell(Clone)/Button");
       }
       Assert.Contains("statsLabel: CARDS: 4 | OFFENSIVE: 4", game.screen);
       game.Do("tap SaveButton");
       game.Do("tap ExitButton");
-      Assert.DoesNotContain("DeckEditor(Clone)", game.screen);
+      Assert.DoesNotContain("  tap   DeckEditor(Clone)", game.screen);
       Assert.False(The.One.hasDeckEditor);
 
-      game.Do("tap FancybotButton");
+      game.Commander("Fancybot");
       game.Do("tap Deck2Button");
 
       string[] dealt = Regex.Matches(game.screen, @"CardHandBlue/.*/cardNameLabel: (.*)").Select(m => m.Groups[1].Value.Trim()).ToArray();
@@ -77,7 +78,7 @@ public class DeckEditorTests
 
       game.Do("tap DeckScrollList/COMMANDO/CardShell(Clone)/Button");
       Assert.Contains("statsLabel: CARDS: 0 |", game.screen);
-      Assert.DoesNotContain("DeckScrollList/COMMANDO", game.screen);
+      Assert.DoesNotContain("DeckScrollList/COMMANDO/CardShell(Clone)/cardNameLabel", game.screen);
       game.Do("tap LibraryScrollList/SMC_GRUNT/CardShell(Clone)/Button");
       game.Do("tap LibraryScrollList/SMC_GRUNT/CardShell(Clone)/Button");
       Assert.Contains("statsLabel: CARDS: 2 |", game.screen);

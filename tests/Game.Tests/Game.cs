@@ -51,8 +51,18 @@ public class Game
    /// From the main menu into the battle against that commander with deck 1.
    /// </summary>
    public Game Battle(string commander = "Fancybot") {
-      Do("tap " + commander + "Button");
+      Commander(commander);
       Do("tap Deck1Button");
+      return this;
+   }
+
+   /// <summary>
+   /// Drags the star map until the commander's button is in view, then taps it.
+   /// </summary>
+   public Game Commander(string commander) {
+      float x = console.Find(commander + "Button").transform.position.x;
+      Do("drag starMapPanel " + (-x).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0");
+      Do("tap " + commander + "Button");
       return this;
    }
 

@@ -39,7 +39,7 @@ public class StoreTests
 
       game.Do("tap BackButton");
       Assert.False(game.console.Find("ShadowNerdPromoButton").activeInHierarchy);
-      game.Do("tap ShadowNerdButton");
+      game.Commander("ShadowNerd");
       Assert.Contains("tap   BattleConfirm(Clone)/Deck1Button", game.screen);
       Assert.Empty(Engine.Errors);
    }
