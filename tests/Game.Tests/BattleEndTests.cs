@@ -280,19 +280,29 @@ public class BattleEndTests
       TroopSprite crushed = Place(Team.YellowTeam, "SMC GRUNT", LaneID.A, ZoneID.YellowTube);
       TroopSprite pusher = Place(Team.BlueTeam, "COSMIUM ENGINEER", LaneID.B, ZoneID.Blue1);
       TroopSprite pushed = Place(Team.YellowTeam, "BLOK TROOPER", LaneID.B, ZoneID.Yellow1);
+      // Lane C as lane A, beside the player's own bunker.
+      Place(Team.BlueTeam, "SMC BUNKER", LaneID.C, ZoneID.Blue5);
+      Place(Team.BlueTeam, "COSMIUM ENGINEER", LaneID.C, ZoneID.Yellow7);
+      TroopSprite crushedBesideBunker = Place(Team.YellowTeam, "SMC GRUNT", LaneID.C, ZoneID.YellowTube);
 
       Fight(game);
 
       // Lane A: the engaged pusher crushes the grunt in the tube, moves in and hits the base for 1.
       Assert.Null(crushed.troop);
-      Assert.Equal(1, The.One.medalMgr.squashedUnitsYellowTotal);
+      Assert.Null(crushedBesideBunker.troop);
+      Assert.Equal(2, The.One.medalMgr.squashedUnitsYellowTotal);
       Assert.Equal(ZoneID.YellowTube, crusher.zone.ZoneID);
-      Assert.Equal(19, B.CommanderYellow.currentHp);
+      Assert.Equal(18, B.CommanderYellow.currentHp);
       // Lane B: the trooper is shoved back a zone and the pusher follows.
       Assert.Equal(ZoneID.Yellow2, pushed.zone.ZoneID);
       Assert.Equal(ZoneID.Yellow1, pusher.zone.ZoneID);
       // The enemy's turn goes on once the commander has said his line, and comes back.
       Assert.True(Engine.RunUntil(() => B.turnMgr.currentTeam == Team.BlueTeam && B.dashboard.fightButton.controlIsEnabled, 30));
+      // A troop with only its base behind it stays where it is.
+      TroopSprite inTube = Place(Team.BlueTeam, "SMC GRUNT", LaneID.A, ZoneID.BlueTube);
+      inTube.Retreat(true);
+      Assert.False(inTube.isMoving);
+      Assert.Equal(ZoneID.BlueTube, inTube.zone.ZoneID);
       Assert.Empty(Engine.Errors);
    }
 

@@ -238,6 +238,12 @@ public class BattleStartTests
       Assert.True(B.calcLogic.isOverloaded);
       Assert.True(nums[3].overloadSprite.gameObject.activeSelf);
       Assert.Contains("off   Battle(Clone)/DashboardRight/AddButton/Button", game.Do("look"));
+      // Clear gives back the operators that the overload took.
+      Tap(dash.clearButton.uiButton);
+      Tap(nums[0].buttonNormal);
+      Tap(dash.addButton.uiButton);
+      Tap(nums[1].buttonNormal);
+      Assert.Equal(7, nums[1].numeral);
       Assert.Empty(Engine.Errors);
    }
 

@@ -25,6 +25,9 @@ public class DeckEditorTests
    [Fact]
    public void ADeckBuiltAndSavedInTheEditorIsTheOneTheNextBattleDeals() {
       Game game = InEditor(true);
+      // The first visit shows the overview until it is tapped; later visits go straight to the editor.
+      Assert.Contains("tap   DeckEditor(Clone)/overviewOverlay", game.screen);
+      Assert.DoesNotContain("  tap   DeckEditor(Clone)/overviewOverlay", game.Do("tap overviewOverlay"));
       game.Do("tap Deck1Background");
       Assert.Contains("DeckNameLabel: DECK 2", game.screen);
       foreach( string card in new string[] { "SUPPORT_GUNNER", "SUPPORT_GUNNER", "SUPPORT_GUNNER", "SMC_RUNNER", "SMC_RUNNER", "SMC_RUNNER", "slide", "SMC_BUNKER", "SMC_BUNKER", "SMC_BUNKER",
@@ -37,6 +40,11 @@ public class DeckEditorTests
       game.Do("tap ExitButton");
       Assert.DoesNotContain("  tap   DeckEditor(Clone)", game.screen);
       Assert.False(The.One.hasDeckEditor);
+      Game.Restart(true);
+      game.Do("tap TapToStartButton");
+      Assert.Contains("  tap   DeckEditor(Clone)/GlassAnchorGO/MainButtonsAnchor/ExitButton", game.Do("tap DeckEditorButton"));
+      Assert.DoesNotContain("overviewOverlay", game.screen);
+      game.Do("tap ExitButton");
 
       game.Commander("Fancybot");
       game.Do("tap Deck2Button");

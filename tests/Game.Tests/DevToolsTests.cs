@@ -111,6 +111,8 @@ public class DevToolsTests
    [Fact]
    public void BattlefieldTestOpensTheFixedBoardAgainstHateBitAndItPlays() {
       Game game = InBattle();
+      // Troops in play (a bunker deployed by the player) are cleared first.
+      The.One.battleMgr.battlefield.PlaceTroop(Team.BlueTeam, The.One.csvMgr.GetCard("SMC BUNKER"), LaneID.A, ZoneID.Blue5);
       DevOptions(game, "OptionButton/Button");
       game.Do("tap BattlefieldTestButton");
       Assert.DoesNotContain("tap   OptionsMenu", game.screen);

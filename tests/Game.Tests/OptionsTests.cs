@@ -154,7 +154,7 @@ public class OptionsTests
       for( int i = 1; i <= 60; i++ ) {
          The.One.gameLogMgr.WriteLine("line " + i);
       }
-      Game.Restart();
+      GameConsole console = Game.Restart();
       for( int i = 61; i <= 105; i++ ) {
          The.One.gameLogMgr.WriteLine("line " + i);
       }
@@ -163,5 +163,13 @@ public class OptionsTests
       Assert.Equal(GameLogMgr.maxLogFileLines, lines.Length);
       Assert.EndsWith("> line 6", lines[0]);
       Assert.EndsWith("> line 105", lines[99]);
+
+      // The options' View Log shows them in its message panel until Okay.
+      PlayerPrefs.SetInt("tutorial_complete", 1);
+      console.Run("tap TapToStartButton");
+      console.Run("tap OptionsButton");
+      Assert.Contains(lines[0] + " | " + lines[1], console.Run("tap ViewLogButton"));
+      Assert.DoesNotContain("> line 105", console.Run("tap ModalWait/OkayButton"));
+      Assert.Empty(Engine.Errors);
    }
 }

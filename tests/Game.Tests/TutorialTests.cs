@@ -21,8 +21,13 @@ public class TutorialTests
       game.Do("tap Numeral1/NormalButton");
       Assert.Contains("Numeral1/label: 3", game.screen);
       game.Do("tap " + CommandoButton());
+      // Only the lane the arrow points at responds.
+      game.Do("tap LaneButtonA");
+      game.Do("tap LaneButtonC");
+      Assert.DoesNotContain("COMMANDO_Lane", game.screen);
       game.Do("tap LaneButtonB");
       Assert.Contains("COMMANDO_LaneB", game.screen);
+      Assert.True(The.One.battleMgr.deploymentMgr.laneButtonA.tapEnabled && The.One.battleMgr.deploymentMgr.laneButtonC.tapEnabled);
       game.Do("tap FightButton/Button");
 
       // Off the rails: the enemy plays its turn, then the player's turn comes round.
