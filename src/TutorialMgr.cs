@@ -66,7 +66,7 @@ public class TutorialMgr : MonoBehaviour
       // Only the lane the arrow points at responds.
       b.deploymentMgr.laneButtonA.tapEnabled = false;
       b.deploymentMgr.laneButtonC.tapEnabled = false;
-      yield return StartCoroutine(Await(Step.Lane, "Tap a lane to deploy it.", The.One.tutorialArrowStraightPool, b.deploymentMgr.laneButtonB.transform));
+      yield return StartCoroutine(Await(Step.Lane, "Tap this lane to deploy it.", The.One.tutorialArrowStraightPool, b.deploymentMgr.laneButtonB.transform));
       b.deploymentMgr.laneButtonA.tapEnabled = true;
       b.deploymentMgr.laneButtonC.tapEnabled = true;
       yield return StartCoroutine(Await(Step.Deployed, null, null, null));

@@ -107,7 +107,7 @@ public class GameConsole
       // Only what the screen lists takes input.
       string tapped = PathOf(go);
       if( !go.activeInHierarchy || !InView(go) || !ControlInput.IsControl(go) || !Responds(go.GetComponent<UIControl>()) ) {
-         return tapped + " is not on screen";
+         return tapped + " is not a control on screen";
       }
       bool delivered;
       switch( command ) {
