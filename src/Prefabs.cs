@@ -84,7 +84,7 @@ public static class Prefabs
       Resources.Register("Prefabs/TutorialArrowStraight", () => Sprite("TutorialArrowStraight", true).gameObject);
 
       // A blank portrait for each card of the cards table, under the name the cards load it by.
-      foreach( CsvCard card in CsvReaderX.GetCsvCardsArray() ) {
+      foreach( CsvCard card in CsvReaderX.GetCsvItemArray(typeof(CsvCard), "cards") ) {
          string portrait = card.role == "T" ? "Tactics/" + card.name.Replace("!", string.Empty).Replace("'", string.Empty) : card.name;
          Resources.Register("Prefabs/CardPortraits/" + portrait, () => Sprite("Portrait", false).gameObject);
       }

@@ -106,7 +106,7 @@ public class GameConsole
       }
       // Only what the screen lists takes input.
       string tapped = PathOf(go);
-      if( !go.activeInHierarchy || !InView(go) || !ControlInput.IsControl(go) || !Responds(go.GetComponent<UIControl>()) ) {
+      if( !go.activeInHierarchy || !InView(go) || !Responds(go.GetComponent<UIControl>()) ) {
          return tapped + " is not a control on screen";
       }
       bool delivered;
@@ -175,7 +175,7 @@ public class GameConsole
       }
       if( InView(go) ) {
          string texts = string.Join(" / ", ControlInput.Texts(go)).Replace("\r", "").Replace("\n", " | ");
-         if( ControlInput.IsControl(go) && Responds(go.GetComponent<UIControl>()) ) {
+         if( Responds(go.GetComponent<UIControl>()) ) {
             bool off = !go.GetComponent<UIControl>().controlIsEnabled;
             lines.Add((off ? "off   " : Verb(go.GetComponent<UIControl>())) + PathOf(go) + (texts.Length > 0 ? ": " + texts : ""));
          } else if( texts.Length > 0 ) {
@@ -211,9 +211,12 @@ public class GameConsole
 
    /// <summary>
    /// A control that does something when tapped: it names a method to call, has input delegates, or is a toggle or text field
-   /// (borders, backgrounds and other sprites drawn as buttons are left out).
+   /// (borders, backgrounds and other sprites drawn as buttons are left out; so is no control at all).
    /// </summary>
    static bool Responds(UIControl control) {
+      if( control == null ) {
+         return false;
+      }
       if( !string.IsNullOrEmpty(control.methodToInvoke) || control is UIStateToggleBtn || control is UITextField ) {
          return true;
       }

@@ -72,8 +72,6 @@ public static class ControlInput {
       return true;
    }
 
-   public static bool IsControl(GameObject go) { return go.GetComponent<UIControl>() != null; }
-
    // The texts shown by the SpriteText and the control on this object.
    public static List<string> Texts(GameObject go) {
       List<string> texts = new List<string>();
