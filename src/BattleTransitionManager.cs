@@ -149,7 +149,10 @@ public class BattleTransitionManager : MonoBehaviour
 		The.One.persistenceMgr.LoadPrefs();
 		// Game state is restored before the doors close, so the starfield and commander names
 		// below use the saved opponent.
-		The.One.gameMgr.RestoreState(The.One.persistenceMgr.GetAutoSaveReader());
+		using(ES2Reader reader = The.One.persistenceMgr.GetAutoSaveReader())
+		{
+			The.One.gameMgr.RestoreState(reader);
+		}
 		The.One.gameMgr.isGameOver = false;
 		yield return null;
 		yield return The.One.vs.StartCoroutine(The.One.vs.CloseDoors());
@@ -258,7 +261,10 @@ public class BattleTransitionManager : MonoBehaviour
 		The.One.persistenceMgr.LoadPrefs();
 		// Victory state comes from its own save file, read once for game state and again below for
 		// the debrief data.
-		The.One.gameMgr.RestoreState(ES2Reader.Create("dbv.txt"));
+		using(ES2Reader reader = ES2Reader.Create("dbv.txt"))
+		{
+			The.One.gameMgr.RestoreState(reader);
+		}
 		The.One.gameMgr.isGameOver = true;
 		yield return null;
 		yield return The.One.vs.StartCoroutine(The.One.vs.CloseDoors());

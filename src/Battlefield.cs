@@ -503,8 +503,8 @@ public class Battlefield : MonoBehaviour {
 					crushyZone.Occupant.UpdateApHpText();
 					crushyZone.Occupant.StopShouting();
 
-					// This counter is raised for every crush, whichever team's unit is crushed.
-					The.One.medalMgr.squashedUnitsYellowTotal++;
+					// This counter is raised only for the enemy's units.
+					if(crushyZone.Occupant.team == Team.YellowTeam) The.One.medalMgr.squashedUnitsYellowTotal++;
 
 					yield return StartCoroutine(crushyZone.Occupant.AnimateDeath());
 				} 
@@ -906,7 +906,7 @@ public class Battlefield : MonoBehaviour {
 			}
 			
 			// from the far pushers first
-			for(int zoneInt = startZone; zoneInt != endZone; zoneInt += increment) {
+			for(int zoneInt = startZone; zoneInt != endZone + increment; zoneInt += increment) {
 				Zone zone = battleLanes.zoneDict[i][(ZoneID)zoneInt];
 				if(zone.Occupant != null) {
 					TroopSprite troopSprite = zone.Occupant;
@@ -1029,7 +1029,7 @@ public class Battlefield : MonoBehaviour {
 						crushyZone.Occupant.UpdateApHpText();
 						crushyZone.Occupant.StopShouting();
 
-						The.One.medalMgr.squashedUnitsYellowTotal++;
+						if(crushyZone.Occupant.team == Team.YellowTeam) The.One.medalMgr.squashedUnitsYellowTotal++;
 
 						yield return StartCoroutine(crushyZone.Occupant.AnimateDeath());
 					}

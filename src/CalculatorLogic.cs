@@ -109,11 +109,10 @@ public class CalculatorLogic : MonoBehaviour
             if (numIndByNum.ContainsKey(i))
                 cardHandNumerals.numerals[i].numeral = numIndByNum[i];
 
-            // numActive is only tested for the key, so a saved slot is shown again even if it was
-            // hidden, until the -9999 check resets it.
+            // A saved slot is shown or hidden as it was saved, until the -9999 check resets it.
             if ((numIndByNum.ContainsKey(i)) && (numIndByOrigNum.ContainsKey(i)) && numActive.ContainsKey(i))
             {
-                this.cardHandNumerals.numerals[i].gameObject.SetActive(true);
+                this.cardHandNumerals.numerals[i].gameObject.SetActive(numActive[i]);
                 this.cardHandNumerals.numerals[i].Deselect();
             }
             // -9999 in originalNumeral marks an empty slot, which is reset instead of shown.
@@ -165,10 +164,9 @@ public class CalculatorLogic : MonoBehaviour
 
         foreach (string numStr in _deck)
         {
-            // Entries that do not parse as integers leave num at -999 and are dropped.
+            // Entries that do not parse as integers are dropped.
             int num = -999;
-            int.TryParse(numStr, out num);
-            if (num > -999)
+            if (int.TryParse(numStr, out num) && num > -999)
                 _drawPile.Add(num);
         }
     }

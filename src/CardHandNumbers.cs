@@ -46,6 +46,7 @@ public class CardHandNumbers : MonoBehaviour
 				Numeral numeral = numerals[nIdx];
 				numeral.width = numeralWidth;
 				numeral.height = numeralHeight;
+				numeral.transform.localPosition = projector.transform.localPosition;
 				nIdx++;
 			}
 		}

@@ -814,7 +814,7 @@ public class CombatCard : MonoBehaviour
 
 	public void SkullStartBlinking()
 	{
-		StartCoroutine(SkullBlinking());
+		StartCoroutine("SkullBlinking");
 	}
 
 	/// <summary>

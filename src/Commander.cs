@@ -13,6 +13,7 @@ public class Commander : MonoBehaviour {
 	public PackedSprite avatarHealSprite;
 	
 	private bool _isAnimating;
+	private GameObject _bombEffectGO;
 	
 	#endregion
 	
@@ -59,6 +60,14 @@ public class Commander : MonoBehaviour {
 
 	public void Reset() {
 		StopAllCoroutines();
+		isTakingDamage = false;
+		isHealing = false;
+		_isAnimating = false;
+		damageLeftToTake = 0;
+		if (_bombEffectGO != null) {
+			The.One.bombEffectPool.Add(_bombEffectGO);
+			_bombEffectGO = null;
+		}
 		_currentHp = 0;
 		UpdateHpText();
         avatarHealSprite.gameObject.SetActive(false);
@@ -133,7 +142,7 @@ public class Commander : MonoBehaviour {
 				_isAnimating = true;
 				
 				// Get the bomb effect from the pool
-				var bombEffectGO = The.One.bombEffectPool.Pop();
+				var bombEffectGO = _bombEffectGO = The.One.bombEffectPool.Pop();
 				bombEffectGO.transform.parent = avatar.transform;
 				bombEffectGO.transform.localPosition = Vector3.zero;
 				bombEffectGO.transform.Translate (Vector3.back);
@@ -148,6 +157,7 @@ public class Commander : MonoBehaviour {
 				
 				// Give bomb effect back to the pool
 				The.One.bombEffectPool.Add(bombEffectGO);
+				_bombEffectGO = null;
 			}
 				
 			_currentHp--;

@@ -651,8 +651,10 @@ public class Debrief : MonoBehaviour
         else if(funClub)
         {
            
-            // The club slot is only teased here. Nothing is dropped and it adds no xp.
+            // The club slot is only teased here. Nothing is dropped and it adds no xp, but the slot
+            // keeps its place in the saved drop names.
             clubButton.SetActive(true);
+            if (addToLibrary) _droppedCardNames.Add(string.Empty);
             The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.ClubTeaser);
             return 0;
         }

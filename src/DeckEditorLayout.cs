@@ -87,13 +87,6 @@ public class DeckEditorLayout : MonoBehaviour
 		// the end of InitLayout.
 		overviewOverlay.gameObject.SetActive(true);	//20
 		popupOverlay.gameObject.SetActive(true);	//20
-        
-        // This reads the pane before it is resized below, so it uses the pane's earlier size. The
-        // height is negated so the rect extends downward from the pane's position.
-        The.One.starfield.spaceWindowRect = new Rect(GlassPane.transform.position.x, 
-                                                     GlassPane.transform.position.y, 
-                                                     GlassPane.width, 
-                                                     GlassPane.height * -1);
 
 		//###
 		//### Library BACKGROUND ###
@@ -166,6 +159,12 @@ public class DeckEditorLayout : MonoBehaviour
 		// Leaves a 3-unit frame on each side.
 		GlassPane.width = GlassBorder.width - 6.0f;
 		GlassPane.height = GlassBorder.height - 6.0f;
+        
+        // The height is negated so the rect extends downward from the pane's position.
+        The.One.starfield.spaceWindowRect = new Rect(GlassPane.transform.position.x, 
+                                                     GlassPane.transform.position.y, 
+                                                     GlassPane.width, 
+                                                     GlassPane.height * -1);
 		
 		//###
 		//### SortButton stuff ###

@@ -255,6 +255,7 @@ public class GameMgr : MonoBehaviour
 		// Stop all the pending animations of the troops,
 		// so their sprites aren't left hanging.
 		foreach (var troopSprite in _allTroopSprites) {
+			if (troopSprite == null) continue;
 			troopSprite.StopShooting ();
 			troopSprite.StopShouting ();
 			troopSprite.StopAllCoroutines ();

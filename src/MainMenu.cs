@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -45,7 +46,7 @@ public class MainMenu : MonoBehaviour {
 		
 		Util.MoveOffScreen(shadowNerdPromoPanelGO);
 		
-		if(DateTime.UtcNow > Convert.ToDateTime("10/26/2016 23:00:00.00") ) {
+		if(DateTime.UtcNow > Convert.ToDateTime("10/26/2016 23:00:00.00", CultureInfo.InvariantCulture) ) {
 			shadowNerdKickstarterButton.gameObject.SetActive(false);
 		}
 	}
@@ -407,10 +408,10 @@ public class MainMenu : MonoBehaviour {
 			}
 		}
 		
-		// This reuses the list trimmed above, so when Collector was checked, only cards already in
-		// the library are checked for 3 or more copies.
+		// The list is taken again, since the Collector check above trimmed it.
 		if(The.One.medalMgr.medalsWon[EnemyCommander.ShadowNerd].Contains("EPIC COLLECTOR"))
 		{
+			cardsNeedingCollector = The.One.csvMgr.GetCardNamesByOwner("SHADOW");
 			for(int i = cardsNeedingCollector.Count - 1; i >= 0; --i)
 			{
 				if(library.ContainsKey(cardsNeedingCollector[i]) && library[cardsNeedingCollector[i]] >= 3)
@@ -419,7 +420,7 @@ public class MainMenu : MonoBehaviour {
 				}
 			}
 			
-			// Epic Collector is dropped when any checked SHADOW card has fewer than 3 copies.
+			// Epic Collector is dropped when any SHADOW card has fewer than 3 copies.
 			if(cardsNeedingCollector.Count > 0)
 			{
 				The.One.medalMgr.medalsWon[EnemyCommander.ShadowNerd].Remove("EPIC COLLECTOR");

@@ -319,17 +319,17 @@ public class OptionsMenu : MonoBehaviour
 	}
 
 	/// <summary>
-	/// During a drag, music volume is applied at most once every 0.25 seconds of game time. Release
+	/// During a drag, music volume is applied at most once every 0.25 seconds of real time. Release
 	/// or tap always applies the final value.
 	/// </summary>
 	private void MusicVolumeSliderInputDelegate(ref POINTER_INFO ptr)
 	{
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.DRAG)
 		{
-			if (Time.time >= nextMusicVolumeSliderAdjustTime)
+			if (Time.realtimeSinceStartup >= nextMusicVolumeSliderAdjustTime)
 			{
 				The.One.soundMgr.SetMusicVolume(MusicVolumeSlider.Value);
-				nextMusicVolumeSliderAdjustTime = Time.time + musicVolumeSliderAdjustIncrement;
+				nextMusicVolumeSliderAdjustTime = Time.realtimeSinceStartup + musicVolumeSliderAdjustIncrement;
 			}
 		}
 		else if (ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE     ||

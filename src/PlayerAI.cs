@@ -161,8 +161,8 @@ public class PlayerAI : MonoBehaviour
         {
             if (_restoreMidDeployment) //restore from a mid-deployment save
             {
-                // On restore, the saved lane is used and lane selection is skipped, because the
-                // saved card is found before any other branch sets selectedCombatCard.
+                // On restore, the saved lane is used; the saved card sets it again when found, since
+                // an affordable card before it in the scan runs lane selection.
                 selectedLaneID = _nextLaneID;
             }
 
@@ -176,6 +176,7 @@ public class PlayerAI : MonoBehaviour
                     if (_restoreMidDeployment && combatCard.card.code == _nextCard)
                     {
                         selectedCombatCard = combatCard;
+                        selectedLaneID = _nextLaneID;
                         restoredCardFound = true;
                         break;
                     }
@@ -330,7 +331,7 @@ public class PlayerAI : MonoBehaviour
                                         else {
                                             if (statsLaneA["friendly non-structures"] > 0 && !The.One.battleMgr.battlefield.IsLaneSealed(Team.YellowTeam, LaneID.A)) { bestLaneID = LaneID.A; }
                                             if (statsLaneB["friendly non-structures"] > statsLaneA["friendly non-structures"] && !The.One.battleMgr.battlefield.IsLaneSealed(Team.YellowTeam, LaneID.B)) { bestLaneID = LaneID.B; }
-                                            if (statsLaneC["friendly non-structures"] > statsLaneB["friendly non-structures"] && !The.One.battleMgr.battlefield.IsLaneSealed(Team.YellowTeam, LaneID.C)) { bestLaneID = LaneID.C; }
+                                            if (statsLaneC["friendly non-structures"] > (bestLaneID == LaneID.A ? statsLaneA : statsLaneB)["friendly non-structures"] && !The.One.battleMgr.battlefield.IsLaneSealed(Team.YellowTeam, LaneID.C)) { bestLaneID = LaneID.C; }
                                         }
                                         if (bestLaneID != LaneID.None) { bestLaneIDs.Add(bestLaneID); }
                                         if (bestLaneIDs.Count == 0) {

@@ -448,7 +448,7 @@ public static class Prefabs
       nums.projectors = new List<BTButton>(Many<BTButton>(nums.gameObject, "projector", 9));
       nums.numerals = new List<Numeral>();
       for( int i = 0; i < 9; i++ ) {
-         Numeral n = Make<Numeral>("Numeral" + i, nums.projectors[i].gameObject);
+         Numeral n = Make<Numeral>("Numeral" + i, nums.gameObject);
          n.buttonNormal = Button("NormalButton", n.gameObject, n, "NormalTapped");
          n.buttonNormalSelected = Button("NormalSelectedButton", n.gameObject, n, "NormalActiveTapped");
          n.buttonCalculord = Button("CalculordButton", n.gameObject, n, "CalculordTapped");

@@ -370,10 +370,10 @@ public class SoundMgr : MonoBehaviour
     IEnumerator FadeInMusic(AudioSource audioSource)
     {
         audioSource.Play();
-        float maxVolume = maxVolumes[audioSource];
-        // The loop only lifts the volume until it reaches 0.1, then jumps to the full authored
-        // level; this ignores the saved music setting.
-        while(audioSource.volume < 0.1f)
+        float maxVolume = maxVolumes[audioSource] * PlayerPrefs.GetFloat("player1_music_volume", 1f);
+        // The loop only lifts the volume until it reaches a tenth of the level, then jumps to the
+        // authored level scaled by the saved music setting.
+        while(audioSource.volume < maxVolume * 0.1f)
         {
             // Each frame covers about 2 x deltaTime of the remaining gap, roughly 3% at 60 fps, so
             // the rise is fast at first.

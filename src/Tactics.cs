@@ -875,7 +875,7 @@ public class Tactics : MonoBehaviour
 
                     yield return The.One.gameMgr.StartCoroutine(The.One.gameMgr.WaitForAllTroopEffectAnims());
                 }
-                else
+                else if (!The.One.persistenceMgr.isTurboMode)
                 {
                     The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.Fail);
                     yield return StartCoroutine(Poof(laneID));

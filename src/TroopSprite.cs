@@ -313,6 +313,10 @@ public class TroopSprite : MonoBehaviour {
 		aphpDebuffIconSprite.gameObject.SetActive(false);
 		aphpText.gameObject.SetActive(false);
 		
+		if (!place) {
+			_team = forTeam;
+		}
+		
 		if(inCard.troopSize == 2) {
 			int xOffset = _team == Team.BlueTeam ? -11 : 11;
 			transform.position = deploymentZone.transform.position + new Vector3(xOffset,0,-15);
@@ -324,10 +328,6 @@ public class TroopSprite : MonoBehaviour {
 		// Occupancy is set before the card is duplicated. Ability lookups below that scan the lane
 		// already see this troop.
 		zone = deploymentZone;
-		
-		if (!place) {
-			_team = forTeam;
-		}
 	
 		deploymentZone.Occupant = this;
 		
@@ -1192,14 +1192,13 @@ public class TroopSprite : MonoBehaviour {
 						}
 						
 						// The base splash is decided by the zone number behind the target, 18 and
-						// up for Yellow and 2 and below for Blue. This reads target.aftZone
-						// without a null check.
-						if(target.team == Team.YellowTeam && (int)target.aftZone.ZoneID >= 18) {
+						// up for Yellow and 2 and below for Blue, or no zone behind it at all.
+						if(target.team == Team.YellowTeam && (target.aftZone == null || (int)target.aftZone.ZoneID >= 18)) {
 							The.One.gameLogMgr.WriteLine(splashDamage + " AP splashed to Yellow Base");
 							yield return StartCoroutine(The.One.battleMgr.CommanderYellow.Damage(_card.abilityValues["SPLASH"]));
 						}
 						
-						if(target.team == Team.BlueTeam && (int)target.aftZone.ZoneID <= 2) {
+						if(target.team == Team.BlueTeam && (target.aftZone == null || (int)target.aftZone.ZoneID <= 2)) {
 							The.One.gameLogMgr.WriteLine(splashDamage +  " AP splashed to Blue Base");
 							yield return StartCoroutine(The.One.battleMgr.CommanderBlue.Damage(_card.abilityValues["SPLASH"]));
 						}
@@ -1297,8 +1296,7 @@ public class TroopSprite : MonoBehaviour {
 			The.One.medalMgr.damageDoneThisTurn += (netAdjustment * -1);
 		}
 		
-		// Turbo mode skips the animation, the delay and the RAGE check, so RAGE never fires in
-		// turbo.
+		// Turbo mode skips the animation and the delay.
 		if(!The.One.persistenceMgr.isTurboMode) {
 			_state = State.AnimatingEffect;
 			effectSprite.gameObject.SetActive(true);
@@ -1335,11 +1333,11 @@ public class TroopSprite : MonoBehaviour {
 			}
 			
 			yield return new WaitForSeconds(.2f); //pause for a bit after the effects so it doesn't all happen at once
+		}
 			
-			//must be negative, so rage triggers on real damage but not on armor with 0 net damage
-			if(netAdjustment < 0 && _troop.healthPoints > 0 && _card.HasAbility("RAGE")) {
-				yield return StartCoroutine(BuffDebuff(BuffDebuffType.AP, _card.abilityValues["RAGE"]));
-			}
+		//must be negative, so rage triggers on real damage but not on armor with 0 net damage
+		if(netAdjustment < 0 && _troop.healthPoints > 0 && _card.HasAbility("RAGE")) {
+			yield return StartCoroutine(BuffDebuff(BuffDebuffType.AP, _card.abilityValues["RAGE"]));
 		}
 		
 		_card.healthPoints = _troop.healthPoints;

@@ -114,10 +114,11 @@ public class Zone : MonoBehaviour {
 		// The effect goes back to the pool only after its animation finishes.
 		The.One.bombEffectPool.Add(bombEffectGO);
 		
-		// Damage is read before Reset clears it to zero, and negated because AdjustHealth takes a
-		// signed change.
+		// Damage is read and negated because AdjustHealth takes a signed change. Only the mine
+		// that went off is cleared.
 		int damage = mineDamage * -1;
-		Reset();
+		landMineSprites[Util.GetOtherTeam(troopSprite.team)].gameObject.SetActive(false);
+		hasLandMine[Util.GetOtherTeam(troopSprite.team)] = false;
 		yield return StartCoroutine(troopSprite.AdjustHealth(damage, false));
 		yield return StartCoroutine(troopSprite.CheckForDeath());
 	}
