@@ -247,6 +247,26 @@ public class BattleEndTests
    }
 
    [Fact]
+   public void InTurboRageStillAddsApAndSplashOnATankAtTheLanesEndHitsTheBase() {
+      Game game = Board();
+      The.One.persistenceMgr.isTurboMode = true;
+      Place(Team.BlueTeam, "SMC GRUNT", LaneID.A, ZoneID.Midway);
+      TroopSprite shrieker = Place(Team.YellowTeam, "MUTATE SHRIEKER", LaneID.A, ZoneID.Yellow1);
+      Place(Team.BlueTeam, "SUPPORT GUNNER", LaneID.B, ZoneID.Yellow8);
+      TroopSprite tank = Place(Team.YellowTeam, "SMC TITAN", LaneID.B, ZoneID.YellowTube);
+
+      Fight(game);
+
+      // Lane A: the hit costs the shrieker 1 HP, and RAGE 1 adds to its 2 AP as it does without turbo.
+      Assert.Equal(1, shrieker.troop.healthPoints);
+      Assert.Equal(3, shrieker.troop.attackPoints);
+      // Lane B: no zone is left behind the tank, so the SPLASH hits the base.
+      Assert.Equal(3, tank.troop.healthPoints);
+      Assert.Equal(19, B.CommanderYellow.currentHp);
+      Assert.Empty(Engine.Errors);
+   }
+
+   [Fact]
    public void TroopsAdvanceFourZonesStructuresHoldAndMinesHitAllButFlyers() {
       Game game = Board();
       Dictionary<LaneID, Dictionary<ZoneID, Zone>> zones = B.battlefield.battleLanes.zoneDict;
@@ -314,6 +334,8 @@ public class BattleEndTests
       Place(Team.BlueTeam, "COMMANDO", LaneID.B, ZoneID.Yellow8);
 
       Fight(game);
+      // A gone troop left in the list does not stop the ending.
+      The.One.gameMgr.allTroopSprites.Add(null);
 
       // 4 + 2 damage: six points of base damage at 10 each, four of them overkill at 20.
       Assert.True(The.One.gameMgr.isGameOver);
@@ -354,6 +376,15 @@ public class BattleEndTests
       B.cardHand.StartCoroutine(B.cardHand.InsertTrapCard("MUTATE INTRUDER!"));
       B.cardHandYellow.StartCoroutine(B.cardHandYellow.InsertTrapCard("SPACE GARBAGE"));
       game.Do("wait 1");
+      // A skull stopped and started again blinks to the new loop alone.
+      CombatCard junk = B.cardHand.InstancesOfCard("SPACE GARBAGE")[0];
+      junk.SkullStartBlinking();
+      Engine.Run(0.1f);
+      junk.SkullStopBlinking();
+      junk.SkullStartBlinking();
+      Engine.Run(0.2f);
+      Assert.True(junk.skullGO.GetComponent<Renderer>().enabled);
+      junk.SkullStopBlinking();
 
       Fight(game);
       Assert.Equal(20 - 1 - 5, B.CommanderBlue.currentHp);

@@ -219,6 +219,9 @@ public class BattleStartTests
       Assert.Equal(4, slots.Count(n => n.gameObject.activeSelf));
       Assert.All(slots.Take(4), n => Assert.InRange(n.numeral, 1, 10));
       Assert.Contains("Numeral0/label: " + slots[0].numeral, game.screen);
+      // The numerals are laid out over their projectors, one to each of the 3x3 cells.
+      List<BTButton> projectors = B.calcLogic.cardHandNumerals.projectors;
+      Assert.All(Enumerable.Range(0, 9), i => Assert.Equal(projectors[i].transform.position, slots[i].transform.position));
 
       List<Numeral> nums = Numerals(3, 4, 150, 2);
       Tap(nums[0].buttonNormal);

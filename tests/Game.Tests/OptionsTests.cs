@@ -47,6 +47,16 @@ public class OptionsTests
       game.Do("tap RestartButton");
       Assert.True(File.Exists(Game.DataFile("asg.txt")));
 
+      // A commander reset in the middle of a hit, as the restart resets both, has none left.
+      Commander yellow = The.One.battleMgr.CommanderYellow;
+      int bombs = The.One.bombEffectPool.transform.childCount;
+      yellow.StartCoroutine(yellow.Damage(5));
+      Engine.Step();
+      yellow.Reset();
+      Assert.False(yellow.isTakingDamage || yellow.isAnimating);
+      Assert.Equal(0, yellow.damageLeftToTake);
+      Assert.Equal(bombs, The.One.bombEffectPool.transform.childCount);
+
       ControlInput.Tap(game.console.Find("RestartPopup/OkayButton"));
       Assert.False(File.Exists(Game.DataFile("asg.txt")));
       game.console.Settle();

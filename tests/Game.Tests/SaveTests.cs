@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -90,6 +91,28 @@ public class SaveTests
       Assert.Contains("LVL:", console.Run("tap MainMenuButton"));
       Assert.False(File.Exists(Game.DataFile("dbv.txt")));
       Assert.Contains("TAP TO START", Game.Restart().Screen());
+   }
+
+   [Fact]
+   public void AResumedEnemyPlaysItsSavedCardInTheSavedLane() {
+      // Cytosinor sends a troop to lane A while it holds none there.
+      Game game = Game.AtMainMenu(3000);
+      PlayerPrefs.SetInt("max_commander", 4);
+      game.Do("tap FancybotButton");
+      game.Do("tap RetreatButton");
+      game.Battle("Cytosinor");
+      // Saved while the COMMANDO goes to lane C, with an SMC GRUNT it can pay ahead of it in the hand.
+      ES2.Save(new Dictionary<int, string> { { 0, "SMC GRUNT" }, { 1, "COMMANDO" } }, "asg.txt?tag=hy-cnms");
+      ES2.Save(The.One.csvMgr.GetCard("COMMANDO").code, "asg.txt?tag=ai-nxcd");
+      ES2.Save((int)LaneID.C, "asg.txt?tag=ai-nxli");
+      ES2.Save(5, "asg.txt?tag=ai-mptt");
+
+      GameConsole console = Game.Restart();
+      console.Run("wait 5");
+      console.Run("tap TapToContinueButton");
+      TroopSprite troop = The.One.battleMgr.battlefield.battleLanes.zoneDict[LaneID.C][ZoneID.YellowTube].Occupant;
+      Assert.Equal("COMMANDO", troop.card.cardName);
+      Assert.Empty(Engine.Errors);
    }
 
    [Fact]

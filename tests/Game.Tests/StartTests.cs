@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -5,15 +6,28 @@ public class StartTests
 {
    [Fact]
    public void TitleTapLeadsToTheMainMenuWithThePlayersLevel() {
-      Game game = new Game();
+      // The game starts on a device whose dates put the day first.
+      CultureInfo culture = CultureInfo.CurrentCulture;
+      CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+      Game game;
+      try {
+         game = new Game();
+      } finally {
+         CultureInfo.CurrentCulture = culture;
+      }
       Assert.Contains("TAP TO START", game.screen);
       PlayerPrefs.SetInt("tutorial_complete", 1);
+      // Each SHADOW card owned once keeps Shadow Nerd's COLLECTOR medal but not EPIC COLLECTOR.
+      PlayerPrefs.SetString("player1_medals_ShadowNerd", "COLLECTOR,EPIC COLLECTOR");
+      PlayerPrefs.SetString("player1_library", string.Join(",", The.One.csvMgr.GetCardNamesByOwner("SHADOW")));
 
       game.Do("tap TapToStartButton");
 
       Assert.Contains("LVL: 1", game.screen);
       Assert.Contains("MainMenu(Clone)/starMap/starMapPanel/Fancybot/FancybotButton", game.screen);
       Assert.DoesNotContain("TAP TO START", game.screen);
+      Assert.Equal("COLLECTOR", PlayerPrefs.GetString("player1_medals_ShadowNerd"));
+      Assert.Empty(Engine.Errors);
    }
 
    [Fact]
