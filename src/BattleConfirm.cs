@@ -316,17 +316,16 @@ public class BattleConfirm : MonoBehaviour {
 		// row and 4 in the top row.
 		float commonCardHalfCount = Mathf.Ceil(rarityDict[CardRarity.Common].Count / 2);
 		float topRowCount = rarityDict[CardRarity.Common].Count - commonCardHalfCount;
-		float middleRowCount = rarityDict[CardRarity.Rare].Count;
-		float bottomRowCount = rarityDict[CardRarity.SuperRare].Count;
+		float rareCount = rarityDict[CardRarity.Rare].Count;
+		float superRareCount = rarityDict[CardRarity.SuperRare].Count;
 		
 		// Left edge of a centred row: for 4 cards, 4*34 + 3*9 = 163, so the first card starts at
 		// -82.
 		float topRowFirstCardX = -Mathf.Ceil(((topRowCount * cardWidth) + (topRowCount-1) * xMargin)/2);
 		float middleRowFirstCardX = -Mathf.Ceil(((commonCardHalfCount * cardWidth) + (commonCardHalfCount-1) * xMargin)/2);
-		// The names are shifted by one row: this is the Rare row's start, and the next line is the
-		// SuperRare row's start.
-		float bottomRowFirstCardX = -Mathf.Ceil(((middleRowCount * cardWidth) + (middleRowCount-1) * xMargin)/2);
-		float buttomMostRowFirstCardX = -Mathf.Ceil(((bottomRowCount * cardWidth) + (bottomRowCount-1) * xMargin)/2);
+		// The Rare cards fill the bottom row and the SuperRare cards a row below it.
+		float bottomRowFirstCardX = -Mathf.Ceil(((rareCount * cardWidth) + (rareCount-1) * xMargin)/2);
+		float bottomMostRowFirstCardX = -Mathf.Ceil(((superRareCount * cardWidth) + (superRareCount-1) * xMargin)/2);
 		
 		for (int i = 0; i < topRowCount; i++) {
 			rarityDict[CardRarity.Common][i].gameObject.transform.localPosition = new Vector3(topRowFirstCardX + (cardWidth * i) + (xMargin * i), topRowY, -1);
@@ -343,7 +342,7 @@ public class BattleConfirm : MonoBehaviour {
 		}
 		
 		for (int i = 0; i < rarityDict[CardRarity.SuperRare].Count; i++) {
-			rarityDict[CardRarity.SuperRare][i].gameObject.transform.localPosition = new Vector3(buttomMostRowFirstCardX + (cardWidth * i) + (xMargin * i), -116, -1);
+			rarityDict[CardRarity.SuperRare][i].gameObject.transform.localPosition = new Vector3(bottomMostRowFirstCardX + (cardWidth * i) + (xMargin * i), -116, -1);
 		}
 	}
 	

@@ -105,64 +105,64 @@ public class Battlefield : MonoBehaviour {
 		writer.Write(_activeEffects[LaneID.B][Team.YellowTeam], "bf-efyb");
 		writer.Write(_activeEffects[LaneID.C][Team.YellowTeam], "bf-efyc");
 		
-		var zlt = new Dictionary<string, int>();
-		var zld = new Dictionary<string, int>();
+		var mineTeams = new Dictionary<string, int>();
+		var mineDamages = new Dictionary<string, int>();
 		// Zone keys are built as "L" + lane number + "Z" + zone number, for example lane 2 zone 7
 		// gives "L2Z7". RestoreState rebuilds the same strings.
 		for(int a = 1; a <= 3; a++) {
 			for(int b = 19; b >= 1; b--) {
-				string zoneID = "L" + a + "Z" + b;
+				string zoneKey = "L" + a + "Z" + b;
 				Zone zone = battleLanes.zoneDict[(LaneID)a][(ZoneID)b];
 				if(zone.hasLandMine[Team.BlueTeam] || zone.hasLandMine[Team.YellowTeam]) {
-					zld[zoneID] = zone.mineDamage;
+					mineDamages[zoneKey] = zone.mineDamage;
 				}
 				// Team code 1 means a blue mine and 2 a yellow mine. When both teams have a mine
 				// in one zone only blue is recorded, and a single damage value is kept.
 				if(zone.hasLandMine[Team.BlueTeam]) {
-					zlt[zoneID] = (int)1;
+					mineTeams[zoneKey] = (int)1;
 				} else if(zone.hasLandMine[Team.YellowTeam]) {
-					zlt[zoneID] = (int)2;
+					mineTeams[zoneKey] = (int)2;
 				}
 			}
 		}
 
-		writer.Write(zlt, "bf-zlmt");
-		writer.Write(zld, "bf-zlmd");
+		writer.Write(mineTeams, "bf-zlmt");
+		writer.Write(mineDamages, "bf-zlmd");
 		
-		var tgo = new Dictionary<string, string>();
-		var tcd = new Dictionary<string, string>();
-		var ttm = new Dictionary<string, int>();
-		var tap = new Dictionary<string, int>();
-		var thp = new Dictionary<string, int>();
-		var tst = new Dictionary<string, bool>();
-		var tbf = new Dictionary<string, bool>();
-		var tdf = new Dictionary<string, bool>();
+		var troopNames = new Dictionary<string, string>();
+		var troopCardCodes = new Dictionary<string, string>();
+		var troopTeams = new Dictionary<string, int>();
+		var troopAttackPoints = new Dictionary<string, int>();
+		var troopHealthPoints = new Dictionary<string, int>();
+		var troopStunned = new Dictionary<string, bool>();
+		var troopBuffed = new Dictionary<string, bool>();
+		var troopDebuffed = new Dictionary<string, bool>();
 		// Units are keyed by the zone they stand in, so each zone holds at most one entry; if two
 		// units report the same zone, the later one overwrites the earlier.
 		foreach(TroopSprite ts in The.One.gameMgr.allTroopSprites) {
-			string zoneID = "L" + (int)ts.zone.LaneID + "Z" + (int)ts.zone.ZoneID;
-			tgo[zoneID] = ts.gameObject.name;
-			tcd[zoneID] = ts.card.code;
-			ttm[zoneID] = (int)ts.team;
-			tap[zoneID] = ts.troop.attackPoints;
-			thp[zoneID] = ts.troop.healthPoints;
-			tst[zoneID] = ts.isStunned;
-			tbf[zoneID] = ts.aphpBuffIconSprite.gameObject.activeInHierarchy;
-			tdf[zoneID] = ts.aphpDebuffIconSprite.gameObject.activeInHierarchy;
+			string zoneKey = "L" + (int)ts.zone.LaneID + "Z" + (int)ts.zone.ZoneID;
+			troopNames[zoneKey] = ts.gameObject.name;
+			troopCardCodes[zoneKey] = ts.card.code;
+			troopTeams[zoneKey] = (int)ts.team;
+			troopAttackPoints[zoneKey] = ts.troop.attackPoints;
+			troopHealthPoints[zoneKey] = ts.troop.healthPoints;
+			troopStunned[zoneKey] = ts.isStunned;
+			troopBuffed[zoneKey] = ts.aphpBuffIconSprite.gameObject.activeInHierarchy;
+			troopDebuffed[zoneKey] = ts.aphpDebuffIconSprite.gameObject.activeInHierarchy;
 			
 			// Ability values get one tag per occupied zone, for example "bf-tabv-L1Z3", and
 			// RestoreState reads back exactly that tag for each unit it places.
-			writer.Write(ts.card.abilityValues, "bf-tabv-" + zoneID);
+			writer.Write(ts.card.abilityValues, "bf-tabv-" + zoneKey);
 		}
 
-		writer.Write(tgo, "bf-tgon");
-		writer.Write(tcd, "bf-tcdn");
-		writer.Write(ttm, "bf-ttms");
-		writer.Write(tap, "bf-taps");
-		writer.Write(thp, "bf-thps");
-		writer.Write(tst, "bf-tstn");
-		writer.Write(tbf, "bf-tbuf");
-		writer.Write(tdf, "bf-tdbf");
+		writer.Write(troopNames, "bf-tgon");
+		writer.Write(troopCardCodes, "bf-tcdn");
+		writer.Write(troopTeams, "bf-ttms");
+		writer.Write(troopAttackPoints, "bf-taps");
+		writer.Write(troopHealthPoints, "bf-thps");
+		writer.Write(troopStunned, "bf-tstn");
+		writer.Write(troopBuffed, "bf-tbuf");
+		writer.Write(troopDebuffed, "bf-tdbf");
 	}
 	
 	/// <summary>
@@ -189,21 +189,21 @@ public class Battlefield : MonoBehaviour {
 			}
 		}
 		
-		var zlt = reader.ReadDictionary<string, int>("bf-zlmt");
-		var zld = reader.ReadDictionary<string, int>("bf-zlmd");
-		var tgo = reader.ReadDictionary<string, string>("bf-tgon");
-		var tcd = reader.ReadDictionary<string, string>("bf-tcdn");
-		var ttm = reader.ReadDictionary<string, int>("bf-ttms");
-		var tap = reader.ReadDictionary<string, int>("bf-taps");
-		var thp = reader.ReadDictionary<string, int>("bf-thps");
-		var tst = reader.ReadDictionary<string, bool>("bf-tstn");
-		Dictionary<string, bool> tbf = new Dictionary<string, bool>();
+		var mineTeams = reader.ReadDictionary<string, int>("bf-zlmt");
+		var mineDamages = reader.ReadDictionary<string, int>("bf-zlmd");
+		var troopNames = reader.ReadDictionary<string, string>("bf-tgon");
+		var troopCardCodes = reader.ReadDictionary<string, string>("bf-tcdn");
+		var troopTeams = reader.ReadDictionary<string, int>("bf-ttms");
+		var troopAttackPoints = reader.ReadDictionary<string, int>("bf-taps");
+		var troopHealthPoints = reader.ReadDictionary<string, int>("bf-thps");
+		var troopStunned = reader.ReadDictionary<string, bool>("bf-tstn");
+		Dictionary<string, bool> troopBuffed = new Dictionary<string, bool>();
 		if(reader.TagExists("bf-tbuf")) {		
-			tbf = reader.ReadDictionary<string, bool>("bf-tbuf");
+			troopBuffed = reader.ReadDictionary<string, bool>("bf-tbuf");
 		}
-		Dictionary<string, bool> tdf = new Dictionary<string, bool>();
+		Dictionary<string, bool> troopDebuffed = new Dictionary<string, bool>();
 		if(reader.TagExists("bf-tdbf")) {		
-			tdf = reader.ReadDictionary<string, bool>("bf-tdbf");
+			troopDebuffed = reader.ReadDictionary<string, bool>("bf-tdbf");
 		}
 
 		// Per lane, blue mines and units are restored first walking from zone 19 down to 1, then
@@ -211,66 +211,66 @@ public class Battlefield : MonoBehaviour {
 		// number, 1 for blue and 2 for yellow.
 		for(int i = 1; i <= 3; i++) {
 			for(int j = 19; j >= 1; j--) {
-				string zoneID = "L" + i + "Z" + j;
+				string zoneKey = "L" + i + "Z" + j;
 
 				// A mine is restored only when both its damage and its team code were saved; the
 				// team code 1 selects blue here and 2 selects yellow in the second loop.
-				if(zld.ContainsKey(zoneID) && zlt.ContainsKey(zoneID) && zlt[zoneID] == (int)1) {
+				if(mineDamages.ContainsKey(zoneKey) && mineTeams.ContainsKey(zoneKey) && mineTeams[zoneKey] == (int)1) {
 					Zone zone = battleLanes.zoneDict[(LaneID)i][(ZoneID)j];
-					zone.DropLandMine(Team.BlueTeam, zld[zoneID]);
+					zone.DropLandMine(Team.BlueTeam, mineDamages[zoneKey]);
 				}
 				
 				// Blue units get their saved points written after placement, onto both card and
 				// troop, then the text is refreshed; yellow units below get them on the card
 				// before placement instead.
-				if(tgo.ContainsKey(zoneID) && ttm.ContainsKey(zoneID) && ttm[zoneID] == (int)1) {
-					TroopSprite ts = PlaceTroop((Team)ttm[zoneID], The.One.csvMgr.GetCard(tcd[zoneID]), (LaneID)i, (ZoneID)j);
-					ts.card.attackPoints = tap[zoneID];
-					ts.card.healthPoints = thp[zoneID];
-					ts.troop.attackPoints = tap[zoneID];
-					ts.troop.healthPoints = thp[zoneID];
+				if(troopNames.ContainsKey(zoneKey) && troopTeams.ContainsKey(zoneKey) && troopTeams[zoneKey] == (int)1) {
+					TroopSprite ts = PlaceTroop((Team)troopTeams[zoneKey], The.One.csvMgr.GetCard(troopCardCodes[zoneKey]), (LaneID)i, (ZoneID)j);
+					ts.card.attackPoints = troopAttackPoints[zoneKey];
+					ts.card.healthPoints = troopHealthPoints[zoneKey];
+					ts.troop.attackPoints = troopAttackPoints[zoneKey];
+					ts.troop.healthPoints = troopHealthPoints[zoneKey];
 					ts.UpdateApHpText();
 
-					ts.card.abilityValues = reader.ReadDictionary<string, int>("bf-tabv-" + zoneID);
+					ts.card.abilityValues = reader.ReadDictionary<string, int>("bf-tabv-" + zoneKey);
 
-					if(tbf.ContainsKey(zoneID) && tbf[zoneID]) {
+					if(troopBuffed.ContainsKey(zoneKey) && troopBuffed[zoneKey]) {
 						ts.ShowBuffIcon();
 					}
-					if(tdf.ContainsKey(zoneID) && tdf[zoneID]) {
+					if(troopDebuffed.ContainsKey(zoneKey) && troopDebuffed[zoneKey]) {
 						ts.ShowDebuffIcon();
 					}
 
-					// Only zones whose team matched wrote a stun flag, so this lookup relies on
-					// tgo, ttm and tst sharing the same keys as written by SaveState.
-					if(tst[zoneID]) {
+					// Only zones whose team matched wrote a stun flag, so this lookup relies on troopNames,
+					// troopTeams and troopStunned sharing the same keys as written by SaveState.
+					if(troopStunned[zoneKey]) {
 						ts.StartCoroutine(ts.Stun(false));
 					}
 				}
 			}
 
 			for(int j = 1; j <= 19; j++) {
-				string zoneID = "L" + i + "Z" + j;
+				string zoneKey = "L" + i + "Z" + j;
 
-				if(zld.ContainsKey(zoneID) && zlt.ContainsKey(zoneID) && zlt[zoneID] == (int)2) {
+				if(mineDamages.ContainsKey(zoneKey) && mineTeams.ContainsKey(zoneKey) && mineTeams[zoneKey] == (int)2) {
 					Zone zone = battleLanes.zoneDict[(LaneID)i][(ZoneID)j];
-					zone.DropLandMine(Team.YellowTeam, zld[zoneID]);
+					zone.DropLandMine(Team.YellowTeam, mineDamages[zoneKey]);
 				}
 				
-				if(tgo.ContainsKey(zoneID) && ttm.ContainsKey(zoneID) && ttm[zoneID] == (int)2) {
-					Card card = The.One.csvMgr.GetCard(tcd[zoneID]);
-					card.healthPoints = thp[zoneID];
-					card.attackPoints = tap[zoneID];
-					TroopSprite ts = PlaceTroop((Team)ttm[zoneID], card, (LaneID)i, (ZoneID)j);
-					ts.card.abilityValues = reader.ReadDictionary<string, int>("bf-tabv-" + zoneID);
+				if(troopNames.ContainsKey(zoneKey) && troopTeams.ContainsKey(zoneKey) && troopTeams[zoneKey] == (int)2) {
+					Card card = The.One.csvMgr.GetCard(troopCardCodes[zoneKey]);
+					card.healthPoints = troopHealthPoints[zoneKey];
+					card.attackPoints = troopAttackPoints[zoneKey];
+					TroopSprite ts = PlaceTroop((Team)troopTeams[zoneKey], card, (LaneID)i, (ZoneID)j);
+					ts.card.abilityValues = reader.ReadDictionary<string, int>("bf-tabv-" + zoneKey);
 
-					if(tbf.ContainsKey(zoneID) && tbf[zoneID]) {
+					if(troopBuffed.ContainsKey(zoneKey) && troopBuffed[zoneKey]) {
 						ts.ShowBuffIcon();
 					}
-					if(tdf.ContainsKey(zoneID) && tdf[zoneID]) {
+					if(troopDebuffed.ContainsKey(zoneKey) && troopDebuffed[zoneKey]) {
 						ts.ShowDebuffIcon();
 					}
 					
-					if(tst[zoneID]) {
+					if(troopStunned[zoneKey]) {
 						ts.StartCoroutine(ts.Stun(false));
 					}
 				}

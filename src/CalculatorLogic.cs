@@ -72,19 +72,19 @@ public class CalculatorLogic : MonoBehaviour
 
         // Slot state is stored as dictionaries keyed by slot index so RestoreState can skip any
         // slot missing from the save.
-        Dictionary<int,int> numIndByNum = new Dictionary<int, int>();
-        Dictionary<int,int> numIndByOrigNum = new Dictionary<int, int>();
-        Dictionary<int,bool> numActive = new Dictionary<int, bool>();
+        Dictionary<int,int> numeralBySlot = new Dictionary<int, int>();
+        Dictionary<int,int> originalNumeralBySlot = new Dictionary<int, int>();
+        Dictionary<int,bool> isActiveBySlot = new Dictionary<int, bool>();
 
         for (int i = 0; i < (int)CardSlot.Length; ++i)
         {
-            numIndByNum[i] = cardHandNumerals.numerals[i].numeral;
-            numIndByOrigNum[i] = this.cardHandNumerals.numerals[i].originalNumeral;
-            numActive[i] = this.cardHandNumerals.numerals[i].gameObject.activeSelf;
+            numeralBySlot[i] = cardHandNumerals.numerals[i].numeral;
+            originalNumeralBySlot[i] = this.cardHandNumerals.numerals[i].originalNumeral;
+            isActiveBySlot[i] = this.cardHandNumerals.numerals[i].gameObject.activeSelf;
         }
-        writer.Write(numIndByNum, "c-cnms");
-        writer.Write(numIndByOrigNum, "c-cons");
-        writer.Write(numActive, "c-cnac");
+        writer.Write(numeralBySlot, "c-cnms");
+        writer.Write(originalNumeralBySlot, "c-cons");
+        writer.Write(isActiveBySlot, "c-cnac");
     }
     
     public void RestoreState(ES2Reader reader)
@@ -97,22 +97,22 @@ public class CalculatorLogic : MonoBehaviour
         this.numeralsUsedThisOperation = reader.Read<int>("c-nuto");
         this.numeralsUsedThisTurn = reader.Read<int>("c-nutt");
 
-        Dictionary<int,int> numIndByNum = reader.ReadDictionary<int,int>("c-cnms");
-        Dictionary<int,int> numIndByOrigNum = reader.ReadDictionary<int,int>("c-cons");
-        Dictionary<int,bool> numActive = reader.ReadDictionary<int,bool>("c-cnac");
+        Dictionary<int,int> numeralBySlot = reader.ReadDictionary<int,int>("c-cnms");
+        Dictionary<int,int> originalNumeralBySlot = reader.ReadDictionary<int,int>("c-cons");
+        Dictionary<int,bool> isActiveBySlot = reader.ReadDictionary<int,bool>("c-cnac");
         for (int i = 0; i < (int)CardSlot.Length; ++i)
         {
             // originalNumeral is restored before numeral, and the -9999 check below reads the
             // restored value.
-            if (numIndByOrigNum.ContainsKey(i))
-                cardHandNumerals.numerals[i].originalNumeral = numIndByOrigNum[i];
-            if (numIndByNum.ContainsKey(i))
-                cardHandNumerals.numerals[i].numeral = numIndByNum[i];
+            if (originalNumeralBySlot.ContainsKey(i))
+                cardHandNumerals.numerals[i].originalNumeral = originalNumeralBySlot[i];
+            if (numeralBySlot.ContainsKey(i))
+                cardHandNumerals.numerals[i].numeral = numeralBySlot[i];
 
             // A saved slot is shown or hidden as it was saved, until the -9999 check resets it.
-            if ((numIndByNum.ContainsKey(i)) && (numIndByOrigNum.ContainsKey(i)) && numActive.ContainsKey(i))
+            if ((numeralBySlot.ContainsKey(i)) && (originalNumeralBySlot.ContainsKey(i)) && isActiveBySlot.ContainsKey(i))
             {
-                this.cardHandNumerals.numerals[i].gameObject.SetActive(numActive[i]);
+                this.cardHandNumerals.numerals[i].gameObject.SetActive(isActiveBySlot[i]);
                 this.cardHandNumerals.numerals[i].Deselect();
             }
             // -9999 in originalNumeral marks an empty slot, which is reset instead of shown.

@@ -97,7 +97,7 @@ public class CardHand : MonoBehaviour
     {
         writer.Write<int>(_cardsUsedThisTurn, "ch-cutt");
 
-        Dictionary<int, string> cardNameMap = new Dictionary<int, string>();
+        Dictionary<int, string> cardCodeMap = new Dictionary<int, string>();
 
         for(int i = 0; i < (int)CardSlot.Length; i++)
         {
@@ -105,15 +105,15 @@ public class CardHand : MonoBehaviour
             {
                 // Saves the card code rather than its display name, and that code is what
                 // RestoreState hands to Configure.
-                cardNameMap[i] = _cardSlotGOs[(CardSlot)i].GetComponentInChildren<CombatCard>().card.code;
+                cardCodeMap[i] = _cardSlotGOs[(CardSlot)i].GetComponentInChildren<CombatCard>().card.code;
             }
             else
             {
-                cardNameMap[i] = string.Empty;
+                cardCodeMap[i] = string.Empty;
             }
         }
      
-        writer.Write<int, string>(cardNameMap, "ch-cnms");
+        writer.Write<int, string>(cardCodeMap, "ch-cnms");
     }
 
     /// <summary>
@@ -124,19 +124,19 @@ public class CardHand : MonoBehaviour
     {
         _cardsUsedThisTurn = reader.Read<int>("ch-cutt");
 
-        Dictionary<int, string> cardNameMap = reader.ReadDictionary<int, string>("ch-cnms");
+        Dictionary<int, string> cardCodeMap = reader.ReadDictionary<int, string>("ch-cnms");
         
         for(int i = 0; i < (int)CardSlot.Length; i++)
         {
-            if(cardNameMap.ContainsKey(i))
+            if(cardCodeMap.ContainsKey(i))
             {
                 // Null and empty entries both mean the slot was empty when saved.
-                if(cardNameMap[i] != null && !cardNameMap[i].Equals(string.Empty))
+                if(cardCodeMap[i] != null && !cardCodeMap[i].Equals(string.Empty))
                 {
                     GameObject combatCardGO = The.One.combatCardPool.Pop();
                     CombatCard combatCard = combatCardGO.GetComponent<CombatCard>();
-                    combatCard.Configure(cardNameMap[i], false, 0.0f, 0.0f);
-                    combatCardGO.name = cardNameMap[i];
+                    combatCard.Configure(cardCodeMap[i], false, 0.0f, 0.0f);
+                    combatCardGO.name = cardCodeMap[i];
                     combatCard.tapEnabled = false;
                     combatCard.doubleTapEnabled = false;
 

@@ -48,22 +48,22 @@ public class CardHandYellow : MonoBehaviour
    /// Writes the card codes by position in the hand.
    /// </summary>
    public void SaveState(ES2Writer writer) {
-      Dictionary<int, string> cardNameMap = new Dictionary<int, string>();
+      Dictionary<int, string> cardCodeMap = new Dictionary<int, string>();
       for( int i = 0; i < _cards.Count; i++ ) {
-         cardNameMap[i] = _cards[i].card.code;
+         cardCodeMap[i] = _cards[i].card.code;
       }
-      writer.Write<int, string>(cardNameMap, "hy-cnms");
+      writer.Write<int, string>(cardCodeMap, "hy-cnms");
    }
 
    /// <summary>
    /// Expects the hand to be empty beforehand. Trap cards come back as gimmicks with the skull back.
    /// </summary>
    public void RestoreState(ES2Reader reader) {
-      Dictionary<int, string> cardNameMap = reader.ReadDictionary<int, string>("hy-cnms");
-      for( int i = 0; i < cardNameMap.Count; i++ ) {
+      Dictionary<int, string> cardCodeMap = reader.ReadDictionary<int, string>("hy-cnms");
+      for( int i = 0; i < cardCodeMap.Count; i++ ) {
          GameObject cardGO = The.One.combatCardYellowPool.Pop();
          CombatCardYellow combatCard = cardGO.GetComponent<CombatCardYellow>();
-         combatCard.Configure(cardNameMap[i]);
+         combatCard.Configure(cardCodeMap[i]);
          combatCard.isGimmick = combatCard.card.cardName == "MUTATE INTRUDER!" || combatCard.card.cardName == "SPACE GARBAGE";
          combatCard.cardBackSprite.PlayAnim(combatCard.isGimmick ? "skull" : "back");
          AddCard(cardGO);

@@ -45,29 +45,29 @@ public class CardPileManager : MonoBehaviour
 		writer.Write<string>(_decks[Team.BlueTeam], "cp-dkbl");
 		writer.Write<string>(_decks[Team.YellowTeam], "cp-dkyl");
 		
-		var dpbl=new List<string>();
+		var blueDrawCodes=new List<string>();
 		foreach (var card in _drawPiles[Team.BlueTeam]) {
-			dpbl.Add(card.GetComponent<CombatCard>().card.code);
+			blueDrawCodes.Add(card.GetComponent<CombatCard>().card.code);
 		}
-		writer.Write<string>(dpbl, "cp-drpb");
+		writer.Write<string>(blueDrawCodes, "cp-drpb");
 		
-		var dpyl=new List<string>();
+		var yellowDrawCodes=new List<string>();
 		foreach (var card in _drawPiles[Team.YellowTeam]) {
-			dpyl.Add(card.GetComponent<CombatCardYellow>().card.code);
+			yellowDrawCodes.Add(card.GetComponent<CombatCardYellow>().card.code);
 		}
-		writer.Write<string>(dpyl, "cp-drpy");
+		writer.Write<string>(yellowDrawCodes, "cp-drpy");
 		
-		var cpbl=new List<string>();
+		var blueDiscardCodes=new List<string>();
 		foreach (var card in _discardPiles[Team.BlueTeam]) {
-			cpbl.Add(card.GetComponent<CombatCard>().card.code);
+			blueDiscardCodes.Add(card.GetComponent<CombatCard>().card.code);
 		}
-		writer.Write<string>(cpbl, "cp-dcpb");
+		writer.Write<string>(blueDiscardCodes, "cp-dcpb");
 		
-		var cpyl=new List<string>();
+		var yellowDiscardCodes=new List<string>();
 		foreach (var card in _discardPiles[Team.YellowTeam]) {
-			cpyl.Add(card.GetComponent<CombatCardYellow>().card.code);
+			yellowDiscardCodes.Add(card.GetComponent<CombatCardYellow>().card.code);
 		}
-		writer.Write<string>(cpyl, "cp-dcpy");
+		writer.Write<string>(yellowDiscardCodes, "cp-dcpy");
 	}
 	
 	/// <summary>
@@ -85,10 +85,10 @@ public class CardPileManager : MonoBehaviour
 		_drawPiles = new Dictionary<Team, List<GameObject>>();
 		_discardPiles = new Dictionary<Team, List<GameObject>>();
 		
-		var dpbl=reader.ReadList<string>("cp-drpb");
+		var blueDrawCodes=reader.ReadList<string>("cp-drpb");
 		_drawPiles[Team.BlueTeam]= new List<GameObject>();
-		List<GameObject> dpbl2 = new List<GameObject>();
-		foreach(var cardcode in dpbl)
+		List<GameObject> blueDrawPile = new List<GameObject>();
+		foreach(var cardcode in blueDrawCodes)
 		{
 			var cardGO = The.One.combatCardPool.Pop();
 			CombatCard c = cardGO.GetComponent<CombatCard>();
@@ -96,14 +96,14 @@ public class CardPileManager : MonoBehaviour
 			cardGO.name = cardcode;
 			cardGO.transform.parent = drawPileBlueGO.transform;
 			cardGO.transform.localPosition = new Vector3(0,0,cardGO.transform.localPosition.z);
-			dpbl2.Add(cardGO);
+			blueDrawPile.Add(cardGO);
 		}
-		_drawPiles[Team.BlueTeam] = dpbl2;
+		_drawPiles[Team.BlueTeam] = blueDrawPile;
 		
-		var cpbl=reader.ReadList<string>("cp-dcpb");
+		var blueDiscardCodes=reader.ReadList<string>("cp-dcpb");
 		_discardPiles[Team.BlueTeam] = new List<GameObject>();
-		var cpbl2 = new List<GameObject>();
-		foreach(var cardcode in cpbl)
+		var blueDiscardPile = new List<GameObject>();
+		foreach(var cardcode in blueDiscardCodes)
 		{
 			var cardGO = The.One.combatCardPool.Pop();
 			CombatCard c = cardGO.GetComponent<CombatCard>();
@@ -111,14 +111,14 @@ public class CardPileManager : MonoBehaviour
 			cardGO.name = cardcode;
 			cardGO.transform.parent = discardPileBlueGO.transform;
 			cardGO.transform.localPosition = new Vector3(0,0,cardGO.transform.localPosition.z);
-			cpbl2.Add(cardGO);
+			blueDiscardPile.Add(cardGO);
 		}
-		_discardPiles[Team.BlueTeam] = cpbl2;
+		_discardPiles[Team.BlueTeam] = blueDiscardPile;
 		
-		var dpyl=reader.ReadList<string>("cp-drpy");
+		var yellowDrawCodes=reader.ReadList<string>("cp-drpy");
 		_drawPiles[Team.YellowTeam]= new List<GameObject>();
-		List<GameObject> dpyl2 = new List<GameObject>();
-		foreach(var cardcode in dpyl)
+		List<GameObject> yellowDrawPile = new List<GameObject>();
+		foreach(var cardcode in yellowDrawCodes)
 		{
 			var cardGO = The.One.combatCardYellowPool.Pop();
 			CombatCardYellow c = cardGO.GetComponent<CombatCardYellow>();
@@ -126,14 +126,14 @@ public class CardPileManager : MonoBehaviour
 			cardGO.name = cardcode;
 			cardGO.transform.parent = drawPileYellowGO.transform;
 			cardGO.transform.localPosition = new Vector3(0, 0, cardGO.transform.localPosition.z);
-			dpyl2.Add(cardGO);
+			yellowDrawPile.Add(cardGO);
 		}
-		_drawPiles[Team.YellowTeam] = dpyl2;
+		_drawPiles[Team.YellowTeam] = yellowDrawPile;
 
-		var cpyl=reader.ReadList<string>("cp-dcpy");
+		var yellowDiscardCodes=reader.ReadList<string>("cp-dcpy");
 		_discardPiles[Team.YellowTeam]= new List<GameObject>();
-		List<GameObject> cpyl2 = new List<GameObject>();
-		foreach(var cardcode in cpyl)
+		List<GameObject> yellowDiscardPile = new List<GameObject>();
+		foreach(var cardcode in yellowDiscardCodes)
 		{
 			var cardGO = The.One.combatCardYellowPool.Pop();
 			CombatCardYellow c = cardGO.GetComponent<CombatCardYellow>();
@@ -141,9 +141,9 @@ public class CardPileManager : MonoBehaviour
 			cardGO.name = cardcode;
 			cardGO.transform.parent = discardPileYellowGO.transform;
 			cardGO.transform.localPosition = new Vector3(0,0,cardGO.transform.localPosition.z);
-			cpyl2.Add(cardGO);
+			yellowDiscardPile.Add(cardGO);
 		}
-		_discardPiles[Team.YellowTeam] = cpyl2;
+		_discardPiles[Team.YellowTeam] = yellowDiscardPile;
 		
 		
 	}
@@ -209,12 +209,12 @@ public class CardPileManager : MonoBehaviour
 		
 		_decks[Team.BlueTeam] = The.One.deckMgr.ObfuscateDeck(_decks[Team.BlueTeam]);
 		
-		foreach (string cardName in _decks[Team.BlueTeam])
+		foreach (string cardCode in _decks[Team.BlueTeam])
 		{
 			var cardGO = The.One.combatCardPool.Pop();
 			CombatCard c = cardGO.GetComponent<CombatCard>();
-			c.Configure(cardName, false, 0f, 0f);
-			cardGO.name = cardName;
+			c.Configure(cardCode, false, 0f, 0f);
+			cardGO.name = cardCode;
 			cardGO.transform.parent = drawPileBlueGO.transform;
 			cardGO.transform.localPosition = new Vector3(0,0,cardGO.transform.localPosition.z);
 			
@@ -230,15 +230,15 @@ public class CardPileManager : MonoBehaviour
 		
 		_decks[Team.YellowTeam] = The.One.deckMgr.ObfuscateDeck(_decks[Team.YellowTeam]);
 		
-		foreach (string cardName in _decks[Team.YellowTeam])
+		foreach (string cardCode in _decks[Team.YellowTeam])
 		{
 			// Yellow cards are instantiated from the prefab here rather than popped from
 			// combatCardYellowPool.
 			var cardGO = (GameObject)Resources.Load("Prefabs/CardShellYellow");
 			cardGO = (GameObject)Instantiate(cardGO);
 			CombatCardYellow c = cardGO.GetComponent<CombatCardYellow>();
-			c.Configure(cardName);
-			cardGO.name = cardName;
+			c.Configure(cardCode);
+			cardGO.name = cardCode;
 			cardGO.transform.parent = drawPileYellowGO.transform;
 			cardGO.transform.localPosition = new Vector3(0,0,cardGO.transform.localPosition.z);
 			

@@ -140,7 +140,7 @@ public class CombatCard : MonoBehaviour
 			// Below 75 wide or 78 tall the card switches to the squished label set and the shorter
 			// field heights.
 			bool squished	= width < 75 ? true : false;
-			bool short_	= height < 78 ? true : false;
+			bool isShort	= height < 78 ? true : false;
 
 			// Hide every optional element first so a card reused for another role or size shows
 			// only what the branches below turn back on.
@@ -208,7 +208,7 @@ public class CombatCard : MonoBehaviour
 				// Tactic fields are one unit wider to match their background, which is 2 narrower
 				// rather than 3.
 				costFieldSprite.width = card.role == CardRole.Tactic ? width - 39 : width - 40;
-				costFieldSprite.height = short_ ? (card.role == CardRole.Tactic ? 36 : 37) : 41;
+				costFieldSprite.height = isShort ? (card.role == CardRole.Tactic ? 36 : 37) : 41;
 				costFieldSprite.UpdateCamera();
 
 				string costString = card.cost.ToString();
@@ -321,9 +321,9 @@ public class CombatCard : MonoBehaviour
 				{
 					nameFieldSprite.gameObject.SetActive(true);
 					nameFieldSprite.width = width-2;
-					nameFieldSprite.height = short_ ? 13 : 17;
+					nameFieldSprite.height = isShort ? 13 : 17;
 					nameFieldSprite.UpdateCamera();
-					float nameFieldY = short_ ? -37 : -44;
+					float nameFieldY = isShort ? -37 : -44;
 					nameFieldSprite.transform.localPosition = new Vector3(1, nameFieldY, -3);
 
 					nameBorderSprite.gameObject.SetActive(true);
@@ -340,7 +340,7 @@ public class CombatCard : MonoBehaviour
 					statsFieldSprite.UpdateCamera();
 					// The stats strip is anchored to the bottom edge, so it follows the card
 					// height rather than the name field.
-					float statsFieldY = short_ ? -height + 14 : -height + 15;
+					float statsFieldY = isShort ? -height + 14 : -height + 15;
 					statsFieldSprite.transform.localPosition = new Vector3(1, statsFieldY, -3);
 					
 					statsBorderSprite.gameObject.SetActive(true);
@@ -367,7 +367,7 @@ public class CombatCard : MonoBehaviour
 						hpValueLabel.Text = card.healthPoints.ToString();
 					}
 
-					if(squished || short_) 
+					if(squished || isShort) 
 					{
 						cardNameLabelSquished.gameObject.SetActive(true);
 						cardNameLabelSquished.SetMaxWidth(nameFieldSprite.width - 2);
@@ -490,21 +490,21 @@ public class CombatCard : MonoBehaviour
 				nameFieldSprite.gameObject.SetActive(true);
 				// On tactic cards the name field sits directly under the cost field instead of at
 				// a fixed y.
-				float nameFieldY = short_ ? -tacticCostFieldSprite.height : -tacticCostFieldSprite.height - 1;
+				float nameFieldY = isShort ? -tacticCostFieldSprite.height : -tacticCostFieldSprite.height - 1;
 				nameFieldSprite.transform.localPosition = new Vector3(4, nameFieldY, -2);
 				nameFieldSprite.width = width - 6;
-				nameFieldSprite.height = short_ ? 13 : 17;
+				nameFieldSprite.height = isShort ? 13 : 17;
 				nameFieldSprite.UpdateCamera();
 
 				tacticDescriptionFieldSprite.gameObject.SetActive(true);
 				// The description field is stacked one unit below the name field.
 				tacticDescriptionFieldSprite.transform.localPosition = new Vector3(4, nameFieldSprite.transform.localPosition.y - nameFieldSprite.height - 1, -2);
 				tacticDescriptionFieldSprite.width = width - 6;
-				tacticDescriptionFieldSprite.height = short_ ? 13 : 17;
+				tacticDescriptionFieldSprite.height = isShort ? 13 : 17;
 
 				// In the small layout two thin pixel sprites are drawn around the name field;
 				// their z values differ from the labels so they layer behind.
-				if(squished || short_)
+				if(squished || isShort)
 				{
 					tacticCostPixelBlack.gameObject.SetActive(true);
 					tacticCostPixelPurple.gameObject.SetActive(true);
@@ -612,7 +612,7 @@ public class CombatCard : MonoBehaviour
 				nameBorderSprite.UpdateCamera();
 				nameBorderSprite.transform.localPosition = new Vector3(4, surplusNameFieldSprite.transform.localPosition.y + 1, -2);
 
-				if(squished || short_)
+				if(squished || isShort)
 				{
 					surplusXpLabelSquished.gameObject.SetActive(true);
 					// The XP label always has two lines because of the newline, so the two-line

@@ -104,13 +104,13 @@ public class CombatCardExpanded : MonoBehaviour
 		if (card.role == CardRole.Tactic)
 		{
 			GameObject abilityGO = The.One.cardAbilityPool.Pop();
-			CombatCardAbility comboCardAbility = abilityGO.GetComponent<CombatCardAbility>();
-			comboCardAbility.RedrawTactic(The.One.csvMgr.tacticDict[card.cardName]["big_card"]);
-			comboCardAbility.transform.parent = positioner.transform;
-			comboCardAbility.transform.localPosition = new Vector3(0f, -102f, -1f);
-			comboCardAbility.button.SetInputDelegate(this.InputDelegate);
-			comboCardAbility.abilityText.transform.localPosition = new Vector3(0f, -1f, -1f);
-			comboCardAbility.abilityText.GetComponent<FixedSpriteLayer>().UpdateZ();
+			CombatCardAbility cardAbility = abilityGO.GetComponent<CombatCardAbility>();
+			cardAbility.RedrawTactic(The.One.csvMgr.tacticDict[card.cardName]["big_card"]);
+			cardAbility.transform.parent = positioner.transform;
+			cardAbility.transform.localPosition = new Vector3(0f, -102f, -1f);
+			cardAbility.button.SetInputDelegate(this.InputDelegate);
+			cardAbility.abilityText.transform.localPosition = new Vector3(0f, -1f, -1f);
+			cardAbility.abilityText.GetComponent<FixedSpriteLayer>().UpdateZ();
 			_abilityGOs.Add(abilityGO);
 			abilityCount++;
 		}
@@ -121,13 +121,13 @@ public class CombatCardExpanded : MonoBehaviour
 			foreach (string abilityKey in card.abilityValues.Keys)
 			{
 				GameObject abilityGO = The.One.cardAbilityPool.Pop();
-				CombatCardAbility comboCardAbility = abilityGO.GetComponent<CombatCardAbility>();
-				comboCardAbility.Redraw(card.role, abilityKey, card.abilityValues[abilityKey]);
-				comboCardAbility.transform.parent = positioner.transform;
-				comboCardAbility.transform.localPosition = new Vector3(0f, -102f - ((float)abilityCount * 46f), -1f);
-				comboCardAbility.button.SetInputDelegate(this.InputDelegate);
-				comboCardAbility.abilityText.transform.localPosition = new Vector3(4f, -1f, -1f);
-				comboCardAbility.abilityText.GetComponent<FixedSpriteLayer>().UpdateZ();
+				CombatCardAbility cardAbility = abilityGO.GetComponent<CombatCardAbility>();
+				cardAbility.Redraw(card.role, abilityKey, card.abilityValues[abilityKey]);
+				cardAbility.transform.parent = positioner.transform;
+				cardAbility.transform.localPosition = new Vector3(0f, -102f - ((float)abilityCount * 46f), -1f);
+				cardAbility.button.SetInputDelegate(this.InputDelegate);
+				cardAbility.abilityText.transform.localPosition = new Vector3(4f, -1f, -1f);
+				cardAbility.abilityText.GetComponent<FixedSpriteLayer>().UpdateZ();
 				_abilityGOs.Add(abilityGO);
 				abilityCount++;
 				if (abilityCount > 5)

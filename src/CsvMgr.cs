@@ -621,9 +621,9 @@ public class CsvMgr : MonoBehaviour {
 			CsvLevel csvLevel = (CsvLevel)_levels[level-1];
 			
 			XPLevel info = new XPLevel();
-			int infouint = -1;
-			int.TryParse(csvLevel.level, out infouint);
-			info.level = infouint;
+			int levelNumber = -1;
+			int.TryParse(csvLevel.level, out levelNumber);
+			info.level = levelNumber;
 
 			int xp = -1;
 			int.TryParse(csvLevel.xp, out xp);

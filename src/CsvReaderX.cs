@@ -111,7 +111,7 @@ public class CsvReaderX
 		//### Then we remove any double quotes that surround individual array entries
 		//### Otherwise the csv will show double quotes on mission briefs, etc.
 		//###
-		int expectedCommas = 0;
+		int expectedFieldCount = 0;
 		 
         for (int i = 0; i < splitStringData.Length; i++)
         {
@@ -135,15 +135,14 @@ public class CsvReaderX
 				
 				if (i == 0)
 				{
-					// Holds the header's field count, not a comma count. If line 0 is blank this
-					// stays 0 and no later row can match.
-					expectedCommas = splitAtCommas.Length;
+					// If line 0 is blank this stays 0 and no later row can match.
+					expectedFieldCount = splitAtCommas.Length;
 				}
 				else
 				{
 					// Rows whose field count differs from the header are dropped without any
 					// message.
-					if (splitAtCommas.Length != expectedCommas)
+					if (splitAtCommas.Length != expectedFieldCount)
 	                {
 	                }
 	                else if (targetType == typeof(CsvAbility))
@@ -258,12 +257,12 @@ public class CsvReaderX
 					}
 					else if (targetType == typeof(CsvTactic))
 					{
-						CsvTactic deck = new CsvTactic();
-						deck.name = splitAtCommas[0];
-						deck.small_card = splitAtCommas[1];
-						deck.big_card = splitAtCommas[2];
+						CsvTactic tactic = new CsvTactic();
+						tactic.name = splitAtCommas[0];
+						tactic.small_card = splitAtCommas[1];
+						tactic.big_card = splitAtCommas[2];
 						
-						csvArray.Add(deck);
+						csvArray.Add(tactic);
 					}
 					else
 					{

@@ -175,20 +175,20 @@ public class DashboardButton : MonoBehaviour
 		
 		float animTime = .15f;
 		yield return null;
-		float i = 1f;
-		while(i < _width){
-			i += (Time.deltaTime / animTime) * _width;
-			uiButton.width = Mathf.Round(Mathf.Min(i, _width));
+		float size = 1f;
+		while(size < _width){
+			size += (Time.deltaTime / animTime) * _width;
+			uiButton.width = Mathf.Round(Mathf.Min(size, _width));
 			uiButton.UpdateCamera();
 			yield return null;
 		}
 		yield return null;
 		
 		animTime = .1f;
-		i = 1f;
-		while(i < _height){
-			i += (Time.deltaTime / animTime) * _height;
-			uiButton.height = Mathf.Round(Mathf.Min(i, _height));
+		size = 1f;
+		while(size < _height){
+			size += (Time.deltaTime / animTime) * _height;
+			uiButton.height = Mathf.Round(Mathf.Min(size, _height));
 			uiButton.UpdateCamera();
 			yield return null;
 		}

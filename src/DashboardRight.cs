@@ -61,20 +61,20 @@ public class DashboardRight : MonoBehaviour
 		const float marginTopBottom = 2f;
 		
 		// Available space for each of the buttons on the right and in-between each of them
-		float fightClearButtonsHeight = dashboardWidth - marginTopBottom * 2;
+		float buttonsWidth = dashboardWidth - marginTopBottom * 2;
 
         // Operator buttons
-		float orButtonsHeight = The.One.mainCamera.isSquished ? 41 : 51;
+		float operatorButtonsHeight = The.One.mainCamera.isSquished ? 41 : 51;
 
         // Operator buttons are anchored 3 units above the bottom edge, plus half a button height
         // so the lowest one's centre sits there.
-        float operatorButtonsBottom = -(float)The.One.mainCamera.screenHeightMagnified + 3 + Mathf.Floor(orButtonsHeight / 2.0f);
+        float operatorButtonsBottom = -(float)The.One.mainCamera.screenHeightMagnified + 3 + Mathf.Floor(operatorButtonsHeight / 2.0f);
 
-		multiplyButton.width = subtractButton.width = addButton.width = clearButton.width = fightButton.width = optionButton.width = fightClearButtonsHeight;
+		multiplyButton.width = subtractButton.width = addButton.width = clearButton.width = fightButton.width = optionButton.width = buttonsWidth;
 
 		// If the scene / dashboard is of an odd width, then move by a half pixel,
 		// so the buttons and text will fit perfectly on the 1px 50% grids
-		if (fightClearButtonsHeight % 2 != 0) {
+		if (buttonsWidth % 2 != 0) {
 			optionButton.uiButton.offset = new Vector3(0.5f, optionButton.uiButton.offset.y, 0);
 			fightButton.uiButton.offset = new Vector3(0.5f, fightButton.uiButton.offset.y, 0);
 			clearButton.uiButton.offset = new Vector3(0.5f, clearButton.uiButton.offset.y, 0);
@@ -88,18 +88,18 @@ public class DashboardRight : MonoBehaviour
 		}
 
         // Subtract, Multiply, Add
-        multiplyButton.height = subtractButton.height = addButton.height = orButtonsHeight;
+        multiplyButton.height = subtractButton.height = addButton.height = operatorButtonsHeight;
         int operatorRow = 0;
         // Each operator row steps up by one button height plus a margin, stacking multiply,
         // subtract, add from the bottom.
-        multiplyButton.transform.localPosition = new Vector3(-marginTopBottom - Mathf.Ceil(fightClearButtonsHeight / 2), operatorButtonsBottom + marginTopBottom * operatorRow + orButtonsHeight * operatorRow, -20);
+        multiplyButton.transform.localPosition = new Vector3(-marginTopBottom - Mathf.Ceil(buttonsWidth / 2), operatorButtonsBottom + marginTopBottom * operatorRow + operatorButtonsHeight * operatorRow, -20);
         operatorRow++;
-        subtractButton.transform.localPosition = new Vector3(-marginTopBottom - Mathf.Ceil(fightClearButtonsHeight / 2), operatorButtonsBottom + marginTopBottom * operatorRow + orButtonsHeight * operatorRow, -20);
+        subtractButton.transform.localPosition = new Vector3(-marginTopBottom - Mathf.Ceil(buttonsWidth / 2), operatorButtonsBottom + marginTopBottom * operatorRow + operatorButtonsHeight * operatorRow, -20);
         operatorRow++;
-        addButton.transform.localPosition = new Vector3(-marginTopBottom - Mathf.Ceil(fightClearButtonsHeight / 2), operatorButtonsBottom + marginTopBottom * operatorRow + orButtonsHeight * operatorRow, -20);
+        addButton.transform.localPosition = new Vector3(-marginTopBottom - Mathf.Ceil(buttonsWidth / 2), operatorButtonsBottom + marginTopBottom * operatorRow + operatorButtonsHeight * operatorRow, -20);
 
         // Options button
-        optionButton.transform.localPosition = new Vector3(-marginTopBottom - Mathf.Ceil(fightClearButtonsHeight / 2), -marginTopBottom - Mathf.Floor(optionButton.height / 2), -10);
+        optionButton.transform.localPosition = new Vector3(-marginTopBottom - Mathf.Ceil(buttonsWidth / 2), -marginTopBottom - Mathf.Floor(optionButton.height / 2), -10);
         if (The.One.mainCamera.isSquished) {
             scoreBox.gameObject.SetActive(false);
             scoreBoxMini.gameObject.SetActive(true);

@@ -262,7 +262,7 @@ public class Debrief : MonoBehaviour
             // The starting level is read before any xp is added, so the level-up screens after the
             // xp is added can be worked out by comparing against it.
             int levelBefore = The.One.xpMgr.levelInfo.level;
-            int xpAfter = 0;
+            int xpEarned = 0;
 
             // This is read before AddXP and is used later to cap how much xp can be added.
             int xpToAfterNext = The.One.xpMgr.NeededForLevelAfterNext();
@@ -298,7 +298,7 @@ public class Debrief : MonoBehaviour
                     cardNameToDrop = _droppedCardNames[0];
                     addToLibrary = false;
                 }
-                xpAfter += DropCard(_cardPositions[0], false, cardNameToDrop, CardRarity.None, addToLibrary);
+                xpEarned += DropCard(_cardPositions[0], false, cardNameToDrop, CardRarity.None, addToLibrary);
                 yield return new WaitForSeconds(.8f);
                 _recursionCount = 0;
                 cardNameToDrop = string.Empty;
@@ -308,7 +308,7 @@ public class Debrief : MonoBehaviour
                     cardNameToDrop = _droppedCardNames[1];
                     addToLibrary = false;
                 }
-                xpAfter += DropCard(_cardPositions[1], false, cardNameToDrop, CardRarity.None, addToLibrary);
+                xpEarned += DropCard(_cardPositions[1], false, cardNameToDrop, CardRarity.None, addToLibrary);
                 yield return new WaitForSeconds(.8f);
                 _recursionCount = 0;
                 cardNameToDrop = string.Empty;
@@ -319,7 +319,7 @@ public class Debrief : MonoBehaviour
                     addToLibrary = false;
                 }
                 // Only the third slot passes funClub as true.
-                xpAfter += DropCard(_cardPositions[2], true, cardNameToDrop, CardRarity.None, addToLibrary);
+                xpEarned += DropCard(_cardPositions[2], true, cardNameToDrop, CardRarity.None, addToLibrary);
                 yield return new WaitForSeconds(.8f);
             }
 
@@ -333,7 +333,7 @@ public class Debrief : MonoBehaviour
                     tutorialPoints = (int)Math.Ceiling(The.One.csvMgr.scoreAmountDict["TUTORIAL"]);
                     
                 }
-                xpAfter += tutorialPoints;
+                xpEarned += tutorialPoints;
                 combatPointsText.Text = "TUTORIAL COMPLETE: " + tutorialPoints;
                 combatPointsTextMini.Text = "TUTORIAL COMPLETE: " + tutorialPoints;
                 
@@ -342,7 +342,7 @@ public class Debrief : MonoBehaviour
             }
             else
             {
-                xpAfter += The.One.battleMgr.scoreMgr.currentScore;
+                xpEarned += The.One.battleMgr.scoreMgr.currentScore;
                 combatPointsText.Text = "COMBAT POINTS: " + The.One.battleMgr.scoreMgr.currentScore;
                 combatPointsTextMini.Text = "COMBAT POINTS: " + The.One.battleMgr.scoreMgr.currentScore;
 
@@ -372,7 +372,7 @@ public class Debrief : MonoBehaviour
                 {
                     victoryPoints = (int)Math.Ceiling(The.One.csvMgr.scoreAmountDict["VICTORY_IN_1"]);
                 }
-                xpAfter += victoryPoints;
+                xpEarned += victoryPoints;
 
                 victoryPointsText.Text += victoryPoints.ToString();
                 victoryPointsTextMini.Text += victoryPoints.ToString();
@@ -446,7 +446,7 @@ public class Debrief : MonoBehaviour
             The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.DebriefScore);
             yield return new WaitForSeconds(.12f);
 
-            finalScoreRightText.Text += xpAfter;
+            finalScoreRightText.Text += xpEarned;
             finalScoreRightText.Text += System.Environment.NewLine;
             The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.DebriefScore);
             yield return new WaitForSeconds(.12f);
@@ -462,7 +462,7 @@ public class Debrief : MonoBehaviour
             // multiplied by 1.5 gives 180.
             float calculordRatingMultiplier = The.One.csvMgr.scoreAmountDict["CALCULORD_RATING_" + Mathf.Clamp(The.One.battleMgr.calculordRatingMgr.calculordRating, 0, 18)];
             // Math.Round defaults to rounding halves to even, so 2.5 becomes 2 and 3.5 becomes 4.
-            xpAfter = Convert.ToInt32(Math.Round(xpAfter * calculordRatingMultiplier));
+            xpEarned = Convert.ToInt32(Math.Round(xpEarned * calculordRatingMultiplier));
 
             finalScoreRightText.Text += "X " + calculordRatingMultiplier.ToString();
             finalScoreRightText.Text += System.Environment.NewLine;
@@ -481,21 +481,21 @@ public class Debrief : MonoBehaviour
             The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.DebriefScore);
             yield return new WaitForSeconds(.12f);
 
-            xpAfter = Convert.ToInt32(Math.Round(xpAfter * levelMultiplier));
+            xpEarned = Convert.ToInt32(Math.Round(xpEarned * levelMultiplier));
 
             finalScoreRightText.Text += "X " + levelMultiplier.ToString();
             finalScoreRightText.Text += System.Environment.NewLine;
             // Below level 20, the xp added is capped at one less than xpToAfterNext. For example,
             // with xpToAfterNext at 500 and 800 xp earned, 499 is added. The "TOTAL XP EARNED"
             // line still shows the uncapped 800.
-            if (xpAfter > xpToAfterNext && levelBefore < 20)
+            if (xpEarned > xpToAfterNext && levelBefore < 20)
             {
                 The.One.xpMgr.AddXP(xpToAfterNext - 1);
                 
             }
             else
             {
-                The.One.xpMgr.AddXP(xpAfter);
+                The.One.xpMgr.AddXP(xpEarned);
             }
 
             The.One.xpMgr.RefreshLevelInfo();
@@ -513,7 +513,7 @@ public class Debrief : MonoBehaviour
             The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.DebriefScore);
             yield return new WaitForSeconds(.12f);
             finalScoreRightText.Text += System.Environment.NewLine;
-            finalScoreRightText.Text += xpAfter;
+            finalScoreRightText.Text += xpEarned;
             The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.DebriefScore);
             yield return new WaitForSeconds(.12f);
 
@@ -787,7 +787,7 @@ public class Debrief : MonoBehaviour
                 prevCopiesOwned = The.One.deckMgr.libraryDict[cardName];
             }
             // if the card is 3x, we won't add it to the library, but we still want to drop it.
-            bool isNonDlcDropMissing = false;
+            bool isSurplus = false;
             // At 3 or more copies, a DLC card is re-rolled as SuperRare. A non-DLC card is still
             // shown but flagged, and it is not added to the library.
             if (prevCopiesOwned >= 3)
@@ -797,7 +797,7 @@ public class Debrief : MonoBehaviour
                 {
                     return this.DropCard(cardPosition, funClub, string.Empty, CardRarity.SuperRare, true);
                 }
-                isNonDlcDropMissing = true;
+                isSurplus = true;
             }
 
             GameObject newCardGO = The.One.combatCardPool.Pop();
@@ -809,7 +809,7 @@ public class Debrief : MonoBehaviour
             _droppedCards.Add(newCard);
             if (addToLibrary)
             {
-                if (!isNonDlcDropMissing)
+                if (!isSurplus)
                 {
                     The.One.deckMgr.AddCardToLibrary(cardName);
                     The.One.deckMgr.LoadLibrary();
@@ -819,7 +819,7 @@ public class Debrief : MonoBehaviour
                 _droppedCardNames.Add(cardName);
                 The.One.persistenceMgr.SaveVictoryInProgress();
             }
-            newCard.Configure(cardName, isNonDlcDropMissing, 80f, 79f);
+            newCard.Configure(cardName, isSurplus, 80f, 79f);
             The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.CardLoot);
             // The card's surplusValue is returned so the caller can add it into the xp subtotal.
             return newCard.surplusValue;

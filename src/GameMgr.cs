@@ -19,7 +19,7 @@ public class GameMgr : MonoBehaviour
 
 	private static GameObject _thisGameObject;
 
-	private int _overkillPoints;
+	private int _overkillCount;
 
 	private EnemyCommander _opposingCommander;
 	private List<TroopSprite> _allTroopSprites = new List<TroopSprite>();
@@ -225,11 +225,11 @@ public class GameMgr : MonoBehaviour
 	public void Overkill() {
         // The spoken line fires only on exactly the third overkill, so it is heard at most once
         // per count of this field.
-        _overkillPoints++;
+        _overkillCount++;
 		The.One.battleMgr.scoreMgr.AddPoints(The.One.csvMgr.scoreAmountDict ["OVERKILL_HP"]);
         StartCoroutine(The.One.battleMgr.scoreMgr.FlashOverkillSprite());
 
-        if (The.One.persistenceMgr.isTurboMode == false && _overkillPoints == 3) {
+        if (The.One.persistenceMgr.isTurboMode == false && _overkillCount == 3) {
             The.One.speechMgr.Speak("OVERKILL", false, -1);
         }
 	}

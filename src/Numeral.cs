@@ -252,24 +252,24 @@ public class Numeral : MonoBehaviour
 		float animTime = .15f;
 		// One frame is waited so the 1x1 size is drawn before growth begins.
 		yield return null;
-		float i = 1f;
-		while(i < _width){
-			i += (Time.deltaTime / animTime) * _width;
-			buttonNormal.width = Mathf.Round(Mathf.Min(i, _width));
+		float size = 1f;
+		while(size < _width){
+			size += (Time.deltaTime / animTime) * _width;
+			buttonNormal.width = Mathf.Round(Mathf.Min(size, _width));
 			buttonNormal.UpdateCamera();
-			buttonCalculord.width = Mathf.Round(Mathf.Min(i, _width));
+			buttonCalculord.width = Mathf.Round(Mathf.Min(size, _width));
 			buttonCalculord.UpdateCamera();
 			yield return null;
 		}
 		yield return null;
 		
 		animTime = .1f;
-		i = 1f;
-		while(i < _height){
-			i += (Time.deltaTime / animTime) * _height;
-			buttonNormal.height = Mathf.Round(Mathf.Min(i, _height));
+		size = 1f;
+		while(size < _height){
+			size += (Time.deltaTime / animTime) * _height;
+			buttonNormal.height = Mathf.Round(Mathf.Min(size, _height));
 			buttonNormal.UpdateCamera();
-			buttonCalculord.height = Mathf.Round(Mathf.Min(i, _height));
+			buttonCalculord.height = Mathf.Round(Mathf.Min(size, _height));
 			buttonCalculord.UpdateCamera();
 			yield return null;
 		}

@@ -567,12 +567,12 @@ public class TroopSprite : MonoBehaviour {
 			}
 			
 			if(inCard.HasAbility("INSPIRE")) {
-				List<TroopSprite> frenziedTroopSprites = The.One.battleMgr.battlefield.GetFriendlyTroopsInLane(deploymentZone.LaneID, forTeam, Troop.Type.Soldier);
-				foreach(TroopSprite troopSprite in frenziedTroopSprites) {
+				List<TroopSprite> inspiredTroopSprites = The.One.battleMgr.battlefield.GetFriendlyTroopsInLane(deploymentZone.LaneID, forTeam, Troop.Type.Soldier);
+				foreach(TroopSprite troopSprite in inspiredTroopSprites) {
 					StartCoroutine(troopSprite.BuffDebuff(BuffDebuffType.AP, inCard.abilityValues["INSPIRE"]));
 					troopSprite.ShowBuffIcon();
 				}
-				buffedTroopSprites.AddRange(frenziedTroopSprites);
+				buffedTroopSprites.AddRange(inspiredTroopSprites);
 			}
 			
 			if(buffedTroopSprites.Count > 0) {

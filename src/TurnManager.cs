@@ -101,9 +101,9 @@ public class TurnManager : MonoBehaviour
 		if (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam) {
 			// ClearTapped can change isPerfectionist, so the flag is saved here and put back after
 			// the call; the Perfectionist medal is not judged by this reset.
-			bool isPerfec = The.One.medalMgr.isPerfectionist;
+			bool wasPerfectionist = The.One.medalMgr.isPerfectionist;
 			The.One.battleMgr.calcLogic.ClearTapped();
-			The.One.medalMgr.isPerfectionist = isPerfec;
+			The.One.medalMgr.isPerfectionist = wasPerfectionist;
 			// Medal thresholds are checked before the per-turn counters are cleared: fewer than 6
 			// cards or fewer than 18 numerals in a Blue turn loses the medal for good, since
 			// nothing here sets it back to true.

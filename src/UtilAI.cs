@@ -25,16 +25,16 @@ public class UtilAI {
       // check all lanes
       for (int l = (int)LaneID.A; l <= (int)LaneID.C; l++) {
          // Reset per lane so an enemy seen in one lane does not carry over to the next.
-         bool foundTargetIn1stZone = false;
+         bool foundEnemy = false;
          for (int i = startZone; i != endZone; i+=dir) {
             Zone currentZone = The.One.battleMgr.battlefield.battleLanes.zoneDict[(LaneID)l][(ZoneID)i];
             // True as soon as any empty zone follows the first enemy-occupied zone in the scan
             // direction.
-            if (foundTargetIn1stZone && !currentZone.IsOccupied) {
+            if (foundEnemy && !currentZone.IsOccupied) {
                return true;
             }
             if (currentZone.IsOccupied && currentZone.Occupant.team == Util.GetOtherTeam(The.One.battleMgr.turnMgr.currentTeam)) {
-               foundTargetIn1stZone = true;
+               foundEnemy = true;
             }
          }
       }
