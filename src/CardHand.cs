@@ -215,8 +215,7 @@ public class CardHand : MonoBehaviour
             }
             else
             {
-                int r = Random.Range(0, (int)CardSlot.Length);
-                emptyCardSlot = (CardSlot)r;
+                emptyCardSlot = (CardSlot)Random.Range(0, (int)CardSlot.Length);
             }
 
             // In this branch every slot is occupied, so each has a child card to discard.
@@ -558,9 +557,7 @@ public class CardHand : MonoBehaviour
 
         if(cardsToChooseFrom.Count > 0)
         {
-            int rand = Random.Range(0, cardsToChooseFrom.Count);
-
-            CombatCard combatCard = cardsToChooseFrom[rand];
+            CombatCard combatCard = cardsToChooseFrom[Random.Range(0, cardsToChooseFrom.Count)];
             Discard(combatCard.gameObject);
 
             The.One.medalMgr.cardsUsedThisTurn++;

@@ -201,8 +201,7 @@ public class CardPileManager : MonoBehaviour
 				// simply leaves the deck under 30.
 				var choices = library.Except(_decks[Team.BlueTeam]);
 				if (choices.Count() > 0) {
-					var rIndex = Random.Range(0, choices.Count());
-					_decks[Team.BlueTeam].Add(choices.ElementAt(rIndex));
+					_decks[Team.BlueTeam].Add(choices.ElementAt(Random.Range(0, choices.Count())));
 				}
 			}
 		}
@@ -234,8 +233,7 @@ public class CardPileManager : MonoBehaviour
 		{
 			// Yellow cards are instantiated from the prefab here rather than popped from
 			// combatCardYellowPool.
-			var cardGO = (GameObject)Resources.Load("Prefabs/CardShellYellow");
-			cardGO = (GameObject)Instantiate(cardGO);
+			var cardGO = (GameObject)Instantiate(Resources.Load("Prefabs/CardShellYellow"));
 			CombatCardYellow c = cardGO.GetComponent<CombatCardYellow>();
 			c.Configure(cardCode);
 			cardGO.name = cardCode;

@@ -139,8 +139,8 @@ public class CombatCard : MonoBehaviour
 
 			// Below 75 wide or 78 tall the card switches to the squished label set and the shorter
 			// field heights.
-			bool squished	= width < 75 ? true : false;
-			bool isShort	= height < 78 ? true : false;
+			bool squished	= width < 75;
+			bool isShort	= height < 78;
 
 			// Hide every optional element first so a card reused for another role or size shows
 			// only what the branches below turn back on.

@@ -124,7 +124,7 @@ public class CombatCardExpanded : MonoBehaviour
 				CombatCardAbility cardAbility = abilityGO.GetComponent<CombatCardAbility>();
 				cardAbility.Redraw(card.role, abilityKey, card.abilityValues[abilityKey]);
 				cardAbility.transform.parent = positioner.transform;
-				cardAbility.transform.localPosition = new Vector3(0f, -102f - ((float)abilityCount * 46f), -1f);
+				cardAbility.transform.localPosition = new Vector3(0f, -102f - (abilityCount * 46f), -1f);
 				cardAbility.button.SetInputDelegate(this.InputDelegate);
 				cardAbility.abilityText.transform.localPosition = new Vector3(4f, -1f, -1f);
 				cardAbility.abilityText.GetComponent<FixedSpriteLayer>().UpdateZ();

@@ -175,7 +175,7 @@ public class CsvMgr : MonoBehaviour {
 	/// </summary>
 	public Card GetCard (string cardName) {
 		foreach(CsvCard cardInfo in _cards) {
-			if (cardInfo.name.ToString().Trim() == cardName.ToString().Trim() || cardInfo.code.ToString().Trim() == cardName.ToString().Trim()) {
+			if (cardInfo.name.Trim() == cardName.Trim() || cardInfo.code.Trim() == cardName.Trim()) {
 				Card newCard = new Card();
 				newCard.code = cardInfo.code;
 				newCard.cardName = cardInfo.name;
@@ -343,7 +343,7 @@ public class CsvMgr : MonoBehaviour {
 	
 	public Ability GetAbility (string abilityName) {
 		foreach(CsvAbility ability in _abilities) {
-			if (ability.name.ToString().Trim() == abilityName.ToString().Trim()) {
+			if (ability.name.Trim() == abilityName.Trim()) {
 				Ability newAbility = new Ability();
 				newAbility.name = ability.name;
 				newAbility.description = ability.big_card;

@@ -51,7 +51,7 @@ public class DashboardRight : MonoBehaviour
 		const float dashboardWidthPercentageOfScreenWidth = 0.127f;
 		float dashboardWidth = Mathf.Round(The.One.mainCamera.screenWidthMagnified * dashboardWidthPercentageOfScreenWidth);
 		
-		gameObject.transform.localPosition = new Vector3((float)The.One.mainCamera.screenHalfWidthMagnified, (float)The.One.mainCamera.screenHalfHeightMagnified, -10);
+		gameObject.transform.localPosition = new Vector3(The.One.mainCamera.screenHalfWidthMagnified, The.One.mainCamera.screenHalfHeightMagnified, -10);
 		packedSprite.width = dashboardWidth;
 		packedSprite.height = The.One.mainCamera.screenHeightMagnified;
 		
@@ -68,7 +68,7 @@ public class DashboardRight : MonoBehaviour
 
         // Operator buttons are anchored 3 units above the bottom edge, plus half a button height
         // so the lowest one's centre sits there.
-        float operatorButtonsBottom = -(float)The.One.mainCamera.screenHeightMagnified + 3 + Mathf.Floor(operatorButtonsHeight / 2.0f);
+        float operatorButtonsBottom = -The.One.mainCamera.screenHeightMagnified + 3 + Mathf.Floor(operatorButtonsHeight / 2.0f);
 
 		multiplyButton.width = subtractButton.width = addButton.width = clearButton.width = fightButton.width = optionButton.width = buttonsWidth;
 

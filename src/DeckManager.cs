@@ -100,18 +100,15 @@ public class DeckManager : MonoBehaviour {
 	}
 	
 	public Dictionary<string, int> LoadDeckAsDict(string deckName) {
-		Dictionary<string, int> deckDict = DeckAsDict(LoadDeck(deckName));
-		return deckDict;
+		return DeckAsDict(LoadDeck(deckName));
 	}
 	
 	public Dictionary<Card, int> LoadDeckAsCardDict(string deckName) {
-		Dictionary<Card, int> deckDict = DeckAsCardDict(LoadDeck(deckName));
-		return deckDict;
+		return DeckAsCardDict(LoadDeck(deckName));
 	}
 	
 	public Dictionary<int, int> LoadDeckAsIntDict(string deckName) {
-		Dictionary<int, int> deckDict = DeckAsIntDict(LoadDeck(deckName));
-		return deckDict;
+		return DeckAsIntDict(LoadDeck(deckName));
 	}
 	
 	public Dictionary<string, int> DeckAsDict(List<string> deck) {

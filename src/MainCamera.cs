@@ -18,44 +18,39 @@ public class MainCamera : MonoBehaviour {
 		get {
 			// Divides by 320 rounded to nearest, floored at 1: a 720 px tall screen gives 2, a 200
 			// px screen rounds to 1 rather than 0.
-			int m = (int)Math.Round((float)Screen.height / 320.0f);
+			int m = (int)Math.Round(Screen.height / 320.0f);
 			
 			if (m == 0) {
 				m = 1;
 			}
 			
-			return (int)m;
+			return m;
 		}
 	}
 	
 	public int screenHeightMagnified {
 		get {
-			// Integer division happens before the float cast, so the rounding does nothing: 1081 /
-			// 2 truncates to 540.
-			int h = (int)Mathf.RoundToInt( (float)(Screen.height / magnification));
-			
-			return (int)h;
+			// Integer division happens before the rounding, so the rounding does nothing: 1081 / 2
+			// truncates to 540.
+			return Mathf.RoundToInt(Screen.height / magnification);
 		}
 	}
 	
 	public int screenWidthMagnified {
 		get {
-			int w = (int)Mathf.RoundToInt( (float)(Screen.width / magnification));
-			return (int)w;
+			return Mathf.RoundToInt(Screen.width / magnification);
 		}
 	}
 	
 	public int screenHalfHeightMagnified {
 		get {
-			int h = (int)Mathf.RoundToInt((float)(screenHeightMagnified/2));
-			return (int)h;
+			return Mathf.RoundToInt(screenHeightMagnified/2);
 		}
 	}
 	
 	public int screenHalfWidthMagnified {
 		get {
-			int w = (int)Mathf.RoundToInt( (float)(screenWidthMagnified/2));
-			return (int)w;
+			return Mathf.RoundToInt(screenWidthMagnified/2);
 		}
 	}
 	

@@ -280,9 +280,8 @@ public class MainMenu : MonoBehaviour {
 
 		else
 		{	
-			int maxCommander = 0;
 			// max_commander defaults to 2, so Fancybot opens on a fresh profile.
-			maxCommander = PlayerPrefs.GetInt("max_commander", 2); // automatically start at fancybot, if nothing is set default to 2 (fancybot)
+			int maxCommander = PlayerPrefs.GetInt("max_commander", 2); // automatically start at fancybot, if nothing is set default to 2 (fancybot)
 			
 			int nextCommanderIndex = 2; // fancybot
 			

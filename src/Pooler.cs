@@ -59,7 +59,7 @@ public class Pooler : MonoBehaviour {
 	/// Assumes at least one child; call only when IsEmpty is false.
 	/// </summary>
 	public GameObject New() {
-		GameObject go = (GameObject)transform.GetChild(0).gameObject;
+		GameObject go = transform.GetChild(0).gameObject;
 		go.transform.parent = null;
 		
 		return go;

@@ -97,8 +97,7 @@ public class SpeechManager : MonoBehaviour
 
     public IEnumerator DebriefSpeakAndWait(string situation)
     {
-        List<string> quotes = new List<string>();
-        quotes = The.One.csvMgr.GetDialog(The.One.gameMgr.opposingCommanderSpriteName, situation);
+        List<string> quotes = The.One.csvMgr.GetDialog(The.One.gameMgr.opposingCommanderSpriteName, situation);
 
         if (quotes.Count > 0)
         {
@@ -171,12 +170,10 @@ public class SpeechManager : MonoBehaviour
             The.One.battleMgr.CommanderYellow.avatar.Talking();
 
         // Write out text character by character
-        int cnt = 0;
         // The loop also ends early when HideAllSpeech or another call resets the state, leaving
         // the text partly typed.
         while (_text != string.Empty && state == State.Talking)
         {
-            cnt++;
             _lastQuoteLength++;
 
             The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.JRPGText);

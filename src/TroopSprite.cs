@@ -153,8 +153,7 @@ public class TroopSprite : MonoBehaviour {
 						break;
 					}
 					
-					Zone nextZone = _team == Team.BlueTeam ? curZone.RightNeighbor : curZone.LeftNeighbor;
-					curZone = nextZone;
+					curZone = _team == Team.BlueTeam ? curZone.RightNeighbor : curZone.LeftNeighbor;
 				}
 			}
 			else {
@@ -166,8 +165,7 @@ public class TroopSprite : MonoBehaviour {
 						break;
 					}
 					
-					Zone nextZone = _team == Team.BlueTeam ? curZone.LeftNeighbor : curZone.RightNeighbor;
-					curZone = nextZone;
+					curZone = _team == Team.BlueTeam ? curZone.LeftNeighbor : curZone.RightNeighbor;
 				}
 			}
 		}

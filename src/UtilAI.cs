@@ -341,7 +341,7 @@ public class UtilAI {
    public static List<LaneID> FilterSealedLanes(Card card, List<LaneID> laneIDs, Team team = Team.YellowTeam) {
       // filter by the most common use cases first
       if (card.role == CardRole.Offensive || card.role == CardRole.Push) {
-         return new List<LaneID>(laneIDs).Intersect(The.One.battleMgr.battlefield.GetUnsealedLanes(team)).ToList();
+         return laneIDs.Intersect(The.One.battleMgr.battlefield.GetUnsealedLanes(team)).ToList();
       }
       return laneIDs;
    }

@@ -32,12 +32,10 @@ public class VS : MonoBehaviour
     {
         Util.CenterOnScreen(gameObject);
         // tile background; magnify stuff
-        int imageTiles;
         int i = 0;
-        imageTiles = 0;
         // Enough 64-unit tiles to cover half the magnified screen height, plus one extra, placed
         // on both sides of the centre.
-        imageTiles = Mathf.CeilToInt(The.One.mainCamera.screenHalfHeightMagnified / 64);
+        int imageTiles = Mathf.CeilToInt(The.One.mainCamera.screenHalfHeightMagnified / 64);
         imageTiles++;   // fudge
         GameObject boardBlue = null;
         GameObject boardYellow = null;

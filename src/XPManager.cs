@@ -51,8 +51,7 @@ public class XPManager : MonoBehaviour {
 		XPLevel nextLevel = The.One.csvMgr.GetLevel(levelInfo.level + 1);
 		if (nextLevel != null)
 		{
-			int xpForLevel = nextLevel.xp;
-			return xpForLevel - GetStoredXP();
+			return nextLevel.xp - GetStoredXP();
 		}
 		
 		return -9999;
@@ -67,8 +66,7 @@ public class XPManager : MonoBehaviour {
 		XPLevel levelAfterNext = The.One.csvMgr.GetLevel(levelInfo.level + 2);
 		if (levelAfterNext != null)
 		{
-			int xpForLevel = levelAfterNext.xp;
-			return xpForLevel - GetStoredXP();
+			return levelAfterNext.xp - GetStoredXP();
 		}
 
 		return NeededForNextLevel();
