@@ -58,8 +58,8 @@ public class BattleDebug : MonoBehaviour {
 	/// </summary>
 	public void Start() {
         if (Debug.isDebugBuild) {
-			for (int laneIndex = 1; laneIndex <= 3; ++laneIndex) {
-				for (int zoneIndex = 0; zoneIndex <= 20; ++zoneIndex) {
+			for (int laneIndex = (int)LaneID.A; laneIndex <= (int)LaneID.C; ++laneIndex) {
+				for (int zoneIndex = (int)ZoneID.BlueBase; zoneIndex <= (int)ZoneID.YellowBase; ++zoneIndex) {
 					Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[(LaneID)laneIndex][(ZoneID)zoneIndex];
 					
 					BTButton btn = zone.GetComponent<BTButton>();
@@ -240,7 +240,7 @@ public class BattleDebug : MonoBehaviour {
     public void GajillionTroops() {
         ClearBattlefield();
         
-		for (int laneIndex = 1; laneIndex <= 3; ++laneIndex) {
+		for (int laneIndex = (int)LaneID.A; laneIndex <= (int)LaneID.C; ++laneIndex) {
 			for (int zoneIndex = 5; zoneIndex <= 18; ++zoneIndex) {
 				The.One.battleMgr.battlefield.PlaceTroop(Team.YellowTeam, The.One.csvMgr.GetCard("SMC GRUNT"), (LaneID)laneIndex, (ZoneID)zoneIndex); 
 			}
@@ -251,8 +251,8 @@ public class BattleDebug : MonoBehaviour {
     /// Only zones 1 to 19 are cleared, so zones 0 and 20 keep any occupant.
     /// </summary>
     public void ClearBattlefield() {
-		for (int laneIndex = 1; laneIndex <= 3; ++laneIndex) {
-			for (int zoneIndex = 1; zoneIndex <= 19; ++zoneIndex) {
+		for (int laneIndex = (int)LaneID.A; laneIndex <= (int)LaneID.C; ++laneIndex) {
+			for (int zoneIndex = (int)ZoneID.One; zoneIndex <= (int)ZoneID.NineTeen; ++zoneIndex) {
                 TroopSprite occupant = The.One.battleMgr.battlefield.battleLanes.zoneDict[(LaneID)laneIndex][(ZoneID)zoneIndex].Occupant;
                 if (occupant != null) {
                     occupant.Recycle();

@@ -30,7 +30,7 @@ public class BattleLanes : MonoBehaviour {
 		
 		// Each lane list must hold at least 21 zones; indices 0 to 20 map directly onto ZoneID
 		// values.
-		for (int i = 0; i <= 20; ++i) {
+		for (int i = (int)ZoneID.BlueBase; i <= (int)ZoneID.YellowBase; ++i) {
 			zoneDict[LaneID.A][(ZoneID)i] = zonesLaneA[i];
 			zoneDict[LaneID.B][(ZoneID)i] = zonesLaneB[i];
 			zoneDict[LaneID.C][(ZoneID)i] = zonesLaneC[i];
@@ -86,7 +86,7 @@ public class BattleLanes : MonoBehaviour {
 	}
 
 	protected void LayoutLane(LaneID laneID, List<Zone> zones, float height, float width, float spacing) {
-		for (int i = 0; i <= 20; ++i) {
+		for (int i = (int)ZoneID.BlueBase; i <= (int)ZoneID.YellowBase; ++i) {
 			Zone zone = zones[i];
 			// Centres the 21 zones on the lane: zone 10 at x = 0, zone 0 and zone 20 ten steps to
 			// either side.

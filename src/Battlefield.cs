@@ -38,7 +38,7 @@ public class Battlefield : MonoBehaviour {
 	public void Awake() {
 		isReady = false;
 
-		for(int i = 1; i <= 3; i++) {
+		for(int i = (int)LaneID.A; i <= (int)LaneID.C; i++) {
 			activeEffects[(LaneID)i] = new Dictionary<Team, List<string>>();
 			activeEffects[(LaneID)i][Team.BlueTeam] = new List<string>();
 			activeEffects[(LaneID)i][Team.YellowTeam] = new List<string>();
@@ -58,8 +58,8 @@ public class Battlefield : MonoBehaviour {
 	}
 
 	public void Start() {
-        for(int i = 1; i <= 3; i++) {
-            for(int j = 1; j <= 19; j++) {
+        for(int i = (int)LaneID.A; i <= (int)LaneID.C; i++) {
+            for(int j = (int)ZoneID.One; j <= (int)ZoneID.NineTeen; j++) {
                 battleLanes.zoneDict[(LaneID)i][(ZoneID)j].DetectNeighbors();
             }
         }
@@ -75,7 +75,7 @@ public class Battlefield : MonoBehaviour {
 
         battleLanes.Reset();
 
-        for(int i = 1; i <= 3; i++) {
+        for(int i = (int)LaneID.A; i <= (int)LaneID.C; i++) {
                 activeEffects[(LaneID)i][Team.BlueTeam] = new List<string>();
                 activeEffects[(LaneID)i][Team.YellowTeam] = new List<string>();
         }
@@ -109,8 +109,8 @@ public class Battlefield : MonoBehaviour {
 		var mineDamages = new Dictionary<string, int>();
 		// Zone keys are built as "L" + lane number + "Z" + zone number, for example lane 2 zone 7
 		// gives "L2Z7". RestoreState rebuilds the same strings.
-		for(int a = 1; a <= 3; a++) {
-			for(int b = 19; b >= 1; b--) {
+		for(int a = (int)LaneID.A; a <= (int)LaneID.C; a++) {
+			for(int b = (int)ZoneID.NineTeen; b >= (int)ZoneID.One; b--) {
 				string zoneKey = "L" + a + "Z" + b;
 				Zone zone = battleLanes.zoneDict[(LaneID)a][(ZoneID)b];
 				if(zone.hasLandMine[Team.BlueTeam] || zone.hasLandMine[Team.YellowTeam]) {
@@ -119,9 +119,9 @@ public class Battlefield : MonoBehaviour {
 				// Team code 1 means a blue mine and 2 a yellow mine. When both teams have a mine
 				// in one zone only blue is recorded, and a single damage value is kept.
 				if(zone.hasLandMine[Team.BlueTeam]) {
-					mineTeams[zoneKey] = (int)1;
+					mineTeams[zoneKey] = (int)Team.BlueTeam;
 				} else if(zone.hasLandMine[Team.YellowTeam]) {
-					mineTeams[zoneKey] = (int)2;
+					mineTeams[zoneKey] = (int)Team.YellowTeam;
 				}
 			}
 		}
@@ -181,8 +181,8 @@ public class Battlefield : MonoBehaviour {
 		// Casts 1..2 to Team and 1..3 to LaneID, matching the numeric values SaveState writes. A
 		// "TRANSPORT SEAL" in one team's effects seals that lane for the other team, the same rule
 		// IsLaneSealed applies.
-		for(int i = 1; i <= 2; i++) {
-			for(int j = 1; j <= 3; j++) {
+		for(int i = (int)Team.BlueTeam; i <= (int)Team.YellowTeam; i++) {
+			for(int j = (int)LaneID.A; j <= (int)LaneID.C; j++) {
 				if(_activeEffects[(LaneID)j][(Team)i].Contains("TRANSPORT SEAL")) {
 					SealLane((LaneID)j, Util.GetOtherTeam((Team)i));
 				} 
@@ -209,13 +209,13 @@ public class Battlefield : MonoBehaviour {
 		// Per lane, blue mines and units are restored first walking from zone 19 down to 1, then
 		// yellow ones walking from zone 1 up to 19. Units are matched to a team by the saved team
 		// number, 1 for blue and 2 for yellow.
-		for(int i = 1; i <= 3; i++) {
-			for(int j = 19; j >= 1; j--) {
+		for(int i = (int)LaneID.A; i <= (int)LaneID.C; i++) {
+			for(int j = (int)ZoneID.NineTeen; j >= (int)ZoneID.One; j--) {
 				string zoneKey = "L" + i + "Z" + j;
 
 				// A mine is restored only when both its damage and its team code were saved; the
 				// team code 1 selects blue here and 2 selects yellow in the second loop.
-				if(mineDamages.ContainsKey(zoneKey) && mineTeams.ContainsKey(zoneKey) && mineTeams[zoneKey] == (int)1) {
+				if(mineDamages.ContainsKey(zoneKey) && mineTeams.ContainsKey(zoneKey) && mineTeams[zoneKey] == (int)Team.BlueTeam) {
 					Zone zone = battleLanes.zoneDict[(LaneID)i][(ZoneID)j];
 					zone.DropLandMine(Team.BlueTeam, mineDamages[zoneKey]);
 				}
@@ -223,7 +223,7 @@ public class Battlefield : MonoBehaviour {
 				// Blue units get their saved points written after placement, onto both card and
 				// troop, then the text is refreshed; yellow units below get them on the card
 				// before placement instead.
-				if(troopNames.ContainsKey(zoneKey) && troopTeams.ContainsKey(zoneKey) && troopTeams[zoneKey] == (int)1) {
+				if(troopNames.ContainsKey(zoneKey) && troopTeams.ContainsKey(zoneKey) && troopTeams[zoneKey] == (int)Team.BlueTeam) {
 					TroopSprite ts = PlaceTroop((Team)troopTeams[zoneKey], The.One.csvMgr.GetCard(troopCardCodes[zoneKey]), (LaneID)i, (ZoneID)j);
 					ts.card.attackPoints = troopAttackPoints[zoneKey];
 					ts.card.healthPoints = troopHealthPoints[zoneKey];
@@ -248,15 +248,15 @@ public class Battlefield : MonoBehaviour {
 				}
 			}
 
-			for(int j = 1; j <= 19; j++) {
+			for(int j = (int)ZoneID.One; j <= (int)ZoneID.NineTeen; j++) {
 				string zoneKey = "L" + i + "Z" + j;
 
-				if(mineDamages.ContainsKey(zoneKey) && mineTeams.ContainsKey(zoneKey) && mineTeams[zoneKey] == (int)2) {
+				if(mineDamages.ContainsKey(zoneKey) && mineTeams.ContainsKey(zoneKey) && mineTeams[zoneKey] == (int)Team.YellowTeam) {
 					Zone zone = battleLanes.zoneDict[(LaneID)i][(ZoneID)j];
 					zone.DropLandMine(Team.YellowTeam, mineDamages[zoneKey]);
 				}
 				
-				if(troopNames.ContainsKey(zoneKey) && troopTeams.ContainsKey(zoneKey) && troopTeams[zoneKey] == (int)2) {
+				if(troopNames.ContainsKey(zoneKey) && troopTeams.ContainsKey(zoneKey) && troopTeams[zoneKey] == (int)Team.YellowTeam) {
 					Card card = The.One.csvMgr.GetCard(troopCardCodes[zoneKey]);
 					card.healthPoints = troopHealthPoints[zoneKey];
 					card.attackPoints = troopAttackPoints[zoneKey];
@@ -386,7 +386,7 @@ public class Battlefield : MonoBehaviour {
 	public IEnumerator DeployPhalanx(Card card) {
 		List<Coroutine> deploymentLoops = new List<Coroutine>();
 		
-		for(int i = 1; i <= 3; i++) {
+		for(int i = (int)LaneID.A; i <= (int)LaneID.C; i++) {
 			if(!IsLaneSealed(The.One.battleMgr.turnMgr.currentTeam, (LaneID)i)) {
 				deploymentLoops.Add(StartCoroutine(DeployTroop(card, (LaneID)i)));
 			}
@@ -465,7 +465,7 @@ public class Battlefield : MonoBehaviour {
 					crushyZone = battleLanes.zoneDict[laneID][ZoneID.YellowTube];
 				}
 				if(forTeam == Team.BlueTeam) {
-					for(int j = 1; j <= 19; j++) {
+					for(int j = (int)ZoneID.One; j <= (int)ZoneID.NineTeen; j++) {
 						Zone zone = battleLanes.zoneDict[laneID][(ZoneID)j];
 						if(zone != null) {
 							if(zone.ContainsStructure && zone.ContainsEnemy(Team.BlueTeam)) {
@@ -474,7 +474,7 @@ public class Battlefield : MonoBehaviour {
 						}
 					}
 				} else {
-					for(int j = 19; j >= 1; j--) {
+					for(int j = (int)ZoneID.NineTeen; j >= (int)ZoneID.One; j--) {
 						Zone zone = battleLanes.zoneDict[laneID][(ZoneID)j];
 						if(zone != null) {
 							if(zone.ContainsStructure && zone.ContainsEnemy(Team.YellowTeam)) {
@@ -566,7 +566,7 @@ public class Battlefield : MonoBehaviour {
 	/// combat phase ends afterwards.
 	/// </summary>
 	public IEnumerator DoCombats() {
-		for(int i = 1; i <= 3; i++) {
+		for(int i = (int)LaneID.A; i <= (int)LaneID.C; i++) {
 			validTargets[(LaneID)i] = new List<TroopSprite>();
 
 			// Blue scans from zone 1 rightward and yellow from zone 19 leftward. The walk stops
@@ -728,7 +728,7 @@ public class Battlefield : MonoBehaviour {
 		}
 		
 		List<TroopSprite> affectedTroops = new List<TroopSprite>();
-		for(int i = 1; i <= 19; i++) {
+		for(int i = (int)ZoneID.One; i <= (int)ZoneID.NineTeen; i++) {
 			var zone = battleLanes.zoneDict[laneID][(ZoneID)i];
 			if(zone.Occupant != null) {
 				if(zone.Occupant.team == team || bothTeams) {
@@ -770,7 +770,7 @@ public class Battlefield : MonoBehaviour {
 		vampires[Team.BlueTeam] = new List<TroopSprite>();
 		vampires[Team.YellowTeam] = new List<TroopSprite>();
 
-		for(int i = 1; i <= 19; i++) {
+		for(int i = (int)ZoneID.One; i <= (int)ZoneID.NineTeen; i++) {
 			TroopSprite ts = battleLanes.zoneDict[laneID][(ZoneID)i].Occupant;
 			if(ts != null) {
 				if(ts.troop.healthPoints <= 0 && ts.team == Util.GetOtherTeam(The.One.battleMgr.turnMgr.currentTeam)) {
@@ -928,7 +928,7 @@ public class Battlefield : MonoBehaviour {
 			}
 			
 			// then the last pusher
-			for(int zoneInt = 19; zoneInt >= 1; zoneInt--) {
+			for(int zoneInt = (int)ZoneID.NineTeen; zoneInt >= (int)ZoneID.One; zoneInt--) {
 				Zone zone = battleLanes.zoneDict[i][(ZoneID)zoneInt];
 				if(zone.Occupant != null) {
 					if(zone.Occupant.team == Team.BlueTeam && zone.Occupant.isEngaged) {
@@ -936,7 +936,7 @@ public class Battlefield : MonoBehaviour {
 					}
 				}
 			}
-			for(int zoneInt = 1; zoneInt <= 19; zoneInt++) {
+			for(int zoneInt = (int)ZoneID.One; zoneInt <= (int)ZoneID.NineTeen; zoneInt++) {
 				Zone zone = battleLanes.zoneDict[i][(ZoneID)zoneInt];
 				if(zone.Occupant != null) {
 					if(zone.Occupant.team == Team.YellowTeam && zone.Occupant.isEngaged) {
@@ -1005,7 +1005,7 @@ public class Battlefield : MonoBehaviour {
 					}
 					
 					if(The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam) {
-						for(int j = 1; j <= 19; j++) {
+						for(int j = (int)ZoneID.One; j <= (int)ZoneID.NineTeen; j++) {
 							Zone zone = battleLanes.zoneDict[laneID][(ZoneID)j];
 							if(zone != null) {
 								if(zone.ContainsStructure && zone.ContainsEnemy(Team.BlueTeam)) {
@@ -1014,7 +1014,7 @@ public class Battlefield : MonoBehaviour {
 							}
 						}
 					} else {
-						for(int j = 19; j >= 1; j--) {
+						for(int j = (int)ZoneID.NineTeen; j >= (int)ZoneID.One; j--) {
 							Zone zone = battleLanes.zoneDict[laneID][(ZoneID)j];
 							if(zone != null) {
 								if(zone.ContainsStructure && zone.ContainsEnemy(Team.YellowTeam)) {
@@ -1130,8 +1130,8 @@ public class Battlefield : MonoBehaviour {
 	}
 	
 	public void DebugZoneOccupants() {
-		for(int i = 1; i <= 3; i++) {
-			for(int j = 1; j <= 19; j++) {
+		for(int i = (int)LaneID.A; i <= (int)LaneID.C; i++) {
+			for(int j = (int)ZoneID.One; j <= (int)ZoneID.NineTeen; j++) {
 				Zone zone = battleLanes.zoneDict[(LaneID)i][(ZoneID)j];
 				if(zone.IsOccupied) {
 					Debug.Log(zone.name + " is occupied by " + zone.Occupant.name);

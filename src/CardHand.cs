@@ -54,13 +54,13 @@ public class CardHand : MonoBehaviour
             // Slots 0-2 form the upper row at twice the card height and 3-5 the lower row at one
             // card height; x steps by card width plus a one-unit gap, so with a width of 10 the
             // columns sit at 0, 11 and 22.
-            if(i <= 2)
+            if(i <= (int)CardSlot.TopRight)
             {
                 _cardSlotGOs[cardSlot].transform.localPosition = new Vector3(i * (The.One.mainCamera.cardWidth + 1.0f), The.One.mainCamera.cardHeight * 2, 0);
             }
             else
             {
-                _cardSlotGOs[cardSlot].transform.localPosition = new Vector3((i - 3) * (The.One.mainCamera.cardWidth + 1.0f), The.One.mainCamera.cardHeight, 0);
+                _cardSlotGOs[cardSlot].transform.localPosition = new Vector3((i - (int)CardSlot.BottomLeft) * (The.One.mainCamera.cardWidth + 1.0f), The.One.mainCamera.cardHeight, 0);
             }
         }
 

@@ -75,7 +75,7 @@ public class CombatCardExpanded : MonoBehaviour
 		overlayButton.UpdateCamera();
 		overlayButton.SetColor(new Color(0f, 0f, 0f, 0.65f));
 
-		_combatCard.Configure(card, false, 80f, 79f);
+		_combatCard.Configure(card, false, MainCamera.cardWidthMax, MainCamera.cardHeightMax);
 		// The enlarged copy is taken out of allCombatCards so it is not treated as a card in play.
 		The.One.gameMgr.allCombatCards.Remove(_combatCard);
 

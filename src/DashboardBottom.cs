@@ -20,7 +20,7 @@ public class DashboardBottom : MonoBehaviour
 
 	// Use this for initialization
 	public void InitLayout() {
-        float cardHeight = The.One.mainCamera.isSquished ? 65.0f : 79.0f;
+        float cardHeight = The.One.mainCamera.cardHeight;
 		const float borderHeight = 1;
 		
 		gameObject.transform.localPosition = new Vector3(-The.One.mainCamera.screenHalfWidthMagnified, -The.One.mainCamera.screenHalfHeightMagnified, -1);

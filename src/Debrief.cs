@@ -819,7 +819,7 @@ public class Debrief : MonoBehaviour
                 _droppedCardNames.Add(cardName);
                 The.One.persistenceMgr.SaveVictoryInProgress();
             }
-            newCard.Configure(cardName, isSurplus, 80f, 79f);
+            newCard.Configure(cardName, isSurplus, MainCamera.cardWidthMax, MainCamera.cardHeightMax);
             The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.CardLoot);
             // The card's surplusValue is returned so the caller can add it into the xp subtotal.
             return newCard.surplusValue;
@@ -862,7 +862,7 @@ public class Debrief : MonoBehaviour
             // The extra drop always appears at this fixed position and drawn smaller than the
             // regular slot cards.
             newCard.transform.localPosition = new Vector3(-70, -77, newCard.transform.localPosition.z); ;
-            newCard.Configure(eligibleCardName, false, 61f, 65f);
+            newCard.Configure(eligibleCardName, false, MainCamera.cardWidthMin, MainCamera.cardHeightMin);
             extraLootLabel.gameObject.SetActive(true);
             The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.CardLoot);
             _droppedCards.Add(newCard);
@@ -900,7 +900,7 @@ public class Debrief : MonoBehaviour
                 newCard.doubleTapEnabled = true;
                 newCard.transform.parent = lootGO.transform;
                 newCard.transform.localPosition = new Vector3(-70, -77, newCard.transform.localPosition.z);
-                newCard.Configure(eligibleCardName, false, 61f, 65f);
+                newCard.Configure(eligibleCardName, false, MainCamera.cardWidthMin, MainCamera.cardHeightMin);
                 extraLootLabel.gameObject.SetActive(true);
                 The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.CardLoot);
                 _droppedCards.Add(newCard);

@@ -321,7 +321,7 @@ public class GameMgr : MonoBehaviour
 
 				// Store the enemy commander that the player just beat into the
 				// User Defaults, just in case it's the highest they've beat.
-				if ((int)_opposingCommander > PlayerPrefs.GetInt ("max_commander", 2)) {
+				if ((int)_opposingCommander > PlayerPrefs.GetInt ("max_commander", (int)EnemyCommander.Fancybot)) {
 					PlayerPrefs.SetInt ("max_commander", (int)_opposingCommander);
 					PlayerPrefs.Save ();
 				}

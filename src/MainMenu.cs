@@ -196,7 +196,7 @@ public class MainMenu : MonoBehaviour {
 		}
 		
 		// Center the star map on the last opponent fought
-		if(The.One.gameMgr.lastCommanderFought == 0) {
+		if(The.One.gameMgr.lastCommanderFought == EnemyCommander.None) {
 			starMap.CenterOn(EnemyCommander.Fancybot);
 		}
 		else {
@@ -269,7 +269,7 @@ public class MainMenu : MonoBehaviour {
 		{
 			// Indices 2 to 9 are the enemy commanders from Fancybot onward, cast directly to
 			// EnemyCommander below.
-			for (int i = 2; i <= 9; ++i)
+			for (int i = (int)EnemyCommander.Fancybot; i <= (int)EnemyCommander.HateBit; ++i)
 			{
 				if(discoveredCommanderGOs[i] != null)
 				{
@@ -281,11 +281,11 @@ public class MainMenu : MonoBehaviour {
 		else
 		{	
 			// max_commander defaults to 2, so Fancybot opens on a fresh profile.
-			int maxCommander = PlayerPrefs.GetInt("max_commander", 2); // automatically start at fancybot, if nothing is set default to 2 (fancybot)
+			int maxCommander = PlayerPrefs.GetInt("max_commander", (int)EnemyCommander.Fancybot); // automatically start at fancybot, if nothing is set default to 2 (fancybot)
 			
-			int nextCommanderIndex = 2; // fancybot
+			int nextCommanderIndex = (int)EnemyCommander.Fancybot;
 			
-			for (int i = 2; i <= 9; ++i)
+			for (int i = (int)EnemyCommander.Fancybot; i <= (int)EnemyCommander.HateBit; ++i)
 			{
 				CommanderInfo info = The.One.csvMgr.GetCommanderInfo((EnemyCommander) i);
 				

@@ -96,8 +96,7 @@ public class PlayerAI : MonoBehaviour
         while (!The.One.csvMgr.isReady)
             yield return null;
 
-        // Index 2 of currentTurnCounts is used as the turn number for the yellow team.
-        int turn = The.One.battleMgr.turnMgr.currentTurnCounts[2];
+        int turn = The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.YellowTeam];
 
         if (!The.One.persistenceMgr.isTurboMode &&
             !The.One.persistenceMgr.pacifistCommanders)

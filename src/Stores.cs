@@ -646,7 +646,7 @@ public class MedalMgr : MonoBehaviour
 			this.medalsAwardedThisBattle.Add( "INVADER" );
 		}
 		// juggernaut
-		if (The.One.battleMgr.turnMgr.currentTurnCounts[1] == 1) 
+		if (The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.BlueTeam] == 1) 
 		{
 			this.medalsAwardedThisBattle.Add( "JUGGERNAUT" );
 		}
@@ -691,7 +691,7 @@ public class MedalMgr : MonoBehaviour
 			this.medalsAwardedThisBattle.Add( "TRUE CALCULORD" );
 		}
 		// under siege
-		if (The.One.battleMgr.turnMgr.currentTurnCounts[1] >= 30) 
+		if (The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.BlueTeam] >= 30) 
 		{
 			this.medalsAwardedThisBattle.Add( "UNDER SIEGE" );
 		}
@@ -748,11 +748,11 @@ public class MedalMgr : MonoBehaviour
 		if (!this.isInvader && The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam) 
 		{
 			// for each lane, check if Blue occupies all the zones
-			for (int i = 1; i <= 3; i++) 
+			for (int i = (int)LaneID.A; i <= (int)LaneID.C; i++) 
 			{
 				this.isInvader = true;
 				
-				for (int j = 1; j <= 19; j++) 
+				for (int j = (int)ZoneID.One; j <= (int)ZoneID.NineTeen; j++) 
 				{
 					Zone z = The.One.battleMgr.battlefield.battleLanes.zoneDict[(LaneID)i][(ZoneID)j];
 					if (!z.IsOccupied || z.Occupant.team == Team.YellowTeam) 

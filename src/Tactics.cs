@@ -212,7 +212,7 @@ public class Tactics : MonoBehaviour
             // it themselves.
             if (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam)
             {
-                for (int i = 1; i <= 19; i++)
+                for (int i = (int)ZoneID.One; i <= (int)ZoneID.NineTeen; i++)
                 {
                     TroopSprite checkTroop = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i].Occupant;
                     if (checkTroop != null)
@@ -227,7 +227,7 @@ public class Tactics : MonoBehaviour
             }
             else
             {
-                for (int i = 19; i >= 1; i--)
+                for (int i = (int)ZoneID.NineTeen; i >= (int)ZoneID.One; i--)
                 {
                     TroopSprite checkTroop = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i].Occupant;
                     if (checkTroop != null)
@@ -908,7 +908,7 @@ public class Tactics : MonoBehaviour
 
                 if (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam)
                 {
-                    for(int i = 1; i <= 19; i++)
+                    for(int i = (int)ZoneID.One; i <= (int)ZoneID.NineTeen; i++)
                     {
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i];
 
@@ -938,7 +938,7 @@ public class Tactics : MonoBehaviour
                 }
                 else
                 {
-                    for(int i = 19; i >= 1; i--)
+                    for(int i = (int)ZoneID.NineTeen; i >= (int)ZoneID.One; i--)
                     {
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i];
 
@@ -1127,7 +1127,7 @@ public class Tactics : MonoBehaviour
                 // healed once, even if it covers two zones.
                 if (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam)
                 {
-                    for(int i = 1; i <= 19; i++)
+                    for(int i = (int)ZoneID.One; i <= (int)ZoneID.NineTeen; i++)
                     {
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i];
 
@@ -1146,7 +1146,7 @@ public class Tactics : MonoBehaviour
                 }
                 else
                 {
-                    for(int i = 19; i >= 1; i--)
+                    for(int i = (int)ZoneID.NineTeen; i >= (int)ZoneID.One; i--)
                     {
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i];
 
@@ -1687,7 +1687,7 @@ public class Tactics : MonoBehaviour
                     {
                         // The walk starts at the far end, zone 19 for blue and zone 1 for yellow,
                         // and steps back toward the acting team's side.
-                        ZoneID startZoneID = (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam) ? (ZoneID)19 : (ZoneID)1;
+                        ZoneID startZoneID = (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam) ? ZoneID.YellowTube : ZoneID.BlueTube;
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[(LaneID)laneInt][startZoneID];
 
                         while (zone != null)
@@ -1857,7 +1857,7 @@ public class Tactics : MonoBehaviour
                 int minesLaid = 0;
                 if (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam)
                 {
-                    for (int i = 1; i < 20 && minesLaid < 3; i++)
+                    for (int i = (int)ZoneID.One; i < (int)ZoneID.YellowBase && minesLaid < 3; i++)
                     {
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i];
 
@@ -1870,7 +1870,7 @@ public class Tactics : MonoBehaviour
                 }
                 else
                 {
-                    for (int i = 19; i > 0 && minesLaid < 3; i--)
+                    for (int i = (int)ZoneID.NineTeen; i > (int)ZoneID.BlueBase && minesLaid < 3; i--)
                     {
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i];
 
@@ -1980,7 +1980,7 @@ public class Tactics : MonoBehaviour
 
                 if (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam)
                 {
-                    for(int i = 1; i <= 19; i++)
+                    for(int i = (int)ZoneID.One; i <= (int)ZoneID.NineTeen; i++)
                     {
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i];
 
@@ -2008,7 +2008,7 @@ public class Tactics : MonoBehaviour
                 }
                 else
                 {
-                    for(int i = 19; i >= 1; i--)
+                    for(int i = (int)ZoneID.NineTeen; i >= (int)ZoneID.One; i--)
                     {
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i];
 
@@ -2279,7 +2279,7 @@ public class Tactics : MonoBehaviour
     {
         List<Coroutine> poofLoops = new List<Coroutine>();
 
-        for (int i = 1; i <= 3; i++)
+        for (int i = (int)LaneID.A; i <= (int)LaneID.C; i++)
         {
             poofLoops.Add(StartCoroutine(Poof((LaneID)i)));
         }
@@ -2326,7 +2326,7 @@ public class Tactics : MonoBehaviour
 
             foreach (CombatCard combatCard in counterspyCards)
             {
-                for (int i = 1; i <= 3; i++)
+                for (int i = (int)LaneID.A; i <= (int)LaneID.C; i++)
                 {
                     // The three deploys start together. Their completion is awaited by
                     // WaitForAllTroopsToStopDeploying rather than on each one.
@@ -2350,7 +2350,7 @@ public class Tactics : MonoBehaviour
 
             foreach (CombatCardYellow combatCard in counterspyCards)
             {
-                for (int i = 1; i <= 3; i++)
+                for (int i = (int)LaneID.A; i <= (int)LaneID.C; i++)
                 {
                     StartCoroutine(The.One.battleMgr.battlefield.DeployTroop(combatCard.card, (LaneID)i, Team.YellowTeam));
                 }

@@ -246,7 +246,7 @@ public class The : MonoBehaviour
 
    public void Awake()
    {
-      functionMode = 0;
+      functionMode = (int)FunctionMode.None;
       // The first instance to wake becomes the shared one; any later instance keeps running but is
       // never returned by One.
       if( _instance == null ) {

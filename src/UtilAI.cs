@@ -11,15 +11,15 @@ public class UtilAI {
    {
       // start checking from the first zone and go towards the 20th...
       // until we hit our first enemy troop
-      int startZone = 0;
+      int startZone = (int)ZoneID.BlueBase;
       // Non-yellow teams scan zones 0 to 19 of each lane; yellow scans 20 down to 1.
-      int endZone = 20; // stop before the 20th zone
+      int endZone = (int)ZoneID.YellowBase; // stop before the 20th zone
       int dir = 1;
       // unless I'm yellow, then I look starting from my 20th zone towards the 1st...
       // until I hit my first enemy troop
       if (The.One.battleMgr.turnMgr.currentTeam == Team.YellowTeam) {
-         startZone = 20;
-         endZone = 0; // stop before the first zone
+         startZone = (int)ZoneID.YellowBase;
+         endZone = (int)ZoneID.BlueBase; // stop before the first zone
          dir = -1;
       }
       // check all lanes
@@ -63,7 +63,7 @@ public class UtilAI {
       // count how many of each troop there is
       List<TroopSprite> lanePool = new List<TroopSprite>();
       // Only zones 1 to 19 are counted; zones 0 and 20 are never read here.
-      for (int i = 1; i <= 19; i++) {
+      for (int i = (int)ZoneID.One; i <= (int)ZoneID.NineTeen; i++) {
          if (The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i].Occupant != null && The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i].Occupant.card != null) {
             TroopSprite troop = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i].Occupant;
             // One troop can occupy several zones, so it is counted only once.

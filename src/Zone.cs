@@ -39,8 +39,7 @@ public class Zone : MonoBehaviour {
 	
 	public bool IsBase {
 		get {
-			// Zone 0 and the yellow base zone count as the two lane ends.
-			return (int)ZoneID == 0 || ZoneID == ZoneID.YellowBase;
+			return ZoneID == ZoneID.BlueBase || ZoneID == ZoneID.YellowBase;
 		}
 	}
 	
