@@ -898,8 +898,8 @@ public class Tactics : MonoBehaviour
                     guerrillaStrikeEndPos = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][ZoneID.BlueTube].transform.position;
                 }
 
-                // The third argument differs between runners (15 here, 31 for STRAFING RUN).
-                // AdjustedAnimLength is then used to pace the hits.
+                // The third argument lifts the runner above the lane (15 here, 31 for STRAFING
+                // RUN). AdjustedAnimLength paces the hits.
                 guerrillaStrikeLaneRunner.StartRun(guerrillaStrikeStartPos, guerrillaStrikeEndPos, 15.0f);
 
                 StartCoroutine(The.One.soundMgr.StrafingRun());
@@ -1970,8 +1970,8 @@ public class Tactics : MonoBehaviour
                     strafingRunEndPos = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][ZoneID.BlueTube].transform.position;
                 }
 
-                // The higher speed value here makes this runner's pacing differ from GUERRILLA
-                // STRIKE's. The hits still step once per zone.
+                // This runner flies higher than GUERRILLA STRIKE's. The hits still step once per
+                // zone.
                 strafingRunLaneRunner.StartRun(strafingRunStartPos, strafingRunEndPos, 31.0f);
 
                 StartCoroutine(The.One.soundMgr.StrafingRun());
