@@ -79,12 +79,12 @@ public class BattleEndTests
          score = B.scoreMgr.currentScore;
       });
 
-      // Job 1: troops advanced down the lane and one in the enemy tube hit the commander.
+      // Troops advanced down the lane and one in the enemy tube hit the commander.
       Assert.True(fights >= 5);
       Assert.Contains("BlueTeam COMMANDO_LaneB_ZoneYellowTube attacked the enemy base", GameLog());
       Assert.Contains("Battle(Clone)/battlefield/troopBucketGO/COMMANDO_LaneB_ZoneYellowTube", game.screen);
       Assert.Contains("CommanderYellow/hpText: -1", game.screen);
-      // Job 4: the victory sequence: overkill, the VICTORY sprite slid to the centre, the HP turned
+      // The victory sequence: overkill, the VICTORY sprite slid to the centre, the HP turned
       // into score, and the game waits for a tap.
       Assert.Contains("PLAYER 1 was VICTORIOUS", GameLog());
       Assert.Contains("position (0.0, 0.0, -0.0)", game.Do("look VICTORY(Clone)"));
@@ -125,12 +125,12 @@ public class BattleEndTests
       B.CommanderBlue.currentHp = 3;
       PlayOut(game, false);
 
-      // Job 2: the enemy played cards turn after turn, until the player's HP ran out.
+      // The enemy played cards turn after turn, until the player's HP ran out.
       Assert.True(B.turnMgr.currentTurnCounts[2] >= 3);
       string[] log = GameLog().Split('\n');
       Assert.True(log.Count(l => l.Contains("YellowTeam deployed") || l.Contains("YellowTeam used")) >= 3);
       Assert.Contains("PLAYER 1 was DEFEATED", GameLog());
-      // Job 5: no VICTORY sprite; a tap goes to the defeat debrief and from there to the main menu.
+      // No VICTORY sprite; a tap goes to the defeat debrief and from there to the main menu.
       Assert.Contains("tap   TapToContinue(Clone)/TapToContinueButton: TAP TO CONTINUE", game.screen);
       Assert.Null(game.console.Find("VICTORY(Clone)"));
       game.Do("tap TapToContinueButton");
