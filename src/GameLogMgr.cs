@@ -11,6 +11,7 @@ public class GameLogMgr : MonoBehaviour
 {
     #region Fields
     private string _textFilePath;
+    public string textFilePath { get { return _textFilePath; } }
     public const int maxLogFileLines = 100;
     private List<string> logLines = new List<string>();
     #endregion

@@ -603,7 +603,7 @@ public class OptionsMenu : MonoBehaviour
 
 	public void ViewLogButtonTapped()
 	{
-		string logPath = Application.persistentDataPath + "/gamelog.txt";
+		string logPath = The.One.gameLogMgr.textFilePath;
 		ShowModalWait(System.IO.File.Exists(logPath) ? System.IO.File.ReadAllText(logPath) : string.Empty, false, true, "HideModalWait");
 	}
 
